@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class EndAnchorScript : MonoBehaviour {
+	void Start () {
+	}
+	
+	void OnBecameInvisible()
+	{
+	}
+}

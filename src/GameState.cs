@@ -1,0 +1,9 @@
+/// <summary>
+/// idle is 0, so default(GameState) is idle.
+/// </summary>
+public enum GameState
+{
+	idle,
+	running,
+	gameover
+}

@@ -1,0 +1,58 @@
+/// <summary>
+/// ReadyButton is 0, so an unset POIReference points at it. The 49 members run 0 to 48.
+/// </summary>
+public enum POIReference
+{
+	ReadyButton,
+	StartButton,
+	BackButton,
+	LevelUpCharacterButton,
+	LevelUpMountButton,
+	ChangeCharacterButton,
+	ChangeMountButton,
+	ChangePetsButton,
+	OptionsButton,
+	ShopButton,
+	StatsOverview,
+	FacebookBadge,
+	RankingsView,
+	StoreView,
+	DisplaySkulls,
+	DisplayGold,
+	DisplayMails,
+	DisplayMissions,
+	MessageDisplay,
+	MapLocation,
+	MapContinueButton,
+	PopUpClaim,
+	RewardWindowOk,
+	RewardWindowTreasureChest,
+	TextInputWindowTextField,
+	TextInputWindowOk,
+	CheckBoxPowerUpsStartDash,
+	LiveStockWindowArrowRight,
+	LiveStockWindowArrowLeft,
+	LiveStockWindowSummon,
+	LiveStockWindowClose,
+	PetDetailsWindowSelect,
+	PetDetailsWindowOk,
+	LevelUpOverviewWindowLevelUpCharacter,
+	LevelUpOverviewWindowLevelUpMount,
+	LevelUpOverviewWindowSecondPet,
+	LevelUpOverviewWindowClose,
+	LevelUpOverviewWindowBonus,
+	LevelUpWindowClose,
+	RankingsViewTab1,
+	RankingsViewTab2,
+	/// <summary>
+	/// The GROUP members take values 41 to 48; adding before them shifts these.
+	/// </summary>
+	GROUPLowerLeftInterface,
+	GROUPLowerCenterInterface,
+	GROUPLowerRightInterface,
+	GROUPMiddleLeftInterface,
+	GROUPMiddleRightInterface,
+	GROUPTopLeftInterface,
+	GROUPTopRightInterface,
+	GROUPTopCenterInterface
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// FlyingPet is 0, so default(PetType) is FlyingPet.
+/// </summary>
+public enum PetType
+{
+	FlyingPet,
+	RunningPet
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Default is 0 here; GooglePlay is 1, unlike AndroidVersion.GooglePlay.
+/// </summary>
+public enum PlayphoneStore
+{
+	Default,
+	GooglePlay
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// pink is 0, so default(TabType) is pink.
+/// </summary>
+public enum TabType
+{
+	pink,
+	green,
+	blue
+}
