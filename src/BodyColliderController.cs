@@ -30,10 +30,10 @@ public class BodyColliderController : MonoBehaviour
 				ecc.ec.EnemyDied ("ImpactMetal");
 				return;
 			}
-			if (ecc.ec.enemyType == EnemyPlaceholderType.NormalNosferatu || ecc.ec.enemyType == EnemyPlaceholderType.BigGarlian) {
-				// When the enemy gives priority to the body collider, touching it while falling
+			if (ecc.ec.enemyType == EnemyPlaceholderType.Garlian || ecc.ec.enemyType == EnemyPlaceholderType.BigGarlian) {
+				// When the enemy gives priority to the jump collider, touching it while falling
 				// with the feet also inside counts as a stomp, not a death.
-				if (ecc.ec.killColliderPriority == EnemyKillColliderPriority.Body) {
+				if (ecc.ec.killColliderPriority == KillColliderPriority.Jump) {
 					// Check if the foot collider is also triggered and the player is falling
 					if (SWGM.shared.pc.footCollider.bounds.Intersects (otherCollider.bounds)) {
                         if (SWGM.shared.pc.characterController.velocity.y < 0.0f)

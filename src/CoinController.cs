@@ -270,8 +270,8 @@ public class CoinController : MonoBehaviour
 
 	private void InitMagnetEffect(PowerUpType pType){
 		magnetActive = true;
-		// Dash pulls with a speed of 0.5, other power-ups with 0.75.
-		float speed = pType == PowerUpType.Dash ? 0.5f: 0.75f;
+		// Speedburst (the dash) pulls with a speed of 0.5, other power-ups with 0.75.
+		float speed = pType == PowerUpType.Speedburst ? 0.5f: 0.75f;
 		SWTweener.InitTweener(ref tweenerMagnet, 0.5f, 0,speed);
 	}
 	

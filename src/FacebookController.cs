@@ -296,14 +296,14 @@ public class FacebookController : MonoBehaviour
             if (hashValues.ContainsKey("error"))
             {
                 Hashtable errorHash = (Hashtable)hashValues["error"];
-                // A REQUIRED error selects error window mode 3.
+                // A REQUIRED error shows the error-code alert with code 3.
                 if (errorHash.ContainsKey("REQUIRED"))
                 {
                     errorMode = 3;
                 }
             }
             // Check if error msg available 
-            bool wasSuccessfull = WM.HandleErrorWindow(hashValues,errorMode:errorMode);
+            bool wasSuccessfull = WM.HandleErrorWindow(hashValues,null,null,errorCode:errorMode);
             if (!wasSuccessfull)
             {
                 // At this state, further failure handling is not really possible
@@ -395,9 +395,9 @@ public class FacebookController : MonoBehaviour
     /// Invites the friends FB2_0.
     /// </summary>
     /// <param name="friendsList">Friends list.</param>
-    public void InviteFriendsFB2_0(ArrayList friendsList)
+    public void InviteFriendsFB2_0(ArrayList friendsList = null)
     {
-        // Filtered mode, regular multi friend selector dialog
+        // Filtered to friendsList, or the regular multi friend selector dialog when it is null
         string[] listFacebookIds = (friendsList!=null)?(string[])friendsList.ToArray(typeof(string)):null;
 		
 		FB.AppRequest(

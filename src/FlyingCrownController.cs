@@ -429,7 +429,7 @@ public class FlyingCrownController : MonoBehaviour {
 		flyAheadDistancedReached = true; // Always reach the player
 		
 		magnetActive = true;
-		float duration = pType == PowerUpType.Dash ? 0.5f : 0.75f; // Just a bit faster for knobloid
+		float duration = pType == PowerUpType.Speedburst ? 0.5f : 0.75f; // Just a bit faster for knobloid
 		SWTweener.InitTweener(ref tweenerMagnet, 0.5f, 0f, duration);
 	}
 	private SWTweenData tweenerMagnet;

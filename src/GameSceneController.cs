@@ -361,7 +361,7 @@ public class GameSceneController : MonoBehaviour {
 
             Hashtable retVal = GameSparksController.DictionaryToHashtable(obj);
 
-            if (windowManager.HandleErrorWindow(retVal, this.gameObject, "SetActivePurchasablePowerUps")) {
+            if (windowManager.HandleErrorWindow(retVal, this.gameObject, "GameSparks_setActivePurchasablePowerUps")) {
                 
                 PlayMakerFSM.BroadcastEvent("DONE");
             }

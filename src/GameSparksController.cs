@@ -8,9 +8,6 @@ using GameSparks.Api.Responses;
 using GameSparks.Api.Messages;
 using GameSparks.Api;
 using SimpleJson;
-using GameSparks.Api.Requests.WeaponsWar;
-using GameSparks.Api.Responses.WeaponsWar;
-using GameSparks.Api.Messages.WeaponsWar;
 
 public class GameSparksController : MonoBehaviour
 {
@@ -135,7 +132,7 @@ public class GameSparksController : MonoBehaviour
 								Debug.Log ("ADM not available on this device!");
 						}
 				} else {
-			if ((SWProjectSettings.androidVersion == AndroidVersion.Google) ||
+			if ((SWProjectSettings.androidVersion == AndroidVersion.GooglePlay) ||
 				(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay)) {
 				GCM.Initialize ();
 			
@@ -242,7 +239,7 @@ public class GameSparksController : MonoBehaviour
 			if ( !registeredForPush )
 			{
 				//Google or playphone with google play services
-				if ( SWProjectSettings.androidVersion == AndroidVersion.Google || 
+				if ( SWProjectSettings.androidVersion == AndroidVersion.GooglePlay || 
 					(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay)) 
 				{
 					if (GCM.IsRegisteredOnServer () == false && GCM.IsRegistered () == true) 
@@ -276,7 +273,7 @@ public class GameSparksController : MonoBehaviour
 	private IEnumerator delayedPushRegistrationRequest() {
 		yield return new WaitForSeconds(5);
 		
-		if (SWProjectSettings.androidVersion == AndroidVersion.Google) {
+		if (SWProjectSettings.androidVersion == AndroidVersion.GooglePlay) {
 			//Register on GCM
 			GCM.Register (SWTracking.GCM_SENDER_ID);
 		} else if (SWProjectSettings.androidVersion == AndroidVersion.Amazon) {
@@ -407,7 +404,7 @@ public class GameSparksController : MonoBehaviour
 			IDictionary<string, object> d = response.JSONData;
 			if ( d.ContainsKey("error") == false )
 			{
-				if ( SWProjectSettings.androidVersion == AndroidVersion.Google ) 
+				if ( SWProjectSettings.androidVersion == AndroidVersion.GooglePlay ) 
 				{ 
 					GCM.SetRegisteredOnServer( true );
 				}

@@ -593,7 +593,7 @@ public class HudController : MonoBehaviour
         string fmbKey = null;
         _flightModeBonusCounter = 0;
         int countStars = 0;
-        int finalBonus = SWUserData.shared.GetFlightModeBonus(percent, points, out fmbKey, out countStars);
+        int finalBonus = SWUserData.shared.GetFlightModeBonus(percent, points, ref fmbKey, ref countStars);
 
         SWGM.shared.pc.RecordStatistics_FlightLevelTitleEarned(fmbKey);
 

@@ -19,7 +19,7 @@ public class MountController : MonoBehaviour
 			// Resetting slots after SetSkin makes the new skin's attachments show at once.
 			this.skeletonMount.skeleton.SetSlotsToSetupPose();
 		}
-		if (this.pc != null && this.pc.moveMode == MoveMode.ground)
+		if (this.pc != null && (this.pc.moveMode == MoveMode.Idle || this.pc.moveMode == MoveMode.Running))
 		{
 			this.PlayAnimationIdle();
 		}

@@ -48,8 +48,8 @@ public class OnWindowAppearanceController : MonoBehaviour
 
 	public void OnWindowAppears()
 	{
-		// InPlace elements are just hidden and shown again, with no tween.
-		if (this.appearanceType == AppearanceAnimationType.InPlace)
+		// None elements (no direction) are just hidden and shown again, with no tween.
+		if (this.appearanceType == AppearanceAnimationType.None)
 		{
 			base.gameObject.SetActive(false);
 		}
@@ -64,7 +64,7 @@ public class OnWindowAppearanceController : MonoBehaviour
 
 	public void OnWindowDisappears()
 	{
-		if (this.appearanceType == AppearanceAnimationType.InPlace)
+		if (this.appearanceType == AppearanceAnimationType.None)
 		{
 			base.gameObject.SetActive(true);
 		}

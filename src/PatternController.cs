@@ -329,7 +329,7 @@ public class PatternController : MonoBehaviour {
 
 
 
-	//sending a message to the pattern's components that we are going to despawn in the next frame
+	//sending a message to the pattern's components that we are going to despawn (DespawnSelf sends it just before the pattern goes back to the pool)
 	//This can be used by coin flyins e.g. to reset their collected flag that prevents them from despawning themselves
 	//This prevents them from remaining in the dormant state after the despawning has initiated even if that element is inside the activation zone
 	public void SendAboutToDespawnMessage(){
@@ -494,6 +494,7 @@ public class PatternController : MonoBehaviour {
 	}
 
 	private void DespawnSelf(){
+		SendAboutToDespawnMessage();
 		PathologicalGames.PoolManager.Pools["Patterns"].Despawn(this.transform);
 
 	}

@@ -173,7 +173,7 @@ public class PetController : MonoBehaviour {
 		if(petType == PetType.FlyingPet){
 			
 			if(!pc.isDead){
-				if(pc.gameMode != GameMode.play){
+				if(pc.gameMode != GameMode.Runner){
 					newPos = transform.position;
 					newPos.x = pc.gameObject.transform.position.x + pc.offsetFlyingPet.x;
 					newPos.y = pc.transform.position.y + 0.5f;
@@ -215,7 +215,7 @@ public class PetController : MonoBehaviour {
 			
 		}
 		else{
-			if(pc.gameMode != GameMode.play){
+			if(pc.gameMode != GameMode.Runner){
 				newPos = transform.position;
 				if(pc.activePowerUp == PowerUpType.Speedburst) 	newPos.x = pc.gameObject.transform.position.x + 0.5f;
 				else  					 												newPos.x = pc.gameObject.transform.position.x + pc.xOffsetRunningPet;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Com.Jalvano.SW.Model;
-using SW.Network.Managers;
 
 [Obsolete]
 public class PetFusionViewController : MonoBehaviour

@@ -30,7 +30,7 @@ public class PetJumpColliderController : MonoBehaviour
 
 		// Companions are not redirected while the player dashes or is outside normal mode.
 		if(SWGM.shared.pc.moveMode==MoveMode.Dash) return;
-		if(SWGM.shared.pc.gameMode != GameMode.normal) return;
+		if(SWGM.shared.pc.gameMode != GameMode.Runner) return;
 
 		if(col.tag=="RunningPet"){
 			PetController controller = col.gameObject.GetComponent<PetController>();

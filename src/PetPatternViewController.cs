@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Com.Jalvano.SW.Model;
-using SW.Network.Managers;
 
 [Obsolete]
 public class PetPatternViewController : MonoBehaviour

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Com.Jalvano.SW.Model;
-using SW.Network.Managers;
 
 public class PopUp : MonoBehaviour
 {	

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core.Scripts.Data;
 using UnityEngine;
 using System.Collections;
 

@@ -258,7 +258,7 @@ public class ResourcesDownloadManager : MonoBehaviour {
 			if(!string.IsNullOrEmpty(www.error)) {
 				// On a failed request the bundle is not marked done and the index stays put, so
 				// the retry callback fetches the same file again.
-				windowManager.ShowAlertWindow(AlertWindowType.errorCode, gameObject, callback, 5);
+				windowManager.ShowAlertWindow(AlertWindowType.errorCode, gameObject, callback, null, 5);
 				Debug.LogError("ErrorCode: 5 (" + www.error + ")");
 				yield break;
 			}
@@ -316,7 +316,7 @@ public class ResourcesDownloadManager : MonoBehaviour {
 						yield return www;
 							
 						if(!string.IsNullOrEmpty(www.error)) {
-							windowManager.ShowAlertWindow(AlertWindowType.errorCode, gameObject, callback, 5);
+							windowManager.ShowAlertWindow(AlertWindowType.errorCode, gameObject, callback, null, 5);
 							Debug.LogError("ErrorCode: 5 (" + www.error + ")");
 							yield break;
 						}

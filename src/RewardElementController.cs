@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-using Core.Scripts.Data;
 
 /// <summary>
 /// Shows one reward entry (currency, gems, power-up, pet, mount or character) as an icon plus a

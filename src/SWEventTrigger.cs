@@ -8,7 +8,7 @@ using System.Collections;
 public class SWEventTrigger : MonoBehaviour {
 	#region Trigger Settings
 	[HideInInspector]
-	public SWEventTriggerType triggerType = global::SWEventTriggerType.PauseAndInform;
+	public SWEventTriggerType triggerType = global::SWEventTriggerType.PauseAndShowWindow;
 	[HideInInspector]
 	public WindowTemplate windowTemplate;
 	#endregion
@@ -20,7 +20,7 @@ public class SWEventTrigger : MonoBehaviour {
 	
 	void OnTriggerEnter(Collider otherCollider) {
 		if(otherCollider == SWGM.shared.pc.bodyCollider) {
-			if(triggerType == SWEventTriggerType.PauseAndInform) {
+			if(triggerType == SWEventTriggerType.PauseAndShowWindow) {
 				Process_PauseAndShowWindow();
 			} else if(triggerType == SWEventTriggerType.InitFlightMode) {
 				SWGM.shared.pc.InitFlyingMode();

@@ -51,7 +51,7 @@ public class SWGM
 	public string serverClientVersion = null;
 	public bool isLowSpecsVersion = false;
 
-	public GameAction gameActionOnStart = null;
+	public GameAction gameActionOnStart = GameAction.none;
 	public bool ShowStoreViewOnStart = false;
 	public float timeLastGameFriendsListUpdate;
 

@@ -83,13 +83,13 @@ public class SWUISelectableItem : MonoBehaviour
 			if(!invertStyle)
 			{
 				if(spriteBG1!=null) spriteBG1.SetSprite("background_fill_01");
-				// Tab types other than unlocking and green fall through to the third sprite set.
-				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.unlocking ? "button_medium_05" : tabType==TabType.green ? "button_medium_01" : "button_medium_08");
+				// Tab types other than blue and green fall through to the third sprite set.
+				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.blue ? "button_medium_05" : tabType==TabType.green ? "button_medium_01" : "button_medium_08");
 			}
 			else
 			{	
 				if(spriteBG1!=null) spriteBG1.SetSprite("background_fill_02");
-				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.unlocking ? "button_medium_06" : tabType==TabType.green ? "button_medium_03" : "button_medium_09");
+				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.blue ? "button_medium_06" : tabType==TabType.green ? "button_medium_03" : "button_medium_09");
 			}
 			
 			transform.localPosition = origPos;
@@ -103,12 +103,12 @@ public class SWUISelectableItem : MonoBehaviour
 			if(!invertStyle)
 			{
 				if(spriteBG1!=null) spriteBG1.SetSprite("background_fill_02");
-				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.unlocking ? "button_medium_06" : tabType==TabType.green ? "button_medium_03" : "button_medium_09");
+				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.blue ? "button_medium_06" : tabType==TabType.green ? "button_medium_03" : "button_medium_09");
 			}
 			else
 			{	
 				if(spriteBG1!=null) spriteBG1.SetSprite("background_fill_01");
-				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.unlocking ? "button_medium_05" : tabType==TabType.green ? "button_medium_01" : "button_medium_08");
+				if(spriteBG2!=null) spriteBG2.SetSprite(tabType==TabType.blue ? "button_medium_05" : tabType==TabType.green ? "button_medium_01" : "button_medium_08");
 			}
 			
 			// Adds to the current position rather than setting origPos plus offset; only the

@@ -58,7 +58,7 @@ public class SWUITweenItem : MonoBehaviour
 	{
 			switch(tweenType)
 			{
-			case SWUITweenType.SCALE:
+			case SWUITweenType.ScaleTween:
 				// Z keeps its original value; only x and y are scaled.
 				Vector3 targetScale = new Vector3(origScale.x*scaleFactor.x,
 												  origScale.y*scaleFactor.y,

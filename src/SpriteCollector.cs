@@ -182,12 +182,12 @@ public class SpriteCollector : MonoBehaviour {
 		bool changedCoinType = false;
 		// Lights are skipped on low spec devices; the method then returns without spawning
 		// anything.
-		if(dSprite.type == SCType.background || (dSprite.type == SCType.lights && !SWGM.shared.isLowSpecsVersion)){
+		if(dSprite.type == SCType.sprite || (dSprite.type == SCType.lights && !SWGM.shared.isLowSpecsVersion)){
 			go = PathologicalGames.PoolManager.Pools["Misc"].Spawn(PathologicalGames.PoolManager.Pools["Misc"].prefabs["tk2dSpriteDummy"]);
 			
 			tk2dSprite sprite = go.gameObject.GetComponent<tk2dSprite>();
 			
-			if(dSprite.type == SCType.background){
+			if(dSprite.type == SCType.sprite){
 				sprite.SetSprite(lRes.scdBackground, dSprite.spriteId);
 			}
 			else {

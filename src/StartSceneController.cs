@@ -369,7 +369,7 @@ public class StartSceneController : MonoBehaviour {
 	}
 	
 	private void CheckIsComingFromScene(){
-		if(SWGM.shared.gameScene == GameScene.None){
+		if(SWGM.shared.gameScene == GameScene.StartUpScene){
 			fsmStartScene.SendEvent("Coming from StartUpScene");
 		}else if(SWGM.shared.gameScene == GameScene.MainScene){
 			fsmStartScene.SendEvent("Coming from MainScene");
@@ -1993,7 +1993,7 @@ public class StartSceneController : MonoBehaviour {
 		gsc.SendAsyncEventRequest("EVT_SETACTIVEPPU", requestHashtable, (IDictionary<string, object> result) => {
 			gsc.StopTimer();
 			Hashtable ret = GameSparksController.DictionaryToHashtable(result);
-			if(!windowManager.HandleErrorWindow(ret, gameObject, "SetActivePurchasablePowerUps")){
+			if(!windowManager.HandleErrorWindow(ret, gameObject, "GameSparks_setActivePurchasablePowerUps")){
 				return;
 			}
 			fsmStartScene.SendEvent("DONE");

@@ -287,7 +287,7 @@ public class TransitionSceneController : MonoBehaviour
 			var ret = GameSparksController.DictionaryToHashtable(obj);
 			gsc.HandleCommonResponse(ret);
 			
-			if (windowManager.HandleErrorWindow(ret, gameObject, "DownloadLevelData", null, 0))
+			if (windowManager.HandleErrorWindow(ret, gameObject, "GameSparks_getLevelData", null, 0))
 			{			
 				
 				string url1 = SWHelper.SafeStringCast(ret["url"]);
@@ -299,7 +299,7 @@ public class TransitionSceneController : MonoBehaviour
 						var ret2 = GameSparksController.DictionaryToHashtable(obj2);
 						gsc.HandleCommonResponse(ret2);
 						
-						if (windowManager.HandleErrorWindow(ret2, gameObject, "DownloadLevelData", null, 0))
+						if (windowManager.HandleErrorWindow(ret2, gameObject, "GameSparks_getLevelData", null, 0))
 						{			
 							string url2 = SWHelper.SafeStringCast(ret2["url"]);
 							StartCoroutine (DownloadLevelData (url1, url2));

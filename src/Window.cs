@@ -18,8 +18,8 @@ public class Window : MonoBehaviour {
 	protected bool isLocked = false;
 	protected string soundPlayOnPoppedIn;
 	
-	public GameAction OnConfirmGameAction = GameAction.None;
-	public GameAction OnCancelGameAction = GameAction.None;
+	public GameAction OnConfirmGameAction = GameAction.none;
+	public GameAction OnCancelGameAction = GameAction.none;
 	public Hashtable OnConfirmGameActionData; 
 	public Hashtable OnCancelGameActionData;
 	public string onConfirmTrackEvent;
@@ -33,7 +33,7 @@ public class Window : MonoBehaviour {
 	#region Standard Buttons
 	public tk2dUIItem buttonCloseX;
 	public tk2dUIItem buttonPreviousWindow;
-	public GameAction gameActionOnPreviousWindowButton = GameAction.None;
+	public GameAction gameActionOnPreviousWindowButton = GameAction.none;
 	
 	public bool processActionOnPopOut;
 	#endregion
@@ -130,7 +130,7 @@ public class Window : MonoBehaviour {
 
 	// Use this for initialization
 	public virtual void Start () {
-		if(buttonPreviousWindow != null && gameActionOnPreviousWindowButton == GameAction.None) {
+		if(buttonPreviousWindow != null && gameActionOnPreviousWindowButton == GameAction.none) {
 			buttonPreviousWindow.gameObject.SetActive(false);
 		}
 	}
@@ -162,7 +162,7 @@ public class Window : MonoBehaviour {
 	}
 	
 	public virtual void ButtonPreviousWindowPressed() {
-		if(gameActionOnPreviousWindowButton != GameAction.None) {
+		if(gameActionOnPreviousWindowButton != GameAction.none) {
 			GameAction gameAction = gameActionOnPreviousWindowButton;
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("windowOrder","end");
@@ -1055,7 +1055,7 @@ public class Window : MonoBehaviour {
 		AddButtonToParent(htButton, parent, this);
 	}
 	
-	public static tk2dUIItem AddButtonToParent(Hashtable htButton, Transform parent, Window window) {
+	public static tk2dUIItem AddButtonToParent(Hashtable htButton, Transform parent, Window window = null) {
 		string type = SWHelper.SafeStringCast(htButton["type"]);
 		tk2dUIItem uiBut = null;
 		if(type.Equals("buttonMedium")) {

@@ -79,12 +79,12 @@ public class WindowAlert : Window {
         SetContentRaw(headline, description, null);
     }
 
-    public void SetButtonCallback(GameObject sender, string method, object param)
+    public void SetButtonCallback(GameObject sender, string method, object param = null)
     {
         SetRetry(sender, method, param);
     }
 
-    public void SetRetry(GameObject sender, string method, object param)
+    public void SetRetry(GameObject sender, string method, object param = null)
     {
         retrySender = sender;
         retryMethodName = method;

@@ -170,7 +170,7 @@ public class WindowConfirm : Window
 				} 
 			}
 			
-			if (OnConfirmGameAction != WindowManager.GameAction.none) {
+			if (OnConfirmGameAction != GameAction.none) {
 				WindowManager.ProcessGameAction(OnConfirmGameAction, OnConfirmGameActionData);
 			}
 			
@@ -186,7 +186,7 @@ public class WindowConfirm : Window
 				}
 			}
 			
-			if (OnCancelGameAction != WindowManager.GameAction.none) {
+			if (OnCancelGameAction != GameAction.none) {
 				WindowManager.ProcessGameAction(OnCancelGameAction, OnCancelGameActionData);
 			}
 			
@@ -197,7 +197,7 @@ public class WindowConfirm : Window
 	}
 	
 	// public method
-	public void SetButtonNames(string confirm, string cancel)
+	public void SetButtonNames(string confirm, string cancel = "Cancel")
 	{
 		// hide button if no cancel text is set
 		if (buttonCancel != null) {
@@ -251,7 +251,7 @@ public class WindowConfirm : Window
 	}
 	
 	// for translated strings
-	public void SetContent(string headline, string description)
+	public void SetContent(string headline, string description = "")
 	{
 		// The key is passed as its own fallback, so text without a translation is shown as given.
 		SWHelper.SetShadowText(textHeadline, Lang.GetText(SWGM.constants.LocDefault, headline, headline));
@@ -313,14 +313,14 @@ public class WindowConfirm : Window
 	}
 	
 	// Callback
-	public void SetConfirmCallback(GameObject sender, string method, object param)
+	public void SetConfirmCallback(GameObject sender, string method, object param = null)
 	{
 		confirmSender = sender;
 		confirmMethodName = method;
 		confirmMethodParam = param;
 	}
 
-	public void SetCancelCallback(GameObject sender, string method, object param)
+	public void SetCancelCallback(GameObject sender, string method, object param = null)
 	{
 		cancelSender = sender;
 		cancelMethodName = method;

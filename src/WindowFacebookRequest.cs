@@ -81,7 +81,7 @@ public class WindowFacebookRequest : Window {
 		
 		textLoading.text = SWHelper.GetLocalizedString("getting friendslist");
 		textInfoFree.text = SWHelper.GetLocalizedString("FREE!");
-		if (fbRequestType == SWFacebookRequestType.sendGiftRequest) {
+		if (fbRequestType == SWFacebookRequestType.sendGiftBoxes) {
 			textInfo.text = SWHelper.GetLocalizedString("Send Lucky Bag Description");
 			textHeadline.text = SWHelper.GetLocalizedString("Send Lucky Bags!");
 		}
@@ -270,7 +270,7 @@ public class WindowFacebookRequest : Window {
 			Hashtable htFriendList = null;
 			if (response.ContainsKey("scriptData")) {
 				Hashtable sd = (Hashtable)response["scriptData"];
-				if (fbRequestType == SWFacebookRequestType.sendGiftRequest) {
+				if (fbRequestType == SWFacebookRequestType.sendGiftBoxes) {
 					if (sd != null && sd.ContainsKey("nonfriendsGiftGiftBox")) {
 						htFriendList = (Hashtable)((Hashtable)response["scriptData"])["nonfriendsGiftGiftBox"];
 					}
@@ -334,7 +334,7 @@ public class WindowFacebookRequest : Window {
 			// Restriction to filter users with a timer
 			ArrayList noTimerGameFriends = new ArrayList();
 			foreach (Hashtable htGameFriend in SWUserData.shared.listGameFriends) {
-				if (fbRequestType == SWFacebookRequestType.sendGiftRequest && htGameFriend.ContainsKey("timeGiftGiftBox") ||
+				if (fbRequestType == SWFacebookRequestType.sendGiftBoxes && htGameFriend.ContainsKey("timeGiftGiftBox") ||
 				    (fbRequestType == SWFacebookRequestType.sendHeartRequest && htGameFriend.ContainsKey("timeAskForHearts"))) {
 					continue;
 				}
@@ -414,8 +414,8 @@ public class WindowFacebookRequest : Window {
 		// This is cleared first so that a response left over from an earlier send cannot start the
 		// follow-up message.
 		htTemporaryResponse = null;
-		string messageType = fbRequestType == SWFacebookRequestType.sendGiftRequest ? "giftGiftBox" : "askForHearts";
-		string timeId = fbRequestType == SWFacebookRequestType.sendGiftRequest ? "timeGiftGiftBox" : "timeAskForHearts";
+		string messageType = fbRequestType == SWFacebookRequestType.sendGiftBoxes ? "giftGiftBox" : "askForHearts";
+		string timeId = fbRequestType == SWFacebookRequestType.sendGiftBoxes ? "timeGiftGiftBox" : "timeAskForHearts";
 		ArrayList gameFriends = GetGameFriendsIds(selectedFriendsList);
 		Hashtable request = new Hashtable();
 		request.Add("messageType", messageType);
@@ -481,7 +481,7 @@ public class WindowFacebookRequest : Window {
 		Hashtable request = new Hashtable();
 		request.Add("@class", ".SendFriendMessageRequest");
 		request.Add("friendIds", gameFriends);
-		if (fbRequestType == SWFacebookRequestType.sendGiftRequest) {
+		if (fbRequestType == SWFacebookRequestType.sendGiftBoxes) {
 			request.Add("message", "giftGiftBox");
 		}
 		else if (fbRequestType == SWFacebookRequestType.sendHeartRequest) {
@@ -511,7 +511,7 @@ public class WindowFacebookRequest : Window {
 	private void UpdateSendButton() {
 		if (selectedFriendsList.Count > 0) {
 			buttonSend.gameObject.SetActive(true);
-			string prefix = fbRequestType == SWFacebookRequestType.sendGiftRequest ? "send to #count# friends" : "ask #count# friends";
+			string prefix = fbRequestType == SWFacebookRequestType.sendGiftBoxes ? "send to #count# friends" : "ask #count# friends";
 			textSend.text = SWHelper.GetLocalizedPlaceholderExchangedString(prefix, new Hashtable() { { "#count#", selectedFriendsList.Count} });
 		}
 		else {
@@ -608,7 +608,7 @@ public class WindowFacebookRequest : Window {
 	}
 	
 	private void ButtonCallbackSend() {
-		if (fbRequestType == SWFacebookRequestType.sendGiftRequest) {
+		if (fbRequestType == SWFacebookRequestType.sendGiftBoxes) {
 			FacebookController.current.SendAppRequest(SWHelper.GetLocalizedString("Send Gift Box"),SWHelper.GetLocalizedString("fb_send_giftbox_message"),selectedFriendsList,gameObject,"GameSparks_sendGiftRequest");
 		}
 		else if (fbRequestType == SWFacebookRequestType.sendHeartRequest) {

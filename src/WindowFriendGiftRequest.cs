@@ -70,7 +70,7 @@ public class WindowFriendGiftRequest : Window
 			buttonSend.gameObject.SetActive(false);
 
 		textInfoFree.text = SWHelper.GetLocalizedString("FREE!");
-		if (giftRequestType == SWFriendGiftRequestType.giftRequest) {
+		if (giftRequestType == SWFriendGiftRequestType.sendGiftBoxes) {
 			textInfo.text = SWHelper.GetLocalizedString("Send Lucky Bag Description");
 			textHeadline.text = SWHelper.GetLocalizedString("Send Lucky Bags!");
 		} else {
@@ -140,7 +140,7 @@ public class WindowFriendGiftRequest : Window
 					ffec.userData								= ht;
 				
 					// check time!
-					if ((giftRequestType == SWFriendGiftRequestType.giftRequest) && ht.ContainsKey("timeGiftGiftBox")) {
+					if ((giftRequestType == SWFriendGiftRequestType.sendGiftBoxes) && ht.ContainsKey("timeGiftGiftBox")) {
 						ffec.SetTimer(SWHelper.SafeLongCast(ht["timeGiftGiftBox"])-diffSinceLastFriendListQuery);
 					}
 					else if ((giftRequestType == SWFriendGiftRequestType.sendHeartRequest) && ht.ContainsKey("timeAskForHearts")) {
@@ -247,7 +247,7 @@ public class WindowFriendGiftRequest : Window
 	{
 		long diffSinceLastFriendListQuery = TimeDifferenceBetweenLastGameFriendsListUpdateAndGameStart();
 		
-		if ((giftRequestType == SWFriendGiftRequestType.giftRequest) && fgrec.userData.ContainsKey("timeGiftGiftBox")) {
+		if ((giftRequestType == SWFriendGiftRequestType.sendGiftBoxes) && fgrec.userData.ContainsKey("timeGiftGiftBox")) {
 			fgrec.SetTimer(SWHelper.SafeLongCast(fgrec.userData["timeGiftGiftBox"])-diffSinceLastFriendListQuery);
 		}
 		else if ((giftRequestType == SWFriendGiftRequestType.sendHeartRequest) && fgrec.userData.ContainsKey("timeAskForHearts")) {
@@ -376,8 +376,8 @@ public class WindowFriendGiftRequest : Window
 
 	void SendGiftRequest() {
 		htTemporaryResponse		= null;
-		string messageType 					= (giftRequestType == SWFriendGiftRequestType.giftRequest) ? "giftGiftBox" : "askForHearts";
-		string timeId						= (giftRequestType == SWFriendGiftRequestType.giftRequest) ? "timeGiftGiftBox" : "timeAskForHearts";
+		string messageType 					= (giftRequestType == SWFriendGiftRequestType.sendGiftBoxes) ? "giftGiftBox" : "askForHearts";
+		string timeId						= (giftRequestType == SWFriendGiftRequestType.sendGiftBoxes) ? "timeGiftGiftBox" : "timeAskForHearts";
 		
 		// The selected ids are sent as they are and reused in the callback to set each friend's
 		// cooldown.
@@ -453,7 +453,7 @@ public class WindowFriendGiftRequest : Window
 		Hashtable eventAttributes			= new Hashtable();
 		eventAttributes.Add("@class", 		".SendFriendMessageRequest");
 		eventAttributes.Add("friendIds", 	gameFriends);
-		if (giftRequestType == SWFriendGiftRequestType.giftRequest)
+		if (giftRequestType == SWFriendGiftRequestType.sendGiftBoxes)
 			eventAttributes.Add("message",	"giftGiftBox");
 		else if (giftRequestType == SWFriendGiftRequestType.sendHeartRequest)
 			eventAttributes.Add("message",	"askForHearts");
@@ -488,7 +488,7 @@ public class WindowFriendGiftRequest : Window
 		if (selectedFriendsList.Count > 0) {
 			buttonSend.gameObject.SetActive(true);
 			
-			string key = (giftRequestType == SWFriendGiftRequestType.giftRequest) ? "send to #count# friends" : "ask #count# friends";
+			string key = (giftRequestType == SWFriendGiftRequestType.sendGiftBoxes) ? "send to #count# friends" : "ask #count# friends";
 
 			textSend.text = SWHelper.GetLocalizedPlaceholderExchangedString(key, 
 			                              new Hashtable() { {"#count#", selectedFriendsList.Count} });
@@ -532,7 +532,7 @@ public class WindowFriendGiftRequest : Window
 			
 			foreach (Hashtable ht in listFriends) {
 				// don't select friends who have a timer
-				if ((giftRequestType == SWFriendGiftRequestType.giftRequest) && 
+				if ((giftRequestType == SWFriendGiftRequestType.sendGiftBoxes) && 
 				    ht.ContainsKey("timeGiftGiftBox") && 
 				    (SWHelper.SafeLongCast(ht["timeGiftGiftBox"])-diffSinceLastFriendListQuery)>0) {
 					

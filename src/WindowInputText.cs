@@ -1,4 +1,3 @@
-using App.Constants;
 
 /// <summary>
 /// Confirm dialog with a text field; focus changes, typing and closing are reported to the tutorial

@@ -6,9 +6,7 @@ using UnityEngine;
 
 using Facebook;
 
-using App.Constants;
 
-using AssemblyCSharp;
 
 /// <summary>
 /// Invite window listing friends in pages of maxFriendsPerPage. Selected ids gather in inviteList
@@ -111,7 +109,7 @@ public class WindowInviteFacebookFriends : Window
         if (textInvite != null)
         {
             textInvite.text = SWHelper.GetLocalizedString("Invite");
-            textInvite.AdjustHorizontalTextSize(3.4f, false, false);
+            SWHelper.AdjustHorizontalTextSize(textInvite, 3.4f, false, false);
         }
 
         if (buttonTab1 != null)

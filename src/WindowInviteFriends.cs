@@ -2,9 +2,7 @@ using System.Collections;
 
 using UnityEngine;
 
-using App.Constants;
 
-using AssemblyCSharp;
 
 /// <summary>
 /// Invite window driven by referral codes. It shows the player's code, the accepted-invite reward

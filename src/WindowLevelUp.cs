@@ -79,8 +79,8 @@ public class WindowLevelUp : Window
     void ButtonOkPressed()
     {
         TutorialManager.InterfaceButtonPressed("Window:LevelUp:Close");
-        // The close action is sent with "windowOrder" set to "end" before the window pops out.
-        int fixedIndex = (int) GameAction.CloseWindowLevelUp;
+        // Reopens the level-up overview it came from, with "windowOrder" "end", before popping out.
+        int fixedIndex = (int) GameAction.openLevelUpOverview;
         Hashtable args = new Hashtable();
         args.Add("windowOrder", "end");
         WindowManager.ProcessGameAction((GameAction) fixedIndex, args);

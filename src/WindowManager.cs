@@ -986,7 +986,7 @@ public partial class WindowManager : MonoBehaviour {
 	/// the matching alert and returns false, so callers stop on false. A positive errorCode skips
 	/// parsing and shows that code.
 	/// </summary>
-	public bool HandleErrorWindow(Hashtable htResult, GameObject sender,string retryMethod, object methodParameter,int errorCode = 0){
+	public bool HandleErrorWindow(Hashtable htResult, GameObject sender,string retryMethod, object methodParameter = null,int errorCode = 0){
 		if (htResult != null){
 			if (htResult.ContainsKey("error") || htResult.ContainsKey("errors")){
 				HideProgressIndicator();
@@ -1375,7 +1375,7 @@ public partial class WindowManager : MonoBehaviour {
 			window.onConfirmTrackEvent = SWHelper.SafeStringCast(htAdditionalData["onConfirmTrackEvent"]);
 		}
 		if (htAdditionalData.ContainsKey("onCancelTrackEvent")){
-			window.onConfirmTrackEvent = SWHelper.SafeStringCast(htAdditionalData["onCancelTrackEvent"]);
+			window.onCancelTrackEvent = SWHelper.SafeStringCast(htAdditionalData["onCancelTrackEvent"]);
 		}
 		if (htAdditionalData.ContainsKey("onConfirmType")){
 			string type = SWHelper.SafeStringCast(htAdditionalData["onConfirmType"]);

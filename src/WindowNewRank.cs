@@ -78,13 +78,13 @@ public class WindowNewRank : Window
 	}
 
 	/// <summary>
-	/// Closing queues the purchase window at the end of the window order before this one pops out.
+	/// Closing queues the inbox it came from at the end of the window order before this one pops out.
 	/// </summary>
 	private void ButtonOkPressed()
 	{
 		Hashtable htParams = new Hashtable();
 		htParams.Add("windowOrder", "end");
-		WindowManager.ProcessGameAction(GameAction.openWindowPurchase, htParams);
+		WindowManager.ProcessGameAction(GameAction.openInbox, htParams);
 		this.popOut();
 	}
 }

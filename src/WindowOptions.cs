@@ -62,14 +62,16 @@ public class WindowOptions : Window
 
 	/// <summary>
 	/// Subscribed only while enabled so a disabled or destroyed window is not called by the
-	/// country-flag event.
+	/// country-flag or Game Center connect events.
 	/// </summary>
 	public virtual void OnEnable () {
 		SWGM.On_UpdateOwnCountryFlag += UpdateOwnCountryFlag;
+		GameCenterManager.GamesSparksConnectStatusChanged += OnGameCenterConnectChanged;
 	}
 	
 	public virtual void OnDisable () {
 		SWGM.On_UpdateOwnCountryFlag -= UpdateOwnCountryFlag;
+		GameCenterManager.GamesSparksConnectStatusChanged -= OnGameCenterConnectChanged;
 	}
 
 	public override void OnPopOutFinished ()

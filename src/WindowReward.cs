@@ -99,7 +99,7 @@ public class WindowReward : Window
 				confirmSender.SendMessage (confirmMethodName);		
 		}
 		
-		if (OnConfirmGameAction != GameAction.NONE) {
+		if (OnConfirmGameAction != GameAction.none) {
 			WindowManager.ProcessGameAction (OnConfirmGameAction, OnConfirmGameActionData);
 		}
 		
@@ -108,7 +108,7 @@ public class WindowReward : Window
 		}
 		
 		// This window has no cancel button, so a cancel action can never run.
-		if (OnCancelGameAction != GameAction.NONE) {
+		if (OnCancelGameAction != GameAction.none) {
 			Debug.LogError ("RewardWindow doesn't have a cancel button! OnCancelGameAction won't have any effect!");
 		}
 
@@ -146,7 +146,7 @@ public class WindowReward : Window
 		}
 	}
 	
-	public void SetConfirmCallback (GameObject sender, string method, object param)
+	public void SetConfirmCallback (GameObject sender, string method, object param = null)
 	{
 		confirmSender = sender;
 		confirmMethodName = method;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
-using Holoville.HOTween;
 using UnityEngine;
 
 public class WindowSocialResults : Window

@@ -188,7 +188,7 @@ public partial class playerController
 		InitDash(advantageTime, 0);
 	}
 	
-	public void InitDash(float duration, float meters, bool resetPosition=false, int dashFX=0)
+	public void InitDash(float duration, float meters=0, bool resetPosition=false, int dashFX=0)
 	{
 		SWDebug.Log("Init Dash - Duration:"+ duration + " Meters:"+meters);
 		// A timed dash can't be restarted while a dash is running. A dash by distance always

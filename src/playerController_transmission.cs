@@ -201,7 +201,7 @@ public partial class playerController
 	// STATISTICS
 	public void RecordStatistics_EnemyKilled(EnemyPlaceholderType eType)
 	{
-		if(eType == EnemyPlaceholderType.SmallGarlian)
+		if(eType == EnemyPlaceholderType.Garlian)
 			ingameStatistics.killedSmallGarlian++;
 		else if(eType == EnemyPlaceholderType.BigGarlian)
 			ingameStatistics.killedBigGarlian++;
@@ -213,7 +213,7 @@ public partial class playerController
 	
 	public void RecordStatistics_JumpedOnEnemy(EnemyPlaceholderType eType)
 	{
-		if(eType == EnemyPlaceholderType.SmallGarlian)
+		if(eType == EnemyPlaceholderType.Garlian)
 			ingameStatistics.jumpedOnSmallGarlian++;
 		else if(eType == EnemyPlaceholderType.BigGarlian)
 			ingameStatistics.jumpedOnBigGarlian++;

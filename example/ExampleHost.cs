@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using HedgehogTeam.EasyTouch;
+using UnityEngine;
+
+namespace Example
+{
+	/// <summary>
+	/// The host's part, shared by the program and the tests: registers the scenes and prefabs,
+	/// loads the start-up scene and runs the commands (wait, tap, touch, screen, quit).
+	/// </summary>
+	public static class ExampleHost
+	{
+		/// <summary>Registers the scene builders and the prefabs with the engine stand-in.</summary>
+		public static void Setup()
+		{
+			Scenes.Register();
+			Prefabs.Register();
+		}
+
+		public static void Start()
+		{
+			StandIn.LoadScene(Scenes.StartUpScene);
+		}
+
+		/// <summary>
+		/// True once the start scene's FSM has shown the start view and handled the start actions
+		/// (its idle state).
+		/// </summary>
+		public static bool StartViewShown {
+			get {
+				PlayMakerFSM fsm = StartSceneFsm;
+				return fsm != null && fsm.ActiveStateName == Scenes.Idle;
+			}
+		}
+
+		public static PlayMakerFSM StartSceneFsm {
+			get {
+				StartSceneController ssc = UnityEngine.Object.FindObjectOfType(typeof(StartSceneController)) as StartSceneController;
+				return ssc == null ? null : ssc.GetComponent<PlayMakerFSM>();
+			}
+		}
+
+		public static bool RunUntilStartView(float maxSeconds)
+		{
+			return StandIn.RunUntil(() => StartViewShown, maxSeconds);
+		}
+
+		/// <summary>Joins arguments into commands: "wait" and "tap" take the next word.</summary>
+		public static List<string> ParseCommands(IEnumerable<string> words)
+		{
+			List<string> commands = new List<string>();
+			List<string> list = words.Where(w => !string.IsNullOrWhiteSpace(w)).Select(w => w.Trim()).ToList();
+			for (int i = 0; i < list.Count; i++) {
+				string word = list[i];
+				if ((word == "wait" || word == "tap") && i + 1 < list.Count) {
+					commands.Add(word + " " + list[++i]);
+				} else {
+					commands.Add(word);
+				}
+			}
+			return commands;
+		}
+
+		/// <summary>
+		/// Runs one command and returns what it prints; null for quit.
+		/// </summary>
+		public static string RunCommand(string command)
+		{
+			string[] parts = command.Trim().Split(new[] {' '}, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0) {
+				return string.Empty;
+			}
+			string arg = parts.Length > 1 ? parts[1].Trim() : null;
+			switch (parts[0]) {
+			case "wait":
+				float seconds;
+				if (arg == null || !float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) {
+					return "== wait: needs SECONDS\n";
+				}
+				StandIn.Run(seconds);
+				return "== waited " + arg + " s\n";
+			case "tap":
+				if (arg == null) {
+					return "== tap: needs METHOD\n";
+				}
+				return Tap(arg);
+			case "touch":
+				EasyTouch.SimulateTouch(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+				StandIn.Frame();
+				return "== touch\n";
+			case "screen":
+				return Screen();
+			case "quit":
+				return null;
+			default:
+				return "== unknown command: " + command + " (wait SECONDS, tap METHOD, touch, screen, quit)\n";
+			}
+		}
+
+		static bool IsMethodOf(tk2dUIItem item, string method)
+		{
+			return method == item.SendMessageOnClickMethodName || method == item.SendMessageOnDownMethodName
+				|| method == item.SendMessageOnUpMethodName || method == item.SendMessageOnReleaseMethodName;
+		}
+
+		/// <summary>
+		/// A tap on the button wired to METHOD: the top-most (nearest the camera) active tk2dUIItem
+		/// that sends it to a target having it; else the message goes to the top-most active object
+		/// that has such a method.
+		/// </summary>
+		public static string Tap(string method)
+		{
+			tk2dUIItem button = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>()
+				.Where(i => i != null && i.gameObject.activeInHierarchy && IsMethodOf(i, method)
+					&& i.sendMessageTarget != null && Parts.HasMethod(i.sendMessageTarget, method))
+				.OrderBy(i => i.transform.position.z)
+				.FirstOrDefault();
+			if (button != null) {
+				button.SimulateClick();
+				StandIn.Frame();
+				return "== tap " + method + " (button " + Parts.PathOf(button.transform) + ")\n";
+			}
+			GameObject target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+				.Where(b => b != null && b.gameObject.activeInHierarchy && Parts.HasMethod(b.gameObject, method))
+				.Select(b => b.gameObject)
+				.OrderBy(g => g.transform.position.z)
+				.FirstOrDefault();
+			if (target == null) {
+				return "== tap " + method + ": nothing on screen has it\n";
+			}
+			target.SendMessage(method);
+			StandIn.Frame();
+			return "== tap " + method + " (object " + Parts.PathOf(target.transform) + ")\n";
+		}
+
+		/// <summary>
+		/// The renderer's stand-in: the open windows and every visible text.
+		/// </summary>
+		public static string Screen()
+		{
+			StringBuilder sb = new StringBuilder();
+			PlayMakerFSM fsm = StartSceneFsm;
+			sb.Append("== screen: scene ").Append(Application.loadedLevelName)
+				.Append(", time ").Append(Time.time.ToString("0.00", CultureInfo.InvariantCulture)).Append(" s");
+			if (fsm != null) {
+				sb.Append(", start scene state ").Append(fsm.ActiveStateName);
+			}
+			sb.Append('\n');
+
+			List<Window> windows = UnityEngine.Object.FindObjectsOfType<Window>()
+				.Where(w => w != null && w.gameObject.activeInHierarchy)
+				.OrderBy(w => w.transform.position.z)
+				.ToList();
+			WindowManager wm = WindowManager.current;
+			sb.Append("windows:");
+			if (windows.Count == 0) {
+				sb.Append(" none");
+			}
+			sb.Append('\n');
+			foreach (Window w in windows) {
+				sb.Append("  ").Append(w.GetType().Name).Append(" (").Append(w.name).Append(')');
+				if (wm != null && wm.curWindow == w) {
+					sb.Append(" [top]");
+				}
+				sb.Append('\n');
+			}
+
+			sb.Append("texts:\n");
+			foreach (string line in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>()
+				.Where(t => t != null && t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
+				.Select(t => "  " + Parts.PathOf(t.transform) + ": " + t.text.Replace("\n", "\\n"))
+				.OrderBy(s => s, StringComparer.Ordinal)) {
+				sb.Append(line).Append('\n');
+			}
+			return sb.ToString();
+		}
+	}
+}

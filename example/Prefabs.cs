@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Example
+{
+	/// <summary>
+	/// The prefabs: those the code loads by path (Resources.Load), the window manager's window
+	/// prefabs (registered under Example/Windows/FIELD) and the assets of the asset bundles the
+	/// flow downloads (registered by asset name; the bundle files themselves are blank).
+	/// </summary>
+	public static class Prefabs
+	{
+		/// <summary>Each window prefab field of WindowManager and the window component it carries.</summary>
+		public static readonly Dictionary<string, string> WindowFields = new Dictionary<string, string> {
+			{"prefabGOAlertWindow", "WindowAlert"},
+			{"prefabGOAlertWindowBig", "WindowAlert"},
+			{"prefabGOLoginWindow", "WindowLogin"},
+			{"prefabGOPetsDetailsWindow", "WindowPetDetails"},
+			{"prefabGOResultsWindow", "WindowResults"},
+			{"prefabGOSummonWindow", "WindowSummon"},
+			{"prefabGOLevelUpWindow", "WindowLevelUp"},
+			{"prefabGOFusionWindow", "WindowFuse"},
+			{"prefabGOInboxWindow", "WindowInbox"},
+			{"prefabGORewardWindow", "WindowReward"},
+			{"prefabGORewardWindow2", "WindowReward"},
+			{"prefabGOLeaderboardResultsWindow", "WindowSocialResults"},
+			{"prefabGOFriendpointsWindow", "WindowFriendpoints"},
+			{"prefabGONewRankWindow", "WindowNewRank"},
+			{"prefabGOBoastScoreWindow", "WindowBoastScore"},
+			{"prefabGOTutorialWindow", "WindowTutorial"},
+			{"prefabGODailyMissionWindow", "WindowDailyMission"},
+			{"prefabGOOptionsWindow", "WindowOptions"},
+			{"prefabGOShopWindow", "WindowShop"},
+			{"prefabGOConfirmWindow", "WindowConfirm"},
+			{"prefabGOThankYouWindow", "WindowThankYou"},
+			{"prefabGOCalendarWindow", "WindowCalendar"},
+			{"prefabGOInputTextWindow", "WindowInputText"},
+			{"prefabGOActiveEventsWindow", "WindowActiveEvents"},
+			{"prefabGOInviteFacebookFriendsWindow", "WindowInviteFacebookFriends"},
+			{"prefabGOFriendDetailsWindow", "WindowFriendDetails"},
+			{"prefabGOConfirmWindowBig", "WindowConfirm"},
+			{"prefabGOPauseWindow", "WindowConfirm"},
+			{"prefabGOLiveStockWindow", "WindowLiveStock"},
+			{"prefabGOLevelUpOverviewWindow", "WindowLevelUpOverview"},
+			{"prefabGOMissionsWindow", "WindowMissions"},
+			{"prefabGOActiveMissionsWindow", "WindowActiveMissions"},
+			{"prefabGONewHighscoreWindow", "WindowNewHighscore"},
+			{"prefabGOSendGiftBoxsWindow", "WindowFriendGiftRequest"},
+			{"prefabGOAskForHeartsWindow", "WindowFriendGiftRequest"},
+			{"prefabGOFacebookLoginWindow", "WindowFacebookLogin"},
+			{"prefabGOWatchRewardedVideoWindow", "WindowWatchRewardedVideo"},
+			{"prefabGODailyLeagueFinishedContestWindow", "WindowDailyLeagueFinishedContest"},
+			{"prefabGOLeaderboardsWindow", "WindowLeaderboards"},
+			{"prefabGOCountrySelectorWindow", "WindowCountrySelector"},
+		};
+
+		public static string WindowPath(string field)
+		{
+			return "Example/Windows/" + field;
+		}
+
+		/// <summary>
+		/// The assets in the downloaded bundles, by name: the preview sprite collections (one per
+		/// tk2d platform), the map, and the character, mount and pets of the answers' store.
+		/// </summary>
+		public static readonly string[] PreviewCollections = {"SCPetPreview", "SCCharacterPreview", "SCMountPreview"};
+		public static readonly string[] Characters = {"CharNosferatu", "CharVampiress"};
+		public static readonly string[] Mounts = {"MountBat", "MountWolf"};
+		public static readonly string[] FlyingPets = {"PetRaven"};
+		public static readonly string[] RunningPets = {"PetPug"};
+
+		public static void Register()
+		{
+			// Loaded by path.
+			StandIn.RegisterPrefab("Prefabs/GameSparksManager", GameSparksManager);
+			StandIn.RegisterPrefab("Prefabs/Misc/TextFont1", () => Text("TextFont1"));
+			StandIn.RegisterPrefab("Prefabs/Misc/TextFont2", () => Text("TextFont2"));
+			StandIn.RegisterPrefab("Prefabs/Interface/TutorialManager", () => One<TutorialManager>("TutorialManager"));
+			StandIn.RegisterPrefab("Prefabs/Pets/Misc/PetShadow", () => One<tk2dSprite>("PetShadow"));
+
+			// The window manager's windows.
+			foreach (KeyValuePair<string, string> entry in WindowFields) {
+				string typeName = entry.Value;
+				StandIn.RegisterPrefab(WindowPath(entry.Key), () => WindowPrefab(typeName));
+			}
+
+			// The asset bundles' contents.
+			foreach (string collection in PreviewCollections) {
+				foreach (string platform in new[] {"1x", "2x", "4x"}) {
+					string name = collection + "@" + platform;
+					StandIn.RegisterPrefab(name, () => One<tk2dSpriteCollectionData>(name));
+				}
+			}
+			StandIn.RegisterPrefab("MapAsset", () => One<MapAssetController>("MapAsset"));
+			foreach (string name in Characters) {
+				string n = name;
+				StandIn.RegisterPrefab(n, () => One<SkeletonAnimation>(n));
+			}
+			foreach (string name in Mounts) {
+				string n = name;
+				StandIn.RegisterPrefab(n, () => Mount(n));
+			}
+			foreach (string name in FlyingPets) {
+				string n = name;
+				StandIn.RegisterPrefab(n, () => Pet(n, PetType.FlyingPet));
+			}
+			foreach (string name in RunningPets) {
+				string n = name;
+				StandIn.RegisterPrefab(n, () => Pet(n, PetType.RunningPet));
+			}
+		}
+
+		static GameObject One<T>(string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<T>();
+			return go;
+		}
+
+		static GameObject Text(string name)
+		{
+			return One<tk2dTextMesh>(name);
+		}
+
+		/// <summary>The GameSparks manager: the SDK object, the controller and Facebook.</summary>
+		static GameObject GameSparksManager()
+		{
+			GameObject go = new GameObject("GameSparksManager");
+			go.AddComponent<GameSparksUnity>();
+			go.AddComponent<GameSparksController>();
+			go.AddComponent<FacebookController>();
+			return go;
+		}
+
+		static GameObject Mount(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<MountController>();
+			return go;
+		}
+
+		static GameObject Pet(string name, PetType type)
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<PetController>().petType = type;
+			Parts.Make("Skeleton", go.transform).AddComponent<SkeletonAnimation>();
+			return go;
+		}
+
+		/// <summary>
+		/// A window prefab: the window component, its links to other windows left empty (a window
+		/// is linked when it opens), and its buttons with a collider and label; a button named
+		/// buttonX sends ButtonXPressed when the window has it, the close button ButtonCancelPressed.
+		/// </summary>
+		static GameObject WindowPrefab(string typeName)
+		{
+			Type type = typeof(Window).Assembly.GetType(typeName);
+			GameObject go = new GameObject(typeName);
+			Window window = (Window)go.AddComponent(type);
+			Parts.Clear(window, "nextWindow", "prevWindow", "parentWindow", "childWindow", "windowManager");
+			Parts.Collider(window.lockMask.gameObject);
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
+					if (field.FieldType != typeof(tk2dUIItem) || !field.Name.StartsWith("button") || field.Name.Length < 7) {
+						continue;
+					}
+					tk2dUIItem item = field.GetValue(window) as tk2dUIItem;
+					if (item == null) {
+						continue;
+					}
+					string method = field.Name == "buttonCloseX" ? "ButtonCancelPressed"
+						: "Button" + char.ToUpperInvariant(field.Name[6]) + field.Name.Substring(7) + "Pressed";
+					Parts.Button(item.gameObject, go, Parts.HasMethod(go, method) ? method : null);
+				}
+			}
+			return go;
+		}
+	}
+}

@@ -1,0 +1,249 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Text;
+
+// The project's JSON helper: objects become Hashtable, arrays ArrayList, numbers double.
+public class SWMiniJSON
+{
+	// Returns null when the text is not valid JSON.
+	public static object jsonDecode(string json)
+	{
+		if (json == null) {
+			return null;
+		}
+		int index = 0;
+		bool success = true;
+		object value = parseValue(json, ref index, ref success);
+		skipWhitespace(json, ref index);
+		return (success && index == json.Length) ? value : null;
+	}
+
+	public static string jsonEncode(object json)
+	{
+		StringBuilder builder = new StringBuilder();
+		serializeValue(json, builder);
+		return builder.ToString();
+	}
+
+	private static void skipWhitespace(string json, ref int index)
+	{
+		while (index < json.Length && char.IsWhiteSpace(json[index])) {
+			index++;
+		}
+	}
+
+	private static object parseValue(string json, ref int index, ref bool success)
+	{
+		skipWhitespace(json, ref index);
+		if (index >= json.Length) {
+			success = false;
+			return null;
+		}
+		char c = json[index];
+		if (c == '{') {
+			return parseObject(json, ref index, ref success);
+		}
+		if (c == '[') {
+			return parseArray(json, ref index, ref success);
+		}
+		if (c == '"') {
+			return parseString(json, ref index, ref success);
+		}
+		if (c == '-' || char.IsDigit(c)) {
+			return parseNumber(json, ref index, ref success);
+		}
+		foreach (string word in new string[] { "true", "false", "null" }) {
+			if (string.CompareOrdinal(json, index, word, 0, word.Length) == 0) {
+				index += word.Length;
+				return word == "null" ? null : (object)(word == "true");
+			}
+		}
+		success = false;
+		return null;
+	}
+
+	private static Hashtable parseObject(string json, ref int index, ref bool success)
+	{
+		Hashtable table = new Hashtable();
+		index++;
+		skipWhitespace(json, ref index);
+		if (index < json.Length && json[index] == '}') {
+			index++;
+			return table;
+		}
+		while (success) {
+			skipWhitespace(json, ref index);
+			if (index >= json.Length || json[index] != '"') {
+				break;
+			}
+			string key = parseString(json, ref index, ref success);
+			skipWhitespace(json, ref index);
+			if (!success || index >= json.Length || json[index] != ':') {
+				break;
+			}
+			index++;
+			table[key] = parseValue(json, ref index, ref success);
+			skipWhitespace(json, ref index);
+			if (success && index < json.Length && json[index] == ',') {
+				index++;
+			} else if (success && index < json.Length && json[index] == '}') {
+				index++;
+				return table;
+			} else {
+				break;
+			}
+		}
+		success = false;
+		return null;
+	}
+
+	private static ArrayList parseArray(string json, ref int index, ref bool success)
+	{
+		ArrayList array = new ArrayList();
+		index++;
+		skipWhitespace(json, ref index);
+		if (index < json.Length && json[index] == ']') {
+			index++;
+			return array;
+		}
+		while (success) {
+			array.Add(parseValue(json, ref index, ref success));
+			skipWhitespace(json, ref index);
+			if (success && index < json.Length && json[index] == ',') {
+				index++;
+			} else if (success && index < json.Length && json[index] == ']') {
+				index++;
+				return array;
+			} else {
+				break;
+			}
+		}
+		success = false;
+		return null;
+	}
+
+	private static string parseString(string json, ref int index, ref bool success)
+	{
+		StringBuilder builder = new StringBuilder();
+		index++;
+		while (index < json.Length) {
+			char c = json[index++];
+			if (c == '"') {
+				return builder.ToString();
+			}
+			if (c != '\\') {
+				builder.Append(c);
+				continue;
+			}
+			if (index >= json.Length) {
+				break;
+			}
+			c = json[index++];
+			switch (c) {
+			case 'b': builder.Append('\b'); break;
+			case 'f': builder.Append('\f'); break;
+			case 'n': builder.Append('\n'); break;
+			case 'r': builder.Append('\r'); break;
+			case 't': builder.Append('\t'); break;
+			case 'u':
+				int code;
+				if (index + 4 > json.Length || !int.TryParse(json.Substring(index, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code)) {
+					success = false;
+					return null;
+				}
+				builder.Append((char)code);
+				index += 4;
+				break;
+			default: builder.Append(c); break;
+			}
+		}
+		success = false;
+		return null;
+	}
+
+	private static object parseNumber(string json, ref int index, ref bool success)
+	{
+		int start = index;
+		while (index < json.Length && "0123456789+-.eE".IndexOf(json[index]) >= 0) {
+			index++;
+		}
+		double number;
+		success = double.TryParse(json.Substring(start, index - start), NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+		return number;
+	}
+
+	private static void serializeValue(object value, StringBuilder builder)
+	{
+		if (value == null) {
+			builder.Append("null");
+		} else if (value is string) {
+			serializeString((string)value, builder);
+		} else if (value is bool) {
+			builder.Append((bool)value ? "true" : "false");
+		} else if (value is IDictionary) {
+			IDictionary dict = (IDictionary)value;
+			builder.Append('{');
+			bool first = true;
+			foreach (DictionaryEntry entry in dict) {
+				if (!first) {
+					builder.Append(',');
+				}
+				serializeString(entry.Key.ToString(), builder);
+				builder.Append(':');
+				serializeValue(entry.Value, builder);
+				first = false;
+			}
+			builder.Append('}');
+		} else if (value is IList) {
+			builder.Append('[');
+			bool first = true;
+			foreach (object item in (IList)value) {
+				if (!first) {
+					builder.Append(',');
+				}
+				serializeValue(item, builder);
+				first = false;
+			}
+			builder.Append(']');
+		} else if (value is char) {
+			serializeString(value.ToString(), builder);
+		} else if (value is IConvertible) {
+			builder.Append(Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture));
+		} else {
+			serializeString(value.ToString(), builder);
+		}
+	}
+
+	private static void serializeString(string value, StringBuilder builder)
+	{
+		builder.Append('"');
+		foreach (char c in value) {
+			switch (c) {
+			case '"': builder.Append("\\\""); break;
+			case '\\': builder.Append("\\\\"); break;
+			case '\b': builder.Append("\\b"); break;
+			case '\f': builder.Append("\\f"); break;
+			case '\n': builder.Append("\\n"); break;
+			case '\r': builder.Append("\\r"); break;
+			case '\t': builder.Append("\\t"); break;
+			default:
+				if (c < ' ') {
+					builder.Append("\\u" + ((int)c).ToString("x4"));
+				} else {
+					builder.Append(c);
+				}
+				break;
+			}
+		}
+		builder.Append('"');
+	}
+}
+
+public static class SWMiniJsonExtensions
+{
+	public static string toJson(this Hashtable obj)
+	{
+		return SWMiniJSON.jsonEncode(obj);
+	}
+}

@@ -1,0 +1,272 @@
+// Stand-in for the GameSparks server (used by the GameSparks SDK stand-in): answers each request
+// on a later frame from a JSON answer file, and keeps the JSON of every request sent.
+//
+// Answer folder: AnswersFolder if set, else the environment variable GAMESPARKS_ANSWERS, else the
+// first "stubs/GameSparks/answers" found walking up from the current directory or from
+// AppContext.BaseDirectory.
+// Answer file: "<eventKey>.json" for a ".LogEventRequest", else the request's "@class" without the
+// leading dot (e.g. "AccountDetailsRequest.json"). Its content is the response object as the
+// server sends it; an "error" key makes it an error answer. No file: {"error":{"stand-in":"no
+// answer file"}}. JSON becomes Dictionary<string, object>, List<object>, double, bool and string.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Text.Json;
+using UnityEngine;
+
+namespace GameSparks.Core
+{
+	public static class GSStandIn
+	{
+		/// <summary>The JSON of each request sent, oldest first.</summary>
+		public static readonly List<string> SentRequests = new List<string>();
+
+		static string answersFolder;
+		static readonly Queue<Pending> pending = new Queue<Pending>();
+		static Driver driver;
+		static int startFrame;
+
+		class Pending
+		{
+			public string requestClass;
+			public string fileName;
+			public int frame;
+			public Action<IDictionary<string, object>> answer;
+		}
+
+		/// <summary>Pumps the stand-in server once a frame.</summary>
+		class Driver : MonoBehaviour
+		{
+			void Update()
+			{
+				Pump();
+			}
+		}
+
+		/// <summary>The folder of the answer files; set null to go back to the default.</summary>
+		public static string AnswersFolder
+		{
+			get
+			{
+				if (answersFolder != null)
+				{
+					return answersFolder;
+				}
+				string fromEnvironment = Environment.GetEnvironmentVariable("GAMESPARKS_ANSWERS");
+				if (!string.IsNullOrEmpty(fromEnvironment))
+				{
+					return fromEnvironment;
+				}
+				return FindUp(Directory.GetCurrentDirectory()) ?? FindUp(AppContext.BaseDirectory);
+			}
+			set { answersFolder = value; }
+		}
+
+		/// <summary>Forgets the connection, the sign-in, the pending and sent requests and the
+		/// subscribers (for tests; the folder setting stays).</summary>
+		public static void Reset()
+		{
+			pending.Clear();
+			SentRequests.Clear();
+			if (driver != null)
+			{
+				UnityEngine.Object.DestroyImmediate(driver.gameObject);
+			}
+			driver = null;
+			GS.Available = false;
+			GS.Authenticated = false;
+			GS.GSPlatform = null;
+			GS.GameSparksAvailable = null;
+			GS.GameSparksAuthenticated = null;
+			GameSparks.Api.Messages.GSMessageHandler._AllMessages = null;
+		}
+
+		/// <summary>Starts the server stand-in; GS becomes available on a later frame.</summary>
+		internal static void Connect()
+		{
+			if (driver != null)
+			{
+				return;
+			}
+			startFrame = Time.frameCount;
+			GameObject go = new GameObject("GameSparks server (stand-in)");
+			UnityEngine.Object.DontDestroyOnLoad(go);
+			driver = go.AddComponent<Driver>();
+		}
+
+		internal static void Send(IDictionary<string, object> data, Action<IDictionary<string, object>> answer)
+		{
+			Connect();
+			SentRequests.Add(ToJson(data));
+			Pending request = new Pending();
+			request.requestClass = data.TryGetValue("@class", out object requestClass) ? requestClass as string : null;
+			if (request.requestClass == ".LogEventRequest")
+			{
+				request.fileName = (data.TryGetValue("eventKey", out object eventKey) ? eventKey : null) + ".json";
+			}
+			else
+			{
+				string name = request.requestClass ?? "";
+				request.fileName = (name.StartsWith(".") ? name.Substring(1) : name) + ".json";
+			}
+			request.frame = Time.frameCount;
+			request.answer = answer;
+			pending.Enqueue(request);
+		}
+
+		static void Pump()
+		{
+			int frame = Time.frameCount;
+			if (!GS.Available && frame > startFrame)
+			{
+				GS.Available = true;
+				if (GS.GameSparksAvailable != null)
+				{
+					GS.GameSparksAvailable(true);
+				}
+			}
+			while (pending.Count > 0 && pending.Peek().frame < frame)
+			{
+				Pending request = pending.Dequeue();
+				IDictionary<string, object> response = ReadAnswer(request.fileName);
+				if (request.requestClass == ".DeviceAuthenticationRequest" && !response.ContainsKey("error"))
+				{
+					GS.Authenticated = true;
+					if (GS.GameSparksAuthenticated != null)
+					{
+						GS.GameSparksAuthenticated(response.TryGetValue("userId", out object userId) ? userId as string : null);
+					}
+				}
+				request.answer(response);
+			}
+		}
+
+		static IDictionary<string, object> ReadAnswer(string fileName)
+		{
+			string folder = AnswersFolder;
+			string path = folder != null ? Path.Combine(folder, fileName) : null;
+			if (path == null || !File.Exists(path))
+			{
+				Debug.Log("GameSparks stand-in: no answer file " + fileName + " in " + (folder ?? "(no answers folder)"));
+				Dictionary<string, object> error = new Dictionary<string, object>();
+				error["stand-in"] = "no answer file";
+				Dictionary<string, object> response = new Dictionary<string, object>();
+				response["error"] = error;
+				return response;
+			}
+			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
+			{
+				return (Dictionary<string, object>)FromJson(document.RootElement);
+			}
+		}
+
+		static string FindUp(string directory)
+		{
+			for (string dir = directory; !string.IsNullOrEmpty(dir); dir = Path.GetDirectoryName(dir))
+			{
+				string candidate = Path.Combine(dir, "stubs", "GameSparks", "answers");
+				if (Directory.Exists(candidate))
+				{
+					return candidate;
+				}
+			}
+			return null;
+		}
+
+		static object FromJson(JsonElement element)
+		{
+			switch (element.ValueKind)
+			{
+				case JsonValueKind.Object:
+					Dictionary<string, object> dictionary = new Dictionary<string, object>();
+					foreach (JsonProperty property in element.EnumerateObject())
+					{
+						dictionary[property.Name] = FromJson(property.Value);
+					}
+					return dictionary;
+				case JsonValueKind.Array:
+					List<object> list = new List<object>();
+					foreach (JsonElement item in element.EnumerateArray())
+					{
+						list.Add(FromJson(item));
+					}
+					return list;
+				case JsonValueKind.String:
+					return element.GetString();
+				case JsonValueKind.Number:
+					return element.GetDouble();
+				case JsonValueKind.True:
+					return true;
+				case JsonValueKind.False:
+					return false;
+				default:
+					return null;
+			}
+		}
+
+		static string ToJson(object value)
+		{
+			StringBuilder sb = new StringBuilder();
+			WriteJson(sb, value);
+			return sb.ToString();
+		}
+
+		static void WriteJson(StringBuilder sb, object value)
+		{
+			if (value == null)
+			{
+				sb.Append("null");
+			}
+			else if (value is string || value is Enum || value is char)
+			{
+				sb.Append(JsonSerializer.Serialize(value.ToString()));
+			}
+			else if (value is bool)
+			{
+				sb.Append((bool)value ? "true" : "false");
+			}
+			else if (value is IDictionary)
+			{
+				sb.Append('{');
+				bool first = true;
+				foreach (DictionaryEntry entry in (IDictionary)value)
+				{
+					if (!first)
+					{
+						sb.Append(',');
+					}
+					first = false;
+					sb.Append(JsonSerializer.Serialize(entry.Key.ToString())).Append(':');
+					WriteJson(sb, entry.Value);
+				}
+				sb.Append('}');
+			}
+			else if (value is IEnumerable)
+			{
+				sb.Append('[');
+				bool first = true;
+				foreach (object item in (IEnumerable)value)
+				{
+					if (!first)
+					{
+						sb.Append(',');
+					}
+					first = false;
+					WriteJson(sb, item);
+				}
+				sb.Append(']');
+			}
+			else if (value is IFormattable)
+			{
+				sb.Append(((IFormattable)value).ToString(null, CultureInfo.InvariantCulture));
+			}
+			else
+			{
+				sb.Append(JsonSerializer.Serialize(value.ToString()));
+			}
+		}
+	}
+}

@@ -1,0 +1,61 @@
+// Stand-in for the Unity engine (UnityEngine): Bounds, an axis-aligned box with real math.
+using System;
+
+namespace UnityEngine
+{
+	public struct Bounds : IEquatable<Bounds>
+	{
+		Vector3 m_Center;
+		Vector3 m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			m_Center = center;
+			m_Extents = size * 0.5f;
+		}
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
+		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+
+		public void SetMinMax(Vector3 min, Vector3 max)
+		{
+			m_Extents = (max - min) * 0.5f;
+			m_Center = min + m_Extents;
+		}
+
+		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
+
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.center - bounds.extents);
+			Encapsulate(bounds.center + bounds.extents);
+		}
+
+		public bool Intersects(Bounds bounds)
+		{
+			Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
+			return aMin.x <= bMax.x && aMax.x >= bMin.x
+				&& aMin.y <= bMax.y && aMax.y >= bMin.y
+				&& aMin.z <= bMax.z && aMax.z >= bMin.z;
+		}
+
+		public bool Contains(Vector3 point)
+		{
+			Vector3 aMin = min, aMax = max;
+			return point.x >= aMin.x && point.x <= aMax.x
+				&& point.y >= aMin.y && point.y <= aMax.y
+				&& point.z >= aMin.z && point.z <= aMax.z;
+		}
+
+		public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
+		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
+
+		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
+		public override bool Equals(object other) { return other is Bounds b && Equals(b); }
+		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }
+		public override string ToString() { return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents); }
+	}
+}
