@@ -19,6 +19,7 @@ namespace Example
 		{
 			Scenes.Register();
 			Prefabs.Register();
+			RunScenes.Register();
 		}
 
 		public static void Start()
@@ -44,9 +45,34 @@ namespace Example
 			}
 		}
 
+		/// <summary>
+		/// Runs until the start view shows (true), or until the flow waits on a window for the
+		/// player (a window open for 3 seconds) or maxSeconds pass (false).
+		/// </summary>
 		public static bool RunUntilStartView(float maxSeconds)
 		{
-			return StandIn.RunUntil(() => StartViewShown, maxSeconds);
+			float windowSince = -1f;
+			StandIn.RunUntil(() => {
+				if (StartViewShown) {
+					return true;
+				}
+				WindowManager wm = WindowManager.current;
+				if (wm == null || wm.curWindow == null) {
+					windowSince = -1f;
+				} else if (windowSince < 0f) {
+					windowSince = Time.time;
+				}
+				return windowSince >= 0f && Time.time - windowSince >= 3f;
+			}, maxSeconds);
+			return StartViewShown;
+		}
+
+		/// <summary>The window on top, or null.</summary>
+		public static Window TopWindow {
+			get {
+				WindowManager wm = WindowManager.current;
+				return wm == null ? null : wm.curWindow;
+			}
 		}
 
 		/// <summary>Joins arguments into commands: "wait" and "tap" take the next word.</summary>
@@ -89,7 +115,7 @@ namespace Example
 				}
 				return Tap(arg);
 			case "touch":
-				EasyTouch.SimulateTouch(new Vector2(Screen.width * 0.5f, Screen.height * 0.5f));
+				EasyTouch.SimulateTouch(new Vector2(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f));
 				StandIn.Frame();
 				return "== touch\n";
 			case "screen":
@@ -170,13 +196,25 @@ namespace Example
 			}
 
 			sb.Append("texts:\n");
-			foreach (string line in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>()
-				.Where(t => t != null && t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
-				.Select(t => "  " + Parts.PathOf(t.transform) + ": " + t.text.Replace("\n", "\\n"))
-				.OrderBy(s => s, StringComparer.Ordinal)) {
-				sb.Append(line).Append('\n');
+			foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)) {
+				AppendTexts(sb, root.transform);
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>The visible texts under t, in hierarchy order.</summary>
+		static void AppendTexts(StringBuilder sb, Transform t)
+		{
+			if (!t.gameObject.activeInHierarchy) {
+				return;
+			}
+			tk2dTextMesh text = t.GetComponent<tk2dTextMesh>();
+			if (text != null && !string.IsNullOrEmpty(text.text)) {
+				sb.Append("  ").Append(Parts.PathOf(t)).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
+			}
+			for (int i = 0; i < t.childCount; i++) {
+				AppendTexts(sb, t.GetChild(i));
+			}
 		}
 	}
 }

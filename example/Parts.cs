@@ -88,6 +88,29 @@ namespace Example
 			}
 		}
 
+		/// <summary>
+		/// Points a field at a component on an inactive child: a reference that is set but never wakes
+		/// (a prefab's clone would otherwise get a live placeholder for a field left empty).
+		/// </summary>
+		public static T Inert<T>(Component owner, string field) where T : Component
+		{
+			Clear(owner, field);
+			T inert = Make(field + " (unset)", owner.transform, false).AddComponent<T>();
+			Set(owner, field, inert);
+			return inert;
+		}
+
+		/// <summary>
+		/// A scene object of its own for a field (instead of the deeper placeholder): a child of
+		/// parent named after the field, carrying T, whose own fields then get placeholders.
+		/// </summary>
+		public static T Own<T>(Component owner, string field, Transform parent) where T : Component
+		{
+			T own = Make(field, parent).AddComponent<T>();
+			Set(owner, field, own);
+			return own;
+		}
+
 		/// <summary>A child label, as the buttons and rows of the scenes have.</summary>
 		public static tk2dTextMesh Label(GameObject go, string text = "")
 		{

@@ -128,16 +128,24 @@ namespace Example
 		static GameObject GameSparksManager()
 		{
 			GameObject go = new GameObject("GameSparksManager");
-			go.AddComponent<GameSparksUnity>();
-			go.AddComponent<GameSparksController>();
-			go.AddComponent<FacebookController>();
+			GameSparksUnity gsu = go.AddComponent<GameSparksUnity>();
+			GameSparksController gsc = go.AddComponent<GameSparksController>();
+			FacebookController fbc = go.AddComponent<FacebookController>();
+			// Wired to each other on the same object; the start scene controller is set at run time.
+			Parts.Clear(gsc, "gsu");
+			Parts.Clear(fbc, "gsc");
+			Parts.Inert<StartSceneController>(fbc, "ssc");
+			gsc.gsu = gsu;
+			fbc.gsc = gsc;
 			return go;
 		}
 
 		static GameObject Mount(string name)
 		{
 			GameObject go = new GameObject(name);
-			go.AddComponent<MountController>();
+			MountController mount = go.AddComponent<MountController>();
+			// The player that rides it is set in the game scene; the start scene only shows it.
+			Parts.Inert<playerController>(mount, "pc");
 			return go;
 		}
 
@@ -159,7 +167,7 @@ namespace Example
 			Type type = typeof(Window).Assembly.GetType(typeName);
 			GameObject go = new GameObject(typeName);
 			Window window = (Window)go.AddComponent(type);
-			Parts.Clear(window, "nextWindow", "prevWindow", "parentWindow", "childWindow", "windowManager");
+			go.AddComponent<WindowLinks>();
 			Parts.Collider(window.lockMask.gameObject);
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
@@ -176,6 +184,30 @@ namespace Example
 				}
 			}
 			return go;
+		}
+	}
+
+	/// <summary>
+	/// Leaves a new window unlinked, as its prefab has it: the window manager links windows when they
+	/// open (next/previous/parent/child) and a null link is how it sees the end of a chain. The
+	/// engine stand-in gives a clone's empty fields blank placeholders; this removes those of the
+	/// links when the window wakes. (Not needed once clones keep their prefab's empty fields.)
+	/// </summary>
+	public class WindowLinks : MonoBehaviour
+	{
+		static readonly string[] Fields = {"nextWindow", "prevWindow", "parentWindow", "childWindow", "windowManager"};
+
+		void Awake()
+		{
+			Window window = GetComponent<Window>();
+			foreach (string field in Fields) {
+				Component linked = Parts.Get(window, field) as Component;
+				if (linked != null && linked.transform.parent == transform && linked.gameObject.name == field) {
+					DestroyImmediate(linked.gameObject);
+				}
+				Parts.Set(window, field, null);
+			}
+			window.windowManager = WindowManager.current;
 		}
 	}
 }

@@ -7,8 +7,9 @@ namespace Example
 	/// The start: loads the start-up scene and runs frames. Commands come from the arguments or,
 	/// when there are none and input is redirected, from standard input:
 	///   wait SECONDS | tap METHOD | touch | screen | quit
-	/// The game first runs until the start scene shows its start view; then the commands run in
-	/// order. With no commands the screen is printed once the start view shows.
+	/// The game first runs until the start scene shows its start view (or the flow waits on a
+	/// window for the player); then the commands run in order. With no commands the screen is
+	/// printed then.
 	/// </summary>
 	public static class Program
 	{
@@ -21,15 +22,15 @@ namespace Example
 
 			ExampleHost.Setup();
 			ExampleHost.Start();
-			if (!ExampleHost.RunUntilStartView(120f)) {
-				Console.WriteLine("== the start view did not show within 120 seconds");
-				Console.Write(ExampleHost.Screen());
-				return 1;
+			bool startView = ExampleHost.RunUntilStartView(120f);
+			if (!startView) {
+				Console.WriteLine(ExampleHost.TopWindow != null
+					? "== the flow waits on a window (the start view has not shown)"
+					: "== the start view did not show within 120 seconds");
 			}
-
 			if (commands.Count == 0) {
 				Console.Write(ExampleHost.Screen());
-				return 0;
+				return startView || ExampleHost.TopWindow != null ? 0 : 1;
 			}
 			foreach (string command in commands) {
 				string output = ExampleHost.RunCommand(command);

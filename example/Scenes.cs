@@ -26,6 +26,13 @@ namespace Example
 		// Shared objects
 		//===================================
 
+		/// <summary>Master Audio and its playlist controller.</summary>
+		static void Audio()
+		{
+			Parts.Make("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
+			Parts.Make("PlaylistController").AddComponent<DarkTonic.MasterAudio.PlaylistController>();
+		}
+
 		static GameObject GuiCamera()
 		{
 			GameObject go = Parts.Make("guiCamera");
@@ -62,6 +69,7 @@ namespace Example
 		static void BuildStartUpScene()
 		{
 			GuiCamera();
+			Audio();
 			Parts.Make("FirstOfAllLoadedScript").AddComponent<FirstOfAllLoadedScript>();
 			WindowManagerObject();
 
@@ -106,7 +114,7 @@ namespace Example
 
 			fsm.AddTransition("Init", "FINISHED", "CheckInternetConnection");
 			fsm.AddTransition("CheckInternetConnection", "DONE", "InitFacebook");
-			fsm.AddTransition("InitFacebook", "FINISHED", "GameSparks_Authenticated");
+			fsm.AddTransition("InitFacebook", "Facebook initialized", "GameSparks_Authenticated");
 			fsm.AddTransition("GameSparks_Authenticated", "GameSparks: Login", "GameSparks_GetVersions");
 			fsm.AddTransition("GameSparks_Authenticated", "GameSparks: DeviceAuth", "GameSparks_DeviceAuth");
 			fsm.AddTransition("GameSparks_Authenticated", "GameSparks: Connecting", "WaitForGameSparks");
@@ -130,6 +138,7 @@ namespace Example
 		static void BuildStartScene()
 		{
 			GuiCamera();
+			Audio();
 			// The start-up scene's window manager lives on (DontDestroyOnLoad); this one, there for a
 			// scene started on its own, then removes itself.
 			WindowManagerObject();
@@ -150,6 +159,7 @@ namespace Example
 		static void StartSceneObjects(StartSceneController ssc)
 		{
 			GameObject me = ssc.gameObject;
+			Transform root = me.transform;
 
 			// Top HUD: currencies and the heart timer.
 			Transform hud = ssc.topHUD.transform;
@@ -165,10 +175,12 @@ namespace Example
 			// Rankings view: friends leaderboard, daily league, profile and friend points.
 			Transform rankings = ssc.viewRankings.transform;
 			Parts.Under(ssc, rankings, "goFriendLeaderboard", "goDailyLeague", "goBottomFriendRankings",
-				"goBottomDailyLeague", "goRankingsTab1", "goRankingsTab2", "statsOverview", "goFinishedContestCounter");
-			Parts.Under(ssc, ssc.goFriendLeaderboard.transform, "leaderboard", "pbFriendpoints",
+				"goBottomDailyLeague", "goRankingsTab1", "goRankingsTab2", "goFinishedContestCounter");
+			Parts.Own<StatsOverviewController>(ssc, "statsOverview", rankings);
+			Parts.Own<LeaderboardController>(ssc, "leaderboard", ssc.goFriendLeaderboard.transform);
+			Parts.Under(ssc, ssc.goFriendLeaderboard.transform, "pbFriendpoints",
 				"textFriendpointsTitle", "textFriendpointsCount", "textButtonLeaderboards", "tmTimeSLB");
-			Parts.Under(ssc, ssc.goDailyLeague.transform, "dailyLeagueFinishedContestController");
+			Parts.Own<DailyLeagueFinishedController>(ssc, "dailyLeagueFinishedContestController", ssc.goDailyLeague.transform);
 			Parts.Under(ssc, ssc.goFinishedContestCounter.transform, "textFinishedContestCounter");
 			Parts.Under(ssc, ssc.goRankingsTab1.transform, "textTabFriendsRankings");
 			Parts.Under(ssc, ssc.goRankingsTab2.transform, "textTabDailyLeague");
@@ -180,14 +192,17 @@ namespace Example
 
 			// Store view: power-up store and the level-up bar.
 			Transform store = ssc.viewStore.transform;
-			Parts.Under(ssc, store, "ppuStoreController", "levelUpBarController");
+			Parts.Own<PPUStoreController>(ssc, "ppuStoreController", store);
+			Parts.Own<LevelUpBarController>(ssc, "levelUpBarController", store);
 			LevelUpBarParts(ssc.levelUpBarController, me);
 
-			// Right-hand interface: ready, run, back, options, shop, missions and mails.
+			// The character, its mount and pets, the right-hand interface, the map and the ticker.
+			Parts.Own<CharacterViewController>(ssc, "characterViewController", root);
+			Parts.Own<GeneralRightInterfaceController>(ssc, "rvGeneralRightInterfaceController", root);
 			RightInterfaceParts(ssc.rvGeneralRightInterfaceController, me);
-
+			Parts.Own<MessageDisplayController>(ssc, "messageDisplayController", root);
 			// The map is opened on demand, so it starts hidden.
-			ssc.mapController.gameObject.SetActive(false);
+			Parts.Own<MapController>(ssc, "mapController", root).gameObject.SetActive(false);
 
 			// Hidden views, as DisableInterfaceForStartUp leaves them, before anything under them wakes.
 			ssc.topHUD.SetActive(false);

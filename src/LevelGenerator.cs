@@ -104,6 +104,8 @@ public class LevelGenerator : MonoBehaviour
                 copyLevel2.Add( key, SWGM.shared.htCurLevel2[ key ] );
             }
             this.InitLevel( SWGM.shared.htCurLevel2, true );
+            // InitLevel put the pattern rules keyed by name in a new "pdat" table; the copy gets it too.
+            this.copyLevel2[ "pdat" ] = SWGM.shared.htCurLevel2[ "pdat" ];
         }
     }
     

@@ -5,9 +5,11 @@
 // first "stubs/GameSparks/answers" found walking up from the current directory or from
 // AppContext.BaseDirectory.
 // Answer file: "<eventKey>.json" for a ".LogEventRequest", else the request's "@class" without the
-// leading dot (e.g. "AccountDetailsRequest.json"). Its content is the response object as the
-// server sends it; an "error" key makes it an error answer. No file: {"error":{"stand-in":"no
-// answer file"}}. JSON becomes Dictionary<string, object>, List<object>, double, bool and string.
+// leading dot (e.g. "AccountDetailsRequest.json"); a request with a shortCode takes
+// "<name>.<shortCode>.json" where there is one. "{answers}" in a file stands for the folder. Its
+// content is the response object as the server sends it; an "error" key makes it an error answer.
+// No file: {"error":{"stand-in":"no answer file"}}. JSON becomes Dictionary<string, object>,
+// List<object>, double, bool and string.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,6 +113,10 @@ namespace GameSparks.Core
 			{
 				string name = request.requestClass ?? "";
 				request.fileName = (name.StartsWith(".") ? name.Substring(1) : name) + ".json";
+				if (data.TryGetValue("shortCode", out object shortCode) && File.Exists(Path.Combine(AnswersFolder ?? "", Path.ChangeExtension(request.fileName, shortCode + ".json"))))
+				{
+					request.fileName = Path.ChangeExtension(request.fileName, shortCode + ".json");
+				}
 			}
 			request.frame = Time.frameCount;
 			request.answer = answer;
@@ -157,7 +163,7 @@ namespace GameSparks.Core
 				response["error"] = error;
 				return response;
 			}
-			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
+			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path).Replace("{answers}", folder.Replace('\\', '/'))))
 			{
 				return (Dictionary<string, object>)FromJson(document.RootElement);
 			}

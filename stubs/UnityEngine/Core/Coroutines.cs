@@ -45,7 +45,7 @@ namespace UnityEngine
 			if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
 			if (!mb.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
 			var c = new Coroutine { owner = mb, routine = routine, methodName = methodName };
@@ -98,6 +98,9 @@ namespace UnityEngine
 				return;
 			}
 			running.Remove(c);
+			// Those waiting on it go on at once.
+			foreach (Coroutine waiter in running.ToArray())
+				if (!waiter.done && waiter.wait == Wait.Coroutine && waiter.waitFor == c) Step(waiter);
 		}
 
 		static bool Ready(Coroutine c, Phase phase)

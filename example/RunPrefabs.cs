@@ -1,0 +1,149 @@
+using System;
+using PathologicalGames;
+using UnityEngine;
+
+namespace Example
+{
+	/// <summary>
+	/// The prefabs of a run, as blank placeholders: the level's patterns (a PatternController with
+	/// its start and end anchors), its LevelResources, and the objects that the game scene's pools
+	/// Misc and Particles hold, which the code spawns by name. The level prefabs are registered by
+	/// their Resources path, which the asset bundle loads of the level also find them by.
+	/// The names are those of the level data (stubs/GameSparks/answers/files/level_01.json).
+	/// </summary>
+	public static class RunPrefabs
+	{
+		public const string Level = "Level_01";
+		public static readonly string[] Patterns = {"Pattern_01", "Pattern_02", "Pattern_03", "Pattern_FlyEnd"};
+		public static readonly string[] FlyPatterns = {"FlyPattern_01", "FlyPattern_02"};
+
+		/// <summary>Pattern length: the end anchor's distance from the start anchor.</summary>
+		public const float PatternLength = 30f;
+
+		/// <summary>The Misc pool's objects, spawned by name, and the component each carries.</summary>
+		static readonly (string name, Type component)[] Misc = {
+			("Coin", typeof(CoinController)),
+			("SafetyBridge", typeof(SafetyBridgeController)),
+			("tk2dSpriteDummy", typeof(tk2dSprite)),
+			("Digit", typeof(DigitController)),
+			("CoinExplosion", typeof(CoinExplosionController)),
+			("JumpOffFlash", typeof(tk2dSprite)),
+			("FlyingCrown", typeof(FlyingCrownController)),
+		};
+
+		/// <summary>The Particles pool's effects, spawned by name.</summary>
+		static readonly string[] Particles = {"Explosion", "klitzer", "KnobloidExplosion", "AirExplosion", "JumpEffect"};
+
+		static string PoolPath(string pool, string name)
+		{
+			return "Example/Pools/" + pool + "/" + name;
+		}
+
+		public static void Register()
+		{
+			StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/LevelResources", () => One<LevelResources>("LevelResources"));
+			foreach (string name in Patterns) {
+				string n = name;
+				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/" + n, () => Pattern(n));
+			}
+			foreach (string name in FlyPatterns) {
+				string n = name;
+				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "_Fly/" + n, () => Pattern(n));
+			}
+			foreach ((string name, Type component) in Misc) {
+				string n = name;
+				Type t = component;
+				StandIn.RegisterPrefab(PoolPath("Misc", n), () => {
+					GameObject go = new GameObject(n);
+					go.AddComponent(t);
+					return go;
+				});
+			}
+			foreach (string name in Particles) {
+				string n = name;
+				StandIn.RegisterPrefab(PoolPath("Particles", n), () => One<ParticleSystem>(n));
+			}
+		}
+
+		static GameObject One<T>(string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<T>();
+			return go;
+		}
+
+		/// <summary>
+		/// A pattern: its PatternController with a start anchor at its origin and an end anchor
+		/// PatternLength further right. There is no ground in it: the runner falls.
+		/// </summary>
+		public static GameObject Pattern(string name)
+		{
+			GameObject go = new GameObject(name);
+			PatternController pattern = go.AddComponent<PatternController>();
+			pattern.startAnchor = Anchor(go, "StartAnchor", 0f);
+			pattern.endAnchor = Anchor(go, "EndAnchor", PatternLength);
+			pattern.storedStartAnchor = pattern.startAnchor;
+			pattern.storedEndAnchor = pattern.endAnchor;
+			// Found in the scene when the pattern wakes (Awake, Start): not wired in the prefab.
+			Unset(pattern, "plc");
+			Unset(pattern, "lg");
+			return go;
+		}
+
+		/// <summary>
+		/// Leaves a reference field unwired, as a prefab or scene leaves it ("None"): a destroyed
+		/// component, which compares equal to null as in Unity; the placeholder that the engine
+		/// stand-in made for the field is then dropped at the end of the build.
+		/// </summary>
+		public static void Unset(Component owner, string field)
+		{
+			Type type = FieldType(owner, field);
+			GameObject go = new GameObject("(none)");
+			Component blank = type == typeof(GameObject) ? null : go.AddComponent(type);
+			UnityEngine.Object.DestroyImmediate(go);
+			Parts.Set(owner, field, type == typeof(GameObject) ? (object)go : blank);
+		}
+
+		static Type FieldType(object owner, string field)
+		{
+			for (Type t = owner.GetType(); t != null; t = t.BaseType) {
+				System.Reflection.FieldInfo info = t.GetField(field, System.Reflection.BindingFlags.Instance
+					| System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (info != null) {
+					return info.FieldType;
+				}
+			}
+			throw new ArgumentException(owner.GetType().Name + " has no field " + field);
+		}
+
+		static GameObject Anchor(GameObject pattern, string tag, float x)
+		{
+			GameObject anchor = Parts.Make(tag, pattern.transform);
+			anchor.tag = tag;
+			anchor.transform.localPosition = new Vector3(x, 0f, 0f);
+			return anchor;
+		}
+
+		/// <summary>
+		/// Gives the Misc and Particles pools the objects that their scene set holds (a real scene
+		/// configures them in the pool's inspector); the level's pools are filled by LevelGenerator.
+		/// </summary>
+		public static void FillPools(SpawnPool misc, SpawnPool particles)
+		{
+			foreach ((string name, Type component) in Misc) {
+				AddToPool(misc, PoolPath("Misc", name));
+			}
+			foreach (string name in Particles) {
+				AddToPool(particles, PoolPath("Particles", name));
+			}
+		}
+
+		static void AddToPool(SpawnPool pool, string path)
+		{
+			GameObject prefab = Resources.Load(path) as GameObject;
+			PrefabPool prefabPool = new PrefabPool(prefab.transform);
+			prefabPool.preloadAmount = 0;
+			pool.CreatePrefabPool(prefabPool);
+		}
+	}
+}
