@@ -64,7 +64,13 @@ namespace Example
 				}
 				return windowSince >= 0f && Time.time - windowSince >= 3f;
 			}, maxSeconds);
-			return StartViewShown;
+			if (!StartViewShown) {
+				return false;
+			}
+			// A second more for what the start view loads in the background (the character, its
+			// mount and pets).
+			StandIn.Run(1f);
+			return true;
 		}
 
 		/// <summary>The window on top, or null.</summary>

@@ -89,15 +89,18 @@ namespace Example
 		}
 
 		/// <summary>
-		/// Points a field at a component on an inactive child: a reference that is set but never wakes
-		/// (a prefab's clone would otherwise get a live placeholder for a field left empty).
+		/// Leaves a reference field unwired, as a prefab or scene leaves it ("None"): a destroyed
+		/// component, which compares equal to null as in Unity and, unlike a plain null, is not given
+		/// a placeholder again when the prefab is cloned.
 		/// </summary>
-		public static T Inert<T>(Component owner, string field) where T : Component
+		public static void Unset(Component owner, string field)
 		{
 			Clear(owner, field);
-			T inert = Make(field + " (unset)", owner.transform, false).AddComponent<T>();
-			Set(owner, field, inert);
-			return inert;
+			Type type = FindField(owner.GetType(), field).FieldType;
+			GameObject go = new GameObject("(none)");
+			Component blank = type == typeof(GameObject) ? null : go.AddComponent(type);
+			UnityEngine.Object.DestroyImmediate(go);
+			Set(owner, field, type == typeof(GameObject) ? (object)go : blank);
 		}
 
 		/// <summary>

@@ -56,6 +56,8 @@ namespace Example
 			{"prefabGOCountrySelectorWindow", "WindowCountrySelector"},
 		};
 
+		public const string MasterAudioWrapperPath = "Example/MasterAudioWrapper";
+
 		public static string WindowPath(string field)
 		{
 			return "Example/Windows/" + field;
@@ -79,6 +81,7 @@ namespace Example
 			StandIn.RegisterPrefab("Prefabs/Misc/TextFont2", () => Text("TextFont2"));
 			StandIn.RegisterPrefab("Prefabs/Interface/TutorialManager", () => One<TutorialManager>("TutorialManager"));
 			StandIn.RegisterPrefab("Prefabs/Pets/Misc/PetShadow", () => One<tk2dSprite>("PetShadow"));
+			StandIn.RegisterPrefab(MasterAudioWrapperPath, () => One<MasterAudioWrapper>("MasterAudioWrapper"));
 
 			// The window manager's windows.
 			foreach (KeyValuePair<string, string> entry in WindowFields) {
@@ -134,7 +137,7 @@ namespace Example
 			// Wired to each other on the same object; the start scene controller is set at run time.
 			Parts.Clear(gsc, "gsu");
 			Parts.Clear(fbc, "gsc");
-			Parts.Inert<StartSceneController>(fbc, "ssc");
+			Parts.Unset(fbc, "ssc");
 			gsc.gsu = gsu;
 			fbc.gsc = gsc;
 			return go;
@@ -145,7 +148,7 @@ namespace Example
 			GameObject go = new GameObject(name);
 			MountController mount = go.AddComponent<MountController>();
 			// The player that rides it is set in the game scene; the start scene only shows it.
-			Parts.Inert<playerController>(mount, "pc");
+			Parts.Unset(mount, "pc");
 			return go;
 		}
 
@@ -158,8 +161,8 @@ namespace Example
 		}
 
 		/// <summary>
-		/// A window prefab: the window component, its links to other windows left empty (a window
-		/// is linked when it opens), and its buttons with a collider and label; a button named
+		/// A window prefab: the window component, its links to other windows unset (the window
+		/// manager links a window when it opens; a window finds the manager when it wakes), and its buttons with a collider and label; a button named
 		/// buttonX sends ButtonXPressed when the window has it, the close button ButtonCancelPressed.
 		/// </summary>
 		static GameObject WindowPrefab(string typeName)
@@ -167,7 +170,9 @@ namespace Example
 			Type type = typeof(Window).Assembly.GetType(typeName);
 			GameObject go = new GameObject(typeName);
 			Window window = (Window)go.AddComponent(type);
-			go.AddComponent<WindowLinks>();
+			foreach (string link in new[] {"nextWindow", "prevWindow", "parentWindow", "childWindow", "windowManager"}) {
+				Parts.Unset(window, link);
+			}
 			Parts.Collider(window.lockMask.gameObject);
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)) {
@@ -181,33 +186,13 @@ namespace Example
 					string method = field.Name == "buttonCloseX" ? "ButtonCancelPressed"
 						: "Button" + char.ToUpperInvariant(field.Name[6]) + field.Name.Substring(7) + "Pressed";
 					Parts.Button(item.gameObject, go, Parts.HasMethod(go, method) ? method : null);
+					// Tab buttons show which tab is selected.
+					if (field.Name.StartsWith("buttonTab")) {
+						item.gameObject.AddComponent<SWUISelectableItem>();
+					}
 				}
 			}
 			return go;
-		}
-	}
-
-	/// <summary>
-	/// Leaves a new window unlinked, as its prefab has it: the window manager links windows when they
-	/// open (next/previous/parent/child) and a null link is how it sees the end of a chain. The
-	/// engine stand-in gives a clone's empty fields blank placeholders; this removes those of the
-	/// links when the window wakes. (Not needed once clones keep their prefab's empty fields.)
-	/// </summary>
-	public class WindowLinks : MonoBehaviour
-	{
-		static readonly string[] Fields = {"nextWindow", "prevWindow", "parentWindow", "childWindow", "windowManager"};
-
-		void Awake()
-		{
-			Window window = GetComponent<Window>();
-			foreach (string field in Fields) {
-				Component linked = Parts.Get(window, field) as Component;
-				if (linked != null && linked.transform.parent == transform && linked.gameObject.name == field) {
-					DestroyImmediate(linked.gameObject);
-				}
-				Parts.Set(window, field, null);
-			}
-			window.windowManager = WindowManager.current;
 		}
 	}
 }

@@ -42,6 +42,8 @@ namespace Example
 		public static void Register()
 		{
 			StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/LevelResources", () => One<LevelResources>("LevelResources"));
+			// The pets' dash effect, loaded when a pet joins the run.
+			StandIn.RegisterPrefab("Prefabs/Effects/DashEffect", () => new GameObject("DashEffect"));
 			foreach (string name in Patterns) {
 				string n = name;
 				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/" + n, () => Pattern(n));

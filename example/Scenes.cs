@@ -88,7 +88,8 @@ namespace Example
 		}
 
 		/// <summary>
-		/// Init → CheckInternetConnection → InitFacebook → GameSparks_Authenticated: Login →
+		/// Init → CheckInternetConnection (DONE) → InitFacebook (Facebook initialized) →
+		/// GameSparks_Authenticated: Login →
 		/// GetVersions, DeviceAuth → GameSparks_DeviceAuth → GetVersions, Connecting → wait for
 		/// the availability event. GetVersions: VERSION VALID → CheckAssetBundleVersion, VERSION
 		/// INVALID → OpenUpdateClientWindow. CheckAssetBundleVersion: INVALID → download the
@@ -160,6 +161,11 @@ namespace Example
 		{
 			GameObject me = ssc.gameObject;
 			Transform root = me.transform;
+
+			// Audio: the scene's wrapper, and the prefab the controller instantiates when none is found.
+			Parts.Make("MasterAudioWrapper").AddComponent<MasterAudioWrapper>();
+			Parts.Clear(ssc, "refMAWPrefab");
+			ssc.refMAWPrefab = Resources.Load<MasterAudioWrapper>(Prefabs.MasterAudioWrapperPath);
 
 			// Top HUD: currencies and the heart timer.
 			Transform hud = ssc.topHUD.transform;
@@ -235,6 +241,10 @@ namespace Example
 
 		static void RightInterfaceParts(GeneralRightInterfaceController right, GameObject me)
 		{
+			// Each label and counter sits on its button.
+			Parts.Under(right, right.buttonBottomBack.transform, "textButtonBack");
+			Parts.Under(right, right.buttonMails.transform, "tmMails", "goMailCounter");
+			Parts.Under(right, right.buttonMission.transform, "tmMissions", "goMissionCounter");
 			Parts.Button(right.buttonReady.gameObject, me, "ButtonGoToStoreView");
 			Parts.Button(right.buttonRun.gameObject, me, "ButtonStartNormalGame");
 			Parts.Button(right.buttonBottomBack.gameObject, me, "ButtonGoToRankingsView");

@@ -52,7 +52,14 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Runtime.FindObjects(type).ToArray(); }
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			// As in Unity, the array is of the type asked for, so callers may cast it.
+			List<Object> found = Runtime.FindObjects(type).ToList();
+			Object[] array = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(array);
+			return array;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Runtime.FindObjects(typeof(T)).Cast<T>().ToArray(); }
 	}
 
