@@ -96,7 +96,7 @@ namespace Example
 					StandIn.RegisterPrefab(name, () => One<tk2dSpriteCollectionData>(name));
 				}
 			}
-			StandIn.RegisterPrefab("MapAsset", () => One<MapAssetController>("MapAsset"));
+			StandIn.RegisterPrefab("MapAsset", MapAsset);
 			foreach (string name in Characters) {
 				string n = name;
 				StandIn.RegisterPrefab(n, () => One<SkeletonAnimation>(n));
@@ -143,12 +143,43 @@ namespace Example
 			return go;
 		}
 
+		/// <summary>
+		/// The map's asset: two stacked tiles (sprites whose renderers give the tile size) and the
+		/// path, a spline through one node per location of the answers' map data (n0, n1, n2).
+		/// </summary>
+		public static GameObject MapAsset()
+		{
+			GameObject go = new GameObject("MapAsset");
+			MapAssetController mac = go.AddComponent<MapAssetController>();
+			GameObject tiles = Parts.Make("Tiles", go.transform);
+			mac.mapTiles = new tk2dSprite[2];
+			for (int i = 0; i < mac.mapTiles.Length; i++) {
+				GameObject tile = Parts.Make("MapTile" + (i + 1), tiles.transform);
+				tile.transform.localPosition = new Vector3(0f, i * 30f, 0f);
+				mac.mapTiles[i] = tile.AddComponent<tk2dSprite>();
+				tile.GetComponent<Renderer>().localBounds = new Bounds(Vector3.zero, new Vector3(20f, 30f, 0f));
+			}
+			GameObject path = Parts.Make("MapPath", go.transform);
+			Spline spline = path.AddComponent<Spline>();
+			spline.SplineNodes = new SplineNode[3];
+			for (int i = 0; i < spline.SplineNodes.Length; i++) {
+				GameObject node = Parts.Make("Node" + i, path.transform);
+				node.transform.localPosition = new Vector3(i % 2 == 0 ? -4f : 4f, -10f + i * 25f, 0f);
+				spline.SplineNodes[i] = node.AddComponent<SplineNode>();
+			}
+			mac.mapPathController = path.AddComponent<MapPathController>();
+			mac.mapPathController.spline = spline;
+			return go;
+		}
+
 		static GameObject Mount(string name)
 		{
 			GameObject go = new GameObject(name);
 			MountController mount = go.AddComponent<MountController>();
 			// The player that rides it is set in the game scene; the start scene only shows it.
 			Parts.Unset(mount, "pc");
+			// The shield the player wears on it, at its natural size.
+			mount.scaleShield = Vector3.one;
 			return go;
 		}
 
@@ -156,6 +187,10 @@ namespace Example
 		{
 			GameObject go = new GameObject(name);
 			go.AddComponent<PetController>().petType = type;
+			// A running pet runs on the ground with its own character controller.
+			if (type == PetType.RunningPet) {
+				go.AddComponent<CharacterController>();
+			}
 			Parts.Make("Skeleton", go.transform).AddComponent<SkeletonAnimation>();
 			return go;
 		}
@@ -192,7 +227,37 @@ namespace Example
 					}
 				}
 			}
+			if (window is WindowResults results) {
+				ResultsWindowParts(results);
+			}
+			WindowParts.Add(window);
 			return go;
+		}
+
+		/// <summary>
+		/// The results window's parts: the rows that Init hides or clears as a whole (the treasure
+		/// row, the mount's level bar, each pet's stars), the labels of the advantage hints, and the
+		/// buttons whose methods are not named after them (Back is ButtonOkPressed).
+		/// </summary>
+		static void ResultsWindowParts(WindowResults results)
+		{
+			GameObject go = results.gameObject;
+			foreach (string field in new[] {"textTreasureFound", "progBarMountLevel", "starRunningPet", "starFlyingPet"}) {
+				Parts.Under(results, Parts.Make(field + "Row", go.transform).transform, field);
+			}
+			Parts.Under(results, results.textTreasureFound.transform.parent, "rewardTreasure");
+			Parts.Under(results, results.progBarMountLevel.transform.parent, "textProgressMountLevel");
+			foreach (GameObject hint in new[] {results.goMountAdvantageDescription, results.goPetsAdvantageDescription, results.goItemsAdvantageDescription}) {
+				Parts.Label(hint);
+			}
+			Parts.Button(results.buttonBack.gameObject, go, "ButtonOkPressed");
+			Parts.Button(results.buttonCharacter.gameObject, go, "ButtonCharacters");
+			Parts.Button(results.buttonMount.gameObject, go, "ButtonMounts");
+			Parts.Button(results.buttonPet.gameObject, go, "ButtonPets");
+			Parts.Button(results.buttonItem.gameObject, go, "ButtonItems");
+			Parts.Button(results.buttonBuyCoins.gameObject, go, "ButtonOpenShop");
+			Parts.Under(results, results.buttonBuyCoins.transform, "textBuyCoins");
+			Parts.Under(results, results.buttonAgain.transform, "textHearts");
 		}
 	}
 }

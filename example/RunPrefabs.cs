@@ -87,35 +87,9 @@ namespace Example
 			pattern.storedStartAnchor = pattern.startAnchor;
 			pattern.storedEndAnchor = pattern.endAnchor;
 			// Found in the scene when the pattern wakes (Awake, Start): not wired in the prefab.
-			Unset(pattern, "plc");
-			Unset(pattern, "lg");
+			Parts.Unset(pattern, "plc");
+			Parts.Unset(pattern, "lg");
 			return go;
-		}
-
-		/// <summary>
-		/// Leaves a reference field unwired, as a prefab or scene leaves it ("None"): a destroyed
-		/// component, which compares equal to null as in Unity; the placeholder that the engine
-		/// stand-in made for the field is then dropped at the end of the build.
-		/// </summary>
-		public static void Unset(Component owner, string field)
-		{
-			Type type = FieldType(owner, field);
-			GameObject go = new GameObject("(none)");
-			Component blank = type == typeof(GameObject) ? null : go.AddComponent(type);
-			UnityEngine.Object.DestroyImmediate(go);
-			Parts.Set(owner, field, type == typeof(GameObject) ? (object)go : blank);
-		}
-
-		static Type FieldType(object owner, string field)
-		{
-			for (Type t = owner.GetType(); t != null; t = t.BaseType) {
-				System.Reflection.FieldInfo info = t.GetField(field, System.Reflection.BindingFlags.Instance
-					| System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-				if (info != null) {
-					return info.FieldType;
-				}
-			}
-			throw new ArgumentException(owner.GetType().Name + " has no field " + field);
 		}
 
 		static GameObject Anchor(GameObject pattern, string tag, float x)

@@ -10,7 +10,7 @@ namespace Example
 	/// results), with their FSM graphs, and the run's prefabs (RunPrefabs).
 	/// As in Scenes, each builder sets only the fields that must point at the scene's shared
 	/// objects; the engine stand-in gives the other fields blank placeholders at the end of the
-	/// build. A field that the scene leaves unwired gets RunPrefabs.Unset.
+	/// build. A field that the scene leaves unwired gets Parts.Unset.
 	/// </summary>
 	public static class RunScenes
 	{
@@ -156,9 +156,9 @@ namespace Example
 			pc.cam2d = cam2d;
 			cam2d.target = goPlayer;
 			// The mount and the pets come from the user's choice (LoadCharacters); the scene has none.
-			RunPrefabs.Unset(pc, "mountController");
-			RunPrefabs.Unset(pc, "flyingPet");
-			RunPrefabs.Unset(pc, "runningPet");
+			Parts.Unset(pc, "mountController");
+			Parts.Unset(pc, "flyingPet");
+			Parts.Unset(pc, "runningPet");
 
 			// The player's shadow, found by name.
 			GameObject goShadow = Parts.Make("shadowNosferatu", gameLayer.transform);
@@ -217,7 +217,7 @@ namespace Example
 			if (gameSparks != null) {
 				gsc.gsc = gameSparks;
 			} else {
-				RunPrefabs.Unset(gsc, "gsc");
+				Parts.Unset(gsc, "gsc");
 			}
 			MasterAudioWrapper maw = UnityEngine.Object.FindObjectOfType(typeof(MasterAudioWrapper)) as MasterAudioWrapper;
 			if (maw != null) {

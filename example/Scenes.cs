@@ -49,7 +49,11 @@ namespace Example
 		{
 			GameObject go = Parts.Make("WindowManager", null, false);
 			WindowManager wm = go.AddComponent<WindowManager>();
-			go.AddComponent<ImageResourceManager>();
+			// The alert windows' pictures: blank textures in place of the art.
+			ImageResourceManager images = go.AddComponent<ImageResourceManager>();
+			images.imgConnectionInterrupted = new Texture2D(2, 2) {name = "imgConnectionInterrupted"};
+			images.imgNoFunds = new Texture2D(2, 2) {name = "imgNoFunds"};
+			images.imgPirateInGold = new Texture2D(2, 2) {name = "imgPirateInGold"};
 			go.AddComponent<MiscInterfaceResources>();
 			go.AddComponent<FontResourceManager>();
 			Parts.Collider(wm._lockMask);
@@ -208,7 +212,9 @@ namespace Example
 			RightInterfaceParts(ssc.rvGeneralRightInterfaceController, me);
 			Parts.Own<MessageDisplayController>(ssc, "messageDisplayController", root);
 			// The map is opened on demand, so it starts hidden.
-			Parts.Own<MapController>(ssc, "mapController", root).gameObject.SetActive(false);
+			MapController map = Parts.Own<MapController>(ssc, "mapController", root);
+			MapParts(map);
+			map.gameObject.SetActive(false);
 
 			// Hidden views, as DisableInterfaceForStartUp leaves them, before anything under them wakes.
 			ssc.topHUD.SetActive(false);
@@ -216,12 +222,44 @@ namespace Example
 			ssc.viewRankings.SetActive(false);
 		}
 
+		/// <summary>
+		/// The map: its scroll area (a collider) holding the map asset, the locations and the player
+		/// markers; the background; the HUD with the close and continue buttons. The location
+		/// template points at its map. Renderers get the sizes the map lays itself out by.
+		/// </summary>
+		static void MapParts(MapController map)
+		{
+			GameObject me = map.gameObject;
+			Parts.Collider(map.scrollableArea.gameObject);
+			Transform content = map.scrollableArea.contentContainer.transform;
+			Parts.Under(map, content, "MapAssetParent", "baseLocationElement", "baseFriendElement", "playerElement",
+				"goFireworks", "transformCinema", "transformShop");
+			Prefabs.MapAsset().transform.parent = map.MapAssetParent;
+			map.slicedBackground.GetComponent<Renderer>().localBounds = new Bounds(Vector3.zero, new Vector3(20f, 12f, 0f));
+
+			MapLocationElement location = map.baseLocationElement;
+			location.mapController = map;
+			Parts.Collider(location.gameObject);
+			Parts.Collider(location.colliderLocation.gameObject);
+			location.slicedBackground.GetComponent<Renderer>().localBounds = new Bounds(Vector3.zero, new Vector3(5f, 1f, 0f));
+
+			Transform hud = map.goHUD.transform;
+			Parts.Under(map, hud, "buttonClose", "buttonContinue", "goProgress", "goBuffedMeters", "goBuff");
+			Parts.Under(map, map.goProgress.transform, "textWorldProgress");
+			Parts.Under(map, map.goBuffedMeters.transform, "textBuffedMeters");
+			Parts.Under(map, map.goBuff.transform, "textBuffCounter", "textBuffAdvantage", "valueBuffAdvantage", "iconBuff");
+			Parts.Button(map.buttonClose.gameObject, me, "OnButtonCloseMap");
+			Parts.Button(map.buttonContinue.gameObject, me, "ButtonCallbackContinue");
+		}
+
 		static void LeaderboardParts(LeaderboardController leaderboard)
 		{
 			foreach (LeaderboardElementController element in new[] {leaderboard.baseElement, leaderboard.randomFriendElement}) {
 				Parts.Row(element.gameObject);
 				foreach (string field in new[] {"ButtonSendHeart", "ButtonShowDetails", "ButtonFacebookPost"}) {
-					Parts.Button(element, field, null, null);
+					// ButtonX sends ButtonCallbackX to its row, when the row has it.
+					string method = "ButtonCallback" + field.Substring(6);
+					Parts.Button(element, field, element.gameObject, Parts.HasMethod(element.gameObject, method) ? method : null);
 				}
 			}
 			if (leaderboard.goEngagementHearts != null) {

@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Example;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// A run: from the start view's Run button through the transition and game scenes to the results
+// window (the EVT_CALCSCORE answer), and what the results window leads to.
+public class RunTests
+{
+	static string ProjectAnswers([CallerFilePath] string file = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "stubs", "GameSparks", "answers"));
+	}
+
+	// A fresh app start up to the start view. The game's plain-class singletons outlive the
+	// destroyed objects, so they go too (a finished run leaves its map progress in SWGM).
+	static void StartAtStartView()
+	{
+		StandIn.Reset();
+		GSStandIn.Reset();
+		if (GSStandIn.AnswersFolder == null) {
+			GSStandIn.AnswersFolder = ProjectAnswers();
+		}
+		foreach (Type type in new[] {typeof(SWGM), typeof(SWUserData), typeof(SWVStoreData)}) {
+			type.GetField("_" + type.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+		Window.ResetStatics();
+		WindowConfirm.alertWindowIsShown = false;
+		ExampleHost.Setup();
+		ExampleHost.Start();
+		Assert.True(ExampleHost.RunUntilStartView(120f), "the start view did not show");
+	}
+
+	// Taps Run and plays until the results window has revealed its values and buttons.
+	static WindowResults RunToResults()
+	{
+		ExampleHost.Tap("ButtonStartNormalGame");
+		WindowResults results = null;
+		StandIn.RunUntil(() => (results = UnityEngine.Object.FindObjectOfType<WindowResults>()) != null
+			&& results.buttonBack.gameObject.activeInHierarchy, 60f);
+		Assert.True(results != null, "no results window");
+		Assert.Equal(RunScenes.GameScene, Application.loadedLevelName);
+		Assert.Equal(RunScenes.Results, RunScenes.GameSceneFsm.ActiveStateName);
+		return results;
+	}
+
+	[Fact]
+	public void ARunFallsIntoTheDeathZoneShowsTheServersResultsAndOkLeadsBackToTheStartView()
+	{
+		StartAtStartView();
+		WindowResults results = RunToResults();
+
+		Assert.Equal("FallingDown", Parts.Get(SWGM.shared.pc, "deathType").ToString());
+		// EVT_CALCSCORE: results and the account update (coins and hearts after the run).
+		Assert.Equal("42m", results.valTopDistance.text);
+		Assert.Equal("1,250", results.valScore.text);
+		Assert.Equal("1,830", results.valFinalScore.text);
+		Assert.Equal("17", results.valObtainedGold.text);
+		Assert.Equal("4,200", results.valBotBestScore.text);
+		Assert.Equal("12,517", results.textBuyCoins.text);
+		Assert.Equal("4", results.textHearts.text);
+		Assert.True(results.buttonAgain.gameObject.activeInHierarchy);
+
+		// Back: the start scene shows the run's progress on the map, then, on Continue, the start view.
+		ExampleHost.Tap("ButtonOkPressed");
+		MapController map = null;
+		StandIn.RunUntil(() => (map = MapController.current) != null && map.buttonContinue.gameObject.activeInHierarchy, 30f);
+		Assert.True(map != null && map.buttonContinue.gameObject.activeInHierarchy, "the map's progress did not finish");
+		Assert.Equal("ShowMapWithProgress", ExampleHost.StartSceneFsm.ActiveStateName);
+		ExampleHost.Tap("ButtonCallbackContinue");
+		Assert.True(ExampleHost.RunUntilStartView(30f), "the start view did not come back");
+		Assert.Equal(Scenes.StartScene, Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void RestartWithNoHeartsLeftShowsTheHeartsAlertAndStaysOnTheResults()
+	{
+		string answers = Path.Combine(Path.GetTempPath(), "answers-run-" + Guid.NewGuid().ToString("N"));
+		string folder = GSStandIn.AnswersFolder;
+		try {
+			string original = ProjectAnswers();
+			foreach (string path in Directory.GetFiles(original, "*", SearchOption.AllDirectories)) {
+				string target = Path.Combine(answers, Path.GetRelativePath(original, path));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(path, target);
+			}
+			// The run spends the last heart.
+			string calc = Path.Combine(answers, "EVT_CALCSCORE.json");
+			File.WriteAllText(calc, File.ReadAllText(calc).Replace("\"currency3\":4", "\"currency3\":0"));
+			GSStandIn.AnswersFolder = answers;
+
+			StartAtStartView();
+			WindowResults results = RunToResults();
+			Assert.False(results.buttonAgain.gameObject.activeInHierarchy);
+
+			// A restart anyway (the message the hidden Run-again button sends): the game scene
+			// refuses it with the hearts alert and sends no start request.
+			int sent = GSStandIn.SentRequests.Count;
+			ExampleHost.Tap("ButtonAgainPressed");
+			StandIn.Run(1f);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<WindowConfirm>(),
+				w => w.gameObject.activeInHierarchy && w.textDescription.text == "You don't have enough hearts.");
+			Assert.Equal(RunScenes.Results, RunScenes.GameSceneFsm.ActiveStateName);
+			Assert.Equal(RunScenes.GameScene, Application.loadedLevelName);
+			Assert.Equal(sent, GSStandIn.SentRequests.Count);
+		} finally {
+			GSStandIn.AnswersFolder = folder;
+			if (Directory.Exists(answers)) {
+				Directory.Delete(answers, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using Example;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// The start: the example host loads StartUpScene and the game runs against the answers of the
+// GameSparks server stand-in, up to the start view or to the window that stops it.
+public class StartUpTests : IDisposable
+{
+	// The project's answers, next to this file's folder (the test run's own folder may lie elsewhere).
+	static readonly string defaultAnswers = ProjectAnswers();
+	string answers;
+
+	static string ProjectAnswers([CallerFilePath] string file = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "stubs", "GameSparks", "answers"));
+	}
+
+	public StartUpTests()
+	{
+		GSStandIn.AnswersFolder = defaultAnswers;
+	}
+
+	// A clean world, as a fresh app start: no objects, no server state, none of the game's
+	// plain-class singletons (SWGM, SWUserData, SWVStoreData outlive destroyed objects).
+	static void StartGame()
+	{
+		StandIn.Reset();
+		GSStandIn.Reset();
+		foreach (Type type in new[] { typeof(SWGM), typeof(SWUserData), typeof(SWVStoreData) }) {
+			type.GetField("_" + type.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+		Window.ResetStatics();
+		WindowConfirm.alertWindowIsShown = false;
+		ExampleHost.Setup();
+		ExampleHost.Start();
+	}
+
+	// A copy of the answers with one answer replaced; the server stand-in answers from it.
+	string AnswersWith(string file, string json)
+	{
+		answers = Path.Combine(Path.GetTempPath(), "answers-" + Guid.NewGuid().ToString("N"));
+		foreach (string path in Directory.GetFiles(defaultAnswers, "*", SearchOption.AllDirectories)) {
+			string target = Path.Combine(answers, Path.GetRelativePath(defaultAnswers, path));
+			Directory.CreateDirectory(Path.GetDirectoryName(target));
+			File.Copy(path, target);
+		}
+		File.WriteAllText(Path.Combine(answers, file), json);
+		GSStandIn.AnswersFolder = answers;
+		return answers;
+	}
+
+	public void Dispose()
+	{
+		GSStandIn.AnswersFolder = null;
+		if (answers != null && Directory.Exists(answers)) {
+			Directory.Delete(answers, true);
+		}
+	}
+
+	// The text of the first visible text object whose path ends with pathEnd.
+	static string TextOf(string screen, string pathEnd)
+	{
+		string line = screen.Split('\n').FirstOrDefault(l => l.Contains(pathEnd + ": "));
+		Assert.True(line != null, "no text " + pathEnd + " on screen:\n" + screen);
+		return line.Substring(line.IndexOf(pathEnd + ": ") + pathEnd.Length + 2);
+	}
+
+	static int Sent(string requestClass)
+	{
+		return GSStandIn.SentRequests.Count(r => r.Contains("\"@class\":\"." + requestClass + "\""));
+	}
+
+	[Fact]
+	public void StartUpReachesTheStartViewWithTheUsersCurrenciesAndCharacter()
+	{
+		StartGame();
+
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+
+		string screen = ExampleHost.Screen();
+		Assert.Null(ExampleHost.TopWindow);
+		// AccountDetailsRequest: currency1 12500 coins, currency2 40 skulls, currency3 5 hearts.
+		Assert.EndsWith("12,500", TextOf(screen, "topHUD/hudTextCoins"));
+		Assert.EndsWith("40", TextOf(screen, "topHUD/hudTextSkulls"));
+		Assert.Equal("5", TextOf(screen, "topHUD/hudTextHearts"));
+		// The start view shows no character name: it shows the character (curChar CHAR01, whose
+		// store entry names the model CharNosferatu) riding the mount (MOUNT01: MountBat).
+		CharacterViewController view = UnityEngine.Object.FindObjectOfType<CharacterViewController>();
+		string[] shown = view.GetComponentsInChildren<Transform>().Select(t => t.name).ToArray();
+		Assert.Contains("CharNosferatu(Clone)", shown);
+		Assert.Contains("MountBat(Clone)", shown);
+	}
+
+	[Fact]
+	public void DeviceSignInErrorShowsTheErrorWindowWhoseButtonRetries()
+	{
+		string folder = AnswersWith("DeviceAuthenticationRequest.json",
+			"{\"@class\":\".AuthenticationResponse\",\"error\":{\"DETAILS\":\"UNRECOGNISED\"}}");
+		StartGame();
+
+		Assert.False(ExampleHost.RunUntilStartView(60f));
+
+		WindowConfirm alert = Assert.IsType<WindowConfirm>(ExampleHost.TopWindow);
+		Assert.Equal("Sorry!", alert.textHeadline.text);
+		Assert.Equal(1, Sent("DeviceAuthenticationRequest"));
+		Assert.Equal(0, Sent("LogEventRequest"));
+
+		// The server answers again; the window's button sends the sign-in again and the start goes on.
+		File.Copy(Path.Combine(defaultAnswers, "DeviceAuthenticationRequest.json"), Path.Combine(folder, "DeviceAuthenticationRequest.json"), true);
+		ExampleHost.Tap("ButtonConfirmPressed");
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+		Assert.Equal(2, Sent("DeviceAuthenticationRequest"));
+	}
+
+	[Fact]
+	public void OlderClientThanTheServersShowsTheUpdateClientWindow()
+	{
+		// The client is 1.3.5 (SWGM.clientVersion); the server asks for 1.4.0.
+		string versions = File.ReadAllText(Path.Combine(defaultAnswers, "EVT_CHECKVERSIONS.json"));
+		Regex clientVersion = new Regex("\"clientVersion\"\\s*:\\s*\"[^\"]*\"");
+		Assert.Matches(clientVersion, versions);
+		AnswersWith("EVT_CHECKVERSIONS.json", clientVersion.Replace(versions, "\"clientVersion\":\"1.4.0\""));
+		StartGame();
+
+		Assert.False(ExampleHost.RunUntilStartView(60f));
+
+		WindowAlert alert = Assert.IsType<WindowAlert>(ExampleHost.TopWindow);
+		Assert.Equal("Update Client", alert.textHeadline.text);
+		Assert.Equal("the client needs to be updated", alert.textDescription.text);
+		Assert.Equal("StartUpScene", Application.loadedLevelName);
+		Assert.Equal(0, Sent("AccountDetailsRequest"));
+	}
+}
