@@ -181,6 +181,9 @@ namespace Example
 			if (fsm != null) {
 				sb.Append(", start scene state ").Append(fsm.ActiveStateName);
 			}
+			if (RunScenes.GameSceneFsm != null) {
+				sb.Append(", game scene state ").Append(RunScenes.GameSceneFsm.ActiveStateName);
+			}
 			sb.Append('\n');
 
 			List<Window> windows = UnityEngine.Object.FindObjectsOfType<Window>()

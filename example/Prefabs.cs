@@ -86,7 +86,8 @@ namespace Example
 			// The window manager's windows.
 			foreach (KeyValuePair<string, string> entry in WindowFields) {
 				string typeName = entry.Value;
-				StandIn.RegisterPrefab(WindowPath(entry.Key), () => WindowPrefab(typeName));
+				string field = entry.Key;
+				StandIn.RegisterPrefab(WindowPath(field), () => WindowParts.ForField(field, WindowPrefab(typeName)));
 			}
 
 			// The asset bundles' contents.

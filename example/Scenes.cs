@@ -203,6 +203,7 @@ namespace Example
 			// Store view: power-up store and the level-up bar.
 			Transform store = ssc.viewStore.transform;
 			Parts.Own<PPUStoreController>(ssc, "ppuStoreController", store);
+			PowerUpStoreParts(ssc.ppuStoreController);
 			Parts.Own<LevelUpBarController>(ssc, "levelUpBarController", store);
 			LevelUpBarParts(ssc.levelUpBarController, me);
 
@@ -265,6 +266,30 @@ namespace Example
 			if (leaderboard.goEngagementHearts != null) {
 				Parts.Label(leaderboard.goEngagementHearts);
 				Parts.Row(Parts.Make("Background", leaderboard.goEngagementHearts.transform));
+			}
+		}
+
+		/// <summary>
+		/// The power-up store's three tabs (boosters, summoning, extras), each label on its tab
+		/// button, and the summoning tab's two summon buttons (normal and premium).
+		/// </summary>
+		static void PowerUpStoreParts(PPUStoreController store)
+		{
+			// The boosters and the extras are listed on their own tabs' pages.
+			Parts.Under(store, store.Content_1.transform, "baseElement");
+			Parts.Under(store, store.Content_3.transform, "baseBuffElement");
+			Parts.Button(store.baseBuffElement, "buttonPurchase", store.baseBuffElement.gameObject, "ButtonBuyTouched");
+			Parts.Under(store.baseBuffElement, store.baseBuffElement.goCounter.transform, "textCounter");
+			for (int i = 1; i <= 3; i++) {
+				GameObject rider = Parts.Make("Rider" + i, store.transform);
+				Parts.Under(store, rider.transform, "textRider" + i);
+				Parts.Button(rider, store.gameObject, "ButtonRider" + i + "Touched");
+			}
+			foreach (SummonButtonType type in new[] {SummonButtonType.normal, SummonButtonType.premium}) {
+				GameObject go = Parts.Make("buttonSummon_" + type, store.Content_2.transform, false);
+				go.AddComponent<ButtonSummonController>().buttonType = type;
+				Parts.Button(go, go, "ButtonSummonPet");
+				go.SetActive(true);
 			}
 		}
 

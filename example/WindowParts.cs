@@ -29,13 +29,30 @@ namespace Example
 			case WindowFriendDetails w: FriendDetails(w); break;
 			case WindowShop w: Shop(w); break;
 			case WindowFuse w: Fuse(w); break;
+			case WindowFriendGiftRequest w: FriendGiftRequest(w); break;
+			case WindowLevelUpOverview w: LevelUpOverview(w); break;
+			case WindowInviteFacebookFriends w: InviteFacebookFriends(w); break;
+			case WindowActiveMissions w: ActiveMissions(w); break;
 			}
 			Common(window);
 		}
 
 		/// <summary>
+		/// What tells apart two window prefabs of one window type: the heart request window asks
+		/// for hearts where its twin sends lucky bags.
+		/// </summary>
+		public static GameObject ForField(string field, GameObject prefab)
+		{
+			if (field == "prefabGOAskForHeartsWindow") {
+				prefab.GetComponent<WindowFriendGiftRequest>().giftRequestType = SWFriendGiftRequestType.sendHeartRequest;
+			}
+			return prefab;
+		}
+
+		/// <summary>
 		/// For every component under the window: each button (tk2dUIItem) has a collider and a
-		/// label, each toggle's item a collider, each counter object and slider a label.
+		/// label, each toggle's item a collider, each counter object and slider a label; a row's or
+		/// card's link to a window is left unwired (no blank windows).
 		/// </summary>
 		static void Common(Window window)
 		{
@@ -43,7 +60,7 @@ namespace Example
 				if (c == null || c is Transform) {
 					continue;
 				}
-				// A row's or card's link to its window is set when the window fills it.
+				// The window that fills a row or card sets its link.
 				if (c != window) {
 					UnsetWindowLinks(c);
 				}
@@ -295,6 +312,66 @@ namespace Example
 			Parts.Button(back, w.gameObject, "ButtonCallback_Back");
 			Parts.Button(Parts.Make("buttonNext", w.goSideButtons.transform), w.gameObject, "ButtonCallback_NextPage");
 			Parts.Button(Parts.Make("buttonPrevious", w.goSideButtons.transform), w.gameObject, "ButtonCallback_PreviousPage");
+		}
+
+		/// <summary>Lucky bags or heart requests to friends: send, select all, paging, close.</summary>
+		static void FriendGiftRequest(WindowFriendGiftRequest w)
+		{
+			Parts.Under(w, w.buttonSend.transform, "textSend");
+			Parts.Under(w, w.buttonSelectAll.transform, "textSelectAll");
+			Wire(w, "buttonSend", w, "ButtonCallbackSend");
+			Wire(w, "buttonSelectAll", w, "ToggleSelectAll");
+			Wire(w, "buttonNext", w, "ButtonCallbackNext");
+			Wire(w, "buttonPrev", w, "ButtonCallbackPrevious");
+			Parts.Button(Parts.Make("buttonClose", w.transform), w.gameObject, "ButtonCallbackClose");
+			FriendGiftRequestElementController row = Parts.Own<FriendGiftRequestElementController>(w, "baseEntry", w.transform);
+			Toggle(row.checkbox, row, "ToggleCheckbox");
+			Parts.Under(row, row.goTimer.transform, "textTimer");
+		}
+
+		/// <summary>
+		/// The level-up overview: the character's and the mount's card, whose price button levels
+		/// up and whose other button changes the character or mount; the pets, the second pet slot.
+		/// </summary>
+		static void LevelUpOverview(WindowLevelUpOverview w)
+		{
+			foreach (LiveStockCardController card in new[] {w.cardCharacter, w.cardMount}) {
+				Parts.Under(card, card.buttonLevelUp.transform, "textButtonLevelUp");
+				Parts.Under(card, card.buttonPurchase.transform, "textButtonPurchase", "iconCustom1");
+				Wire(card, "buttonLevelUp", card, "ButtonChangeCallback");
+				Wire(card, "buttonPurchase", card, "ButtonLevelUpCallback");
+			}
+			Parts.Under(w, w.goGetSecondPet.transform, "textGetSecondPet");
+			Parts.Under(w, w.buttonBuySecondPet.transform, "textButtonBuySecondPet");
+			Wire(w, "buttonBuySecondPet", w, "ButtonCallback_BuySecondPetSlot");
+			Wire(w, "uiItemMount", w, "ButtonCallback_OpenMountsView");
+			GameObject pets = Parts.Make("buttonMyPets", w.transform);
+			Parts.Under(w, pets.transform, "textButtonMyPets");
+			Parts.Button(pets, w.gameObject, "ButtonCallback_OpenPetsView");
+		}
+
+		/// <summary>The friend invitations: the Facebook badge's reward row is whole.</summary>
+		static void InviteFacebookFriends(WindowInviteFacebookFriends w)
+		{
+			Parts.Own<RewardElementController>(w.facebookBadge, "baseReward", w.facebookBadge.transform);
+		}
+
+		/// <summary>
+		/// The missions: the daily mission's row and the template row of the other missions (each
+		/// with its stars, its rewards, its timer and its claim button), in the scrolled list.
+		/// </summary>
+		static void ActiveMissions(WindowActiveMissions w)
+		{
+			Transform content = w.scrollableArea.contentContainer.transform;
+			foreach (string field in new[] {"dailyMissionController", "baseController"}) {
+				ActiveMissionElementController row = Parts.Own<ActiveMissionElementController>(w, field, content);
+				Parts.Row(row.background.gameObject);
+				Parts.Own<RewardElementController>(row, "baseRewardController", row.transform);
+				Parts.Under(row, row.goTimer.transform, "textTimer");
+				Parts.Label(row.goCompleted);
+				Parts.Label(row.goNewMission);
+				Wire(row, "buttonClaim", row, "ButtonClaimTouched");
+			}
 		}
 	}
 }

@@ -131,7 +131,7 @@ namespace UnityEngine
 	// the build is dropped before anything wakes.
 	internal static class Placeholders
 	{
-		const int MaxDepth = 3;
+		const int MaxDepth = 2;
 		static readonly Dictionary<Type, FieldInfo[]> serialized = new Dictionary<Type, FieldInfo[]>();
 		static readonly List<(Component owner, FieldInfo field, object blank, GameObject go)> made = new List<(Component, FieldInfo, object, GameObject)>();
 

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Example;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// The start view's windows: what the shop and the inbox do with the player's taps, against the
+// answers of the GameSparks server stand-in (40 skulls, a heart from Mina in the inbox).
+public class WindowsTests : IDisposable
+{
+	public WindowsTests()
+	{
+		GSStandIn.AnswersFolder = ProjectAnswers();
+	}
+
+	public void Dispose()
+	{
+		GSStandIn.AnswersFolder = null;
+	}
+
+	// The project's answers, next to this file's folder (the test run's own folder may lie elsewhere).
+	static string ProjectAnswers([CallerFilePath] string file = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "stubs", "GameSparks", "answers"));
+	}
+
+	// A fresh app start up to the start view (the game's plain-class singletons outlive destroyed
+	// objects, so they are cleared too).
+	static void StartAtTheStartView()
+	{
+		StandIn.Reset();
+		GSStandIn.Reset();
+		foreach (Type type in new[] { typeof(SWGM), typeof(SWUserData), typeof(SWVStoreData) }) {
+			type.GetField("_" + type.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+		Window.ResetStatics();
+		WindowConfirm.alertWindowIsShown = false;
+		ExampleHost.Setup();
+		ExampleHost.Start();
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+	}
+
+	// Taps the buy button of the shop entry for that store item.
+	static void BuyInShop(string shortCode)
+	{
+		ShopEntryController entry = UnityEngine.Object.FindObjectsOfType<ShopEntryController>()
+			.Single(e => e.gameObject.activeInHierarchy && e.htData != null && (string)e.htData["shortCode"] == shortCode);
+		entry.GetComponentsInChildren<tk2dUIItem>().Single(i => i.SendMessageOnClickMethodName == "ButtonPurchasePressed").SimulateClick();
+		StandIn.Run(1f);
+	}
+
+	static int Sent(string text)
+	{
+		return GSStandIn.SentRequests.Count(r => r.Contains(text));
+	}
+
+	[Fact]
+	public void BuyingGoldWithTooFewSkullsShowsTheNotEnoughSkullsWindowAndBuysNothing()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonOpenCoinShop");
+		StandIn.Run(1f);
+		Assert.IsType<WindowShop>(ExampleHost.TopWindow);
+
+		// The chest of gold costs 50 skulls; the player has 40.
+		BuyInShop("PACK_GOLD_2");
+
+		WindowConfirm alert = Assert.IsType<WindowConfirm>(ExampleHost.TopWindow);
+		Assert.Equal("You don't have enough skulls.", alert.textDescription.text);
+		Assert.Equal(0, Sent("BuyVirtualGoodsRequest"));
+		Assert.Equal(40, SWUserData.shared.Skulls);
+	}
+
+	[Fact]
+	public void BuyingSkullsWithMoneyIsDeclinedByTheBillingAndGivesNothing()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonOpenSkullShop");
+		StandIn.Run(1f);
+
+		// The 50 skulls are sold for money (through the store's billing), which answers unpaid.
+		BuyInShop("PACK_SKULLS_1");
+
+		Assert.IsType<WindowShop>(ExampleHost.TopWindow);
+		Assert.False(WindowManager.current.ProgressIndicatorIsShowing());
+		Assert.Equal(40, SWUserData.shared.Skulls);
+		Assert.Equal(0, Sent("BuyVirtualGoodsRequest") + Sent("GooglePlayBuyGoodsRequest"));
+	}
+
+	[Fact]
+	public void ClaimingTheHeartInTheInboxShowsTheRewardAndRemovesTheMessage()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("RightTopButtons_OpenInboxWindow");
+		StandIn.Run(2f);
+		MessageElementController row = UnityEngine.Object.FindObjectsOfType<MessageElementController>()
+			.Single(m => m.gameObject.activeInHierarchy);
+		Assert.Equal("Mina sent you a heart", row.textMessage.text);
+
+		row.buttonClaim.SimulateClick();
+		StandIn.Run(2f);
+
+		Assert.IsType<WindowReward>(ExampleHost.TopWindow);
+		Assert.Equal(1, Sent("\"eventKey\":\"EVT_CLAIMMSG\""));
+		Assert.Equal(6, SWUserData.shared.Hearts);
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<MessageElementController>(), m => m.gameObject.activeInHierarchy);
+	}
+}
