@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Example;
 using GameSparks.Core;
 using UnityEngine;
@@ -9,32 +7,8 @@ using Xunit;
 
 // A run: from the start view's Run button through the transition and game scenes to the results
 // window (the EVT_CALCSCORE answer), and what the results window leads to.
-public class RunTests
+public class RunTests : GameTest
 {
-	static string ProjectAnswers([CallerFilePath] string file = "")
-	{
-		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "stubs", "GameSparks", "answers"));
-	}
-
-	// A fresh app start up to the start view. The game's plain-class singletons outlive the
-	// destroyed objects, so they go too (a finished run leaves its map progress in SWGM).
-	static void StartAtStartView()
-	{
-		StandIn.Reset();
-		GSStandIn.Reset();
-		if (GSStandIn.AnswersFolder == null) {
-			GSStandIn.AnswersFolder = ProjectAnswers();
-		}
-		foreach (Type type in new[] {typeof(SWGM), typeof(SWUserData), typeof(SWVStoreData)}) {
-			type.GetField("_" + type.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-		Window.ResetStatics();
-		WindowConfirm.alertWindowIsShown = false;
-		ExampleHost.Setup();
-		ExampleHost.Start();
-		Assert.True(ExampleHost.RunUntilStartView(120f), "the start view did not show");
-	}
-
 	// Taps Run and plays until the results window has revealed its values and buttons.
 	static WindowResults RunToResults()
 	{
@@ -51,7 +25,7 @@ public class RunTests
 	[Fact]
 	public void ARunFallsIntoTheDeathZoneShowsTheServersResultsAndOkLeadsBackToTheStartView()
 	{
-		StartAtStartView();
+		StartAtTheStartView();
 		WindowResults results = RunToResults();
 
 		Assert.Equal("FallingDown", Parts.Get(SWGM.shared.pc, "deathType").ToString());
@@ -79,39 +53,24 @@ public class RunTests
 	[Fact]
 	public void RestartWithNoHeartsLeftShowsTheHeartsAlertAndStaysOnTheResults()
 	{
-		string answers = Path.Combine(Path.GetTempPath(), "answers-run-" + Guid.NewGuid().ToString("N"));
-		string folder = GSStandIn.AnswersFolder;
-		try {
-			string original = ProjectAnswers();
-			foreach (string path in Directory.GetFiles(original, "*", SearchOption.AllDirectories)) {
-				string target = Path.Combine(answers, Path.GetRelativePath(original, path));
-				Directory.CreateDirectory(Path.GetDirectoryName(target));
-				File.Copy(path, target);
-			}
-			// The run spends the last heart.
-			string calc = Path.Combine(answers, "EVT_CALCSCORE.json");
-			File.WriteAllText(calc, File.ReadAllText(calc).Replace("\"currency3\":4", "\"currency3\":0"));
-			GSStandIn.AnswersFolder = answers;
+		// The run spends the last heart.
+		string calc = File.ReadAllText(Path.Combine(defaultAnswers, "EVT_CALCSCORE.json"));
+		Assert.Contains("\"currency3\":4", calc);
+		AnswersWith("EVT_CALCSCORE.json", calc.Replace("\"currency3\":4", "\"currency3\":0"));
 
-			StartAtStartView();
-			WindowResults results = RunToResults();
-			Assert.False(results.buttonAgain.gameObject.activeInHierarchy);
+		StartAtTheStartView();
+		WindowResults results = RunToResults();
+		Assert.False(results.buttonAgain.gameObject.activeInHierarchy);
 
-			// A restart anyway (the message the hidden Run-again button sends): the game scene
-			// refuses it with the hearts alert and sends no start request.
-			int sent = GSStandIn.SentRequests.Count;
-			ExampleHost.Tap("ButtonAgainPressed");
-			StandIn.Run(1f);
-			Assert.Contains(UnityEngine.Object.FindObjectsOfType<WindowConfirm>(),
-				w => w.gameObject.activeInHierarchy && w.textDescription.text == "You don't have enough hearts.");
-			Assert.Equal(RunScenes.Results, RunScenes.GameSceneFsm.ActiveStateName);
-			Assert.Equal(RunScenes.GameScene, Application.loadedLevelName);
-			Assert.Equal(sent, GSStandIn.SentRequests.Count);
-		} finally {
-			GSStandIn.AnswersFolder = folder;
-			if (Directory.Exists(answers)) {
-				Directory.Delete(answers, true);
-			}
-		}
+		// A restart anyway (the message the hidden Run-again button sends): the game scene
+		// refuses it with the hearts alert and sends no start request.
+		int sent = GSStandIn.SentRequests.Count;
+		ExampleHost.Tap("ButtonAgainPressed");
+		StandIn.Run(1f);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<WindowConfirm>(),
+			w => w.gameObject.activeInHierarchy && w.textDescription.text == "You don't have enough hearts.");
+		Assert.Equal(RunScenes.Results, RunScenes.GameSceneFsm.ActiveStateName);
+		Assert.Equal(RunScenes.GameScene, Application.loadedLevelName);
+		Assert.Equal(sent, GSStandIn.SentRequests.Count);
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Example;
 using GameSparks.Core;
@@ -11,70 +9,14 @@ using Xunit;
 
 // The start: the example host loads StartUpScene and the game runs against the answers of the
 // GameSparks server stand-in, up to the start view or to the window that stops it.
-public class StartUpTests : IDisposable
+public class StartUpTests : GameTest
 {
-	// The project's answers, next to this file's folder (the test run's own folder may lie elsewhere).
-	static readonly string defaultAnswers = ProjectAnswers();
-	string answers;
-
-	static string ProjectAnswers([CallerFilePath] string file = "")
-	{
-		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "stubs", "GameSparks", "answers"));
-	}
-
-	public StartUpTests()
-	{
-		GSStandIn.AnswersFolder = defaultAnswers;
-	}
-
-	// A clean world, as a fresh app start: no objects, no server state, none of the game's
-	// plain-class singletons (SWGM, SWUserData, SWVStoreData outlive destroyed objects).
-	static void StartGame()
-	{
-		StandIn.Reset();
-		GSStandIn.Reset();
-		foreach (Type type in new[] { typeof(SWGM), typeof(SWUserData), typeof(SWVStoreData) }) {
-			type.GetField("_" + type.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-		Window.ResetStatics();
-		WindowConfirm.alertWindowIsShown = false;
-		ExampleHost.Setup();
-		ExampleHost.Start();
-	}
-
-	// A copy of the answers with one answer replaced; the server stand-in answers from it.
-	string AnswersWith(string file, string json)
-	{
-		answers = Path.Combine(Path.GetTempPath(), "answers-" + Guid.NewGuid().ToString("N"));
-		foreach (string path in Directory.GetFiles(defaultAnswers, "*", SearchOption.AllDirectories)) {
-			string target = Path.Combine(answers, Path.GetRelativePath(defaultAnswers, path));
-			Directory.CreateDirectory(Path.GetDirectoryName(target));
-			File.Copy(path, target);
-		}
-		File.WriteAllText(Path.Combine(answers, file), json);
-		GSStandIn.AnswersFolder = answers;
-		return answers;
-	}
-
-	public void Dispose()
-	{
-		GSStandIn.AnswersFolder = null;
-		if (answers != null && Directory.Exists(answers)) {
-			Directory.Delete(answers, true);
-		}
-	}
-
 	// The text of the first visible text object whose path ends with pathEnd.
 	static string TextOf(string screen, string pathEnd)
 	{
 		string line = screen.Split('\n').FirstOrDefault(l => l.Contains(pathEnd + ": "));
 		Assert.True(line != null, "no text " + pathEnd + " on screen:\n" + screen);
 		return line.Substring(line.IndexOf(pathEnd + ": ") + pathEnd.Length + 2);
-	}
-
-	static int Sent(string requestClass)
-	{
-		return GSStandIn.SentRequests.Count(r => r.Contains("\"@class\":\"." + requestClass + "\""));
 	}
 
 	[Fact]

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Example;
 using GameSparks.Core;
 using UnityEngine;
@@ -10,40 +8,8 @@ using Xunit;
 
 // The start view's windows: what the shop and the inbox do with the player's taps, against the
 // answers of the GameSparks server stand-in (40 skulls, a heart from Mina in the inbox).
-public class WindowsTests : IDisposable
+public class WindowsTests : GameTest
 {
-	public WindowsTests()
-	{
-		GSStandIn.AnswersFolder = ProjectAnswers();
-	}
-
-	public void Dispose()
-	{
-		GSStandIn.AnswersFolder = null;
-	}
-
-	// The project's answers, next to this file's folder (the test run's own folder may lie elsewhere).
-	static string ProjectAnswers([CallerFilePath] string file = "")
-	{
-		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "stubs", "GameSparks", "answers"));
-	}
-
-	// A fresh app start up to the start view (the game's plain-class singletons outlive destroyed
-	// objects, so they are cleared too).
-	static void StartAtTheStartView()
-	{
-		StandIn.Reset();
-		GSStandIn.Reset();
-		foreach (Type type in new[] { typeof(SWGM), typeof(SWUserData), typeof(SWVStoreData) }) {
-			type.GetField("_" + type.Name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-		Window.ResetStatics();
-		WindowConfirm.alertWindowIsShown = false;
-		ExampleHost.Setup();
-		ExampleHost.Start();
-		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
-	}
-
 	// Taps the buy button of the shop entry for that store item.
 	static void BuyInShop(string shortCode)
 	{
@@ -51,11 +17,6 @@ public class WindowsTests : IDisposable
 			.Single(e => e.gameObject.activeInHierarchy && e.htData != null && (string)e.htData["shortCode"] == shortCode);
 		entry.GetComponentsInChildren<tk2dUIItem>().Single(i => i.SendMessageOnClickMethodName == "ButtonPurchasePressed").SimulateClick();
 		StandIn.Run(1f);
-	}
-
-	static int Sent(string text)
-	{
-		return GSStandIn.SentRequests.Count(r => r.Contains(text));
 	}
 
 	[Fact]
