@@ -79,7 +79,12 @@ namespace Example
 			StandIn.RegisterPrefab("Prefabs/GameSparksManager", GameSparksManager);
 			StandIn.RegisterPrefab("Prefabs/Misc/TextFont1", () => Text("TextFont1"));
 			StandIn.RegisterPrefab("Prefabs/Misc/TextFont2", () => Text("TextFont2"));
-			StandIn.RegisterPrefab("Prefabs/Interface/TutorialManager", () => One<TutorialManager>("TutorialManager"));
+			StandIn.RegisterPrefab("Prefabs/Interface/TutorialManager", TutorialManagerPrefab);
+			// The buttons that a window (and a tutorial step's window) adds from data.
+			foreach (string name in new[] {"ButtonTextLarge", "ButtonTextMedium", "ButtonTextSmall", "ButtonRun", "ButtonFacebookLogin"}) {
+				string n = name;
+				StandIn.RegisterPrefab("Prefabs/Misc/" + n, () => Parts.Button(new GameObject(n), null, null).gameObject);
+			}
 			StandIn.RegisterPrefab("Prefabs/Pets/Misc/PetShadow", () => One<tk2dSprite>("PetShadow"));
 			StandIn.RegisterPrefab(MasterAudioWrapperPath, () => One<MasterAudioWrapper>("MasterAudioWrapper"));
 
@@ -126,6 +131,24 @@ namespace Example
 		static GameObject Text(string name)
 		{
 			return One<tk2dTextMesh>(name);
+		}
+
+		/// <summary>
+		/// The tutorial manager: all it shows sits under its content (the overlay, the hole with its
+		/// colliders, the finger, the highlight, the tutor window with its texts and portraits, the
+		/// explanation window with its sign), so hiding the content hides the step.
+		/// </summary>
+		static GameObject TutorialManagerPrefab()
+		{
+			GameObject go = One<TutorialManager>("TutorialManager");
+			TutorialManager tm = go.GetComponent<TutorialManager>();
+			Parts.Under(tm, tm.goContent.transform, "transformSphere", "background", "topCollider", "bottomCollider",
+				"leftCollider", "rightCollider", "goWindow", "goExplanationSign", "tutFingerController",
+				"transformHighlight", "goExplanationWindow");
+			Parts.Under(tm, tm.goWindow.transform, "backgroundWindow", "textWindowDescription", "textWindowIndicator",
+				"goTutor1", "goTutor2");
+			Parts.Under(tm, tm.goExplanationWindow.transform, "textExplanationWindowDescription");
+			return go;
 		}
 
 		/// <summary>The GameSparks manager: the SDK object, the controller and Facebook.</summary>

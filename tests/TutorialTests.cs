@@ -1,0 +1,63 @@
+using Example;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// A new player's tutorial: the interface answer brings the tutorial's steps and the player's
+// progress; the start scene shows a step at its checkpoints, and the player's taps move it on.
+public class TutorialTests : GameTest
+{
+	// The first step shows at the start view (the rankings view): a window and the finger on
+	// READY. READY finishes it (sent to the server) and leads to the store view's step (RUN).
+	const string Steps = """
+		{"tutReady":{
+			"requires":{"tutorialStep":"1","location":"startUpRankings","unfinishedId":"tutReady"},
+			"window":{"description":"Welcome! Tap READY to get ready for your first run.","indicator":{"cur":"1","max":"2"}},
+			"pointer":{"attachedPosition":"ReadyButton","callback":{"sender":"StartScene:ReadyButton","setTutorialStep":"2",
+				"action":"finishTutorialId","actionData":{"id":"tutReady"}}}},
+		"tutRun":{
+			"requires":{"tutorialStep":"2","location":"goingToStoreView"},
+			"window":{"description":"Now tap RUN to start your first run.","indicator":{"cur":"2","max":"2"}},
+			"pointer":{"attachedPosition":"StartButton","callback":{"sender":"StartScene:StartGame","setTutorialStep":"3"}}}}
+		""";
+
+	void StartWithTutorial(string progress)
+	{
+		AnswersWith("EVT_GETINTERFACE.json", """
+			{"@class":".LogEventResponse","scriptData":{
+				"interfaceData":{"dailyLeagueLeaderboards":[{"shortCode":"LB_WORLD","title":"World","entryCount":50,"social":false}]},
+				"tutorialData":{"data":STEPS,"progress":PROGRESS}}}
+			""".Replace("STEPS", Steps).Replace("PROGRESS", progress));
+		StartAtTheStartView();
+	}
+
+	[Fact]
+	public void ANewPlayersFirstStepShowsAtTheStartViewAndTheTapsItAsksForMoveItOn()
+	{
+		StartWithTutorial("""{"tutorialStep":"1","finishedIds":[]}""");
+		Assert.True(TutorialManager.isVisible);
+		Assert.Contains("Welcome! Tap READY to get ready for your first run.", ExampleHost.Screen());
+
+		ExampleHost.Tap("ButtonGoToStoreView");
+		StandIn.Run(1f);
+
+		string screen = ExampleHost.Screen();
+		Assert.Contains("Now tap RUN to start your first run.", screen);
+		Assert.DoesNotContain("Welcome!", screen);
+		Assert.Contains(GSStandIn.SentRequests, r => r.Contains("EVT_TUTMANAGERCALLBACK") && r.Contains("tutReady"));
+
+		// RUN finishes the last step: the tutorial hides and the run starts.
+		ExampleHost.Tap("ButtonStartNormalGame");
+		Assert.False(TutorialManager.isVisible);
+		Assert.DoesNotContain("Now tap RUN", ExampleHost.Screen());
+	}
+
+	[Fact]
+	public void AFinishedStepDoesNotShowAgain()
+	{
+		StartWithTutorial("""{"tutorialStep":"1","finishedIds":["tutReady"]}""");
+		Assert.NotNull(TutorialManager.instance);
+		Assert.False(TutorialManager.isVisible);
+		Assert.DoesNotContain("Welcome!", ExampleHost.Screen());
+	}
+}
