@@ -13,7 +13,7 @@ namespace Example
 	{
 		const BindingFlags Instance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		/// <summary>A new object; built inactive so that fields can be set before Awake runs.</summary>
+		/// <summary>A new object; built inactive (active false) when fields must be set before Awake runs.</summary>
 		public static GameObject Make(string name, Transform parent = null, bool active = true)
 		{
 			GameObject go = new GameObject(name);
@@ -58,11 +58,6 @@ namespace Example
 				return c.gameObject;
 			}
 			return null;
-		}
-
-		public static T Comp<T>(object owner, string field) where T : Component
-		{
-			return Get(owner, field) as T;
 		}
 
 		/// <summary>Moves the objects of these fields under a parent (the view they belong to).</summary>

@@ -121,7 +121,7 @@ namespace Example
 			}
 		}
 
-		static GameObject One<T>(string name) where T : Component
+		internal static GameObject One<T>(string name) where T : Component
 		{
 			GameObject go = new GameObject(name);
 			go.AddComponent<T>();

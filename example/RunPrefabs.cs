@@ -41,7 +41,7 @@ namespace Example
 
 		public static void Register()
 		{
-			StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/LevelResources", () => One<LevelResources>("LevelResources"));
+			StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/LevelResources", () => Prefabs.One<LevelResources>("LevelResources"));
 			// The pets' dash effect, loaded when a pet joins the run.
 			StandIn.RegisterPrefab("Prefabs/Effects/DashEffect", () => new GameObject("DashEffect"));
 			foreach (string name in Patterns) {
@@ -63,15 +63,8 @@ namespace Example
 			}
 			foreach (string name in Particles) {
 				string n = name;
-				StandIn.RegisterPrefab(PoolPath("Particles", n), () => One<ParticleSystem>(n));
+				StandIn.RegisterPrefab(PoolPath("Particles", n), () => Prefabs.One<ParticleSystem>(n));
 			}
-		}
-
-		static GameObject One<T>(string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.AddComponent<T>();
-			return go;
 		}
 
 		/// <summary>

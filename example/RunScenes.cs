@@ -36,13 +36,6 @@ namespace Example
 			}
 		}
 
-		public static PlayMakerFSM TransitionSceneFsm {
-			get {
-				TransitionSceneController tsc = UnityEngine.Object.FindObjectOfType(typeof(TransitionSceneController)) as TransitionSceneController;
-				return tsc == null ? null : tsc.GetComponent<PlayMakerFSM>();
-			}
-		}
-
 		//===================================
 		// TransitionScene
 		//===================================
@@ -138,8 +131,7 @@ namespace Example
 			goGuiCam.AddComponent<tk2dCamera>();
 
 			// Master Audio with its playlist controller (the run's music and its slow-down on death).
-			Parts.Make("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
-			Parts.Make("PlaylistController").AddComponent<DarkTonic.MasterAudio.PlaylistController>();
+			Scenes.Audio();
 
 			GameObject gameLayer = Parts.Make("GameLayer");
 			GameObject tempContainer = Parts.Make("TempContainer");

@@ -8,7 +8,7 @@ namespace Example
 	/// components, and the fields that must point at the scene's shared objects. Other serialized
 	/// fields are left to the engine stand-in's blank placeholders; a placeholder that a real scene
 	/// object would give a part (a button's collider and label) gets that part here.
-	/// Each root is built inactive and activated when complete, so Awake sees the finished object.
+	/// A root whose fields must be set before its Awake is built inactive and activated when complete.
 	/// </summary>
 	public static class Scenes
 	{
@@ -27,7 +27,7 @@ namespace Example
 		//===================================
 
 		/// <summary>Master Audio and its playlist controller.</summary>
-		static void Audio()
+		internal static void Audio()
 		{
 			Parts.Make("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
 			Parts.Make("PlaylistController").AddComponent<DarkTonic.MasterAudio.PlaylistController>();

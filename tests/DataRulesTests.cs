@@ -30,14 +30,22 @@ public class DataRulesTests
 		return (string)((Hashtable)((ArrayList)((Hashtable)level[table])[key])[index])["pn"];
 	}
 
+	// On a device whose language writes decimals with a comma, the level's numbers stay as written.
 	[Fact]
 	public void LevelDataFromTextAssetNamesItsPatternsThroughDrf()
 	{
 		StandIn.Reset();
 		StandIn.ResourcesFolder = DataFolder();
-		Hashtable level = LevelGenerator.LoadLevelDataFromResources("DataRules");
-
-		LevelGenerator lg = WakeLevelGenerator(level);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Hashtable level;
+		LevelGenerator lg;
+		try {
+			level = LevelGenerator.LoadLevelDataFromResources("DataRules");
+			lg = WakeLevelGenerator(level);
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 
 		// Ids arrive as numbers or strings; both find their name.
 		Assert.Equal("Pat_Bridge", PatternName(level, "Patterns", 1));
@@ -121,24 +129,6 @@ public class DataRulesTests
 		WakeLevelGenerator(level);
 
 		Assert.Equal("Pat_Bridge", PatternName(level, "Patterns", 1));
-	}
-
-	// On a device whose language writes decimals with a comma, the level's speeds stay as written.
-	[Fact]
-	public void LevelNumbersDoNotDependOnTheDeviceLanguage()
-	{
-		StandIn.Reset();
-		StandIn.ResourcesFolder = DataFolder();
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		try {
-			LevelGenerator lg = WakeLevelGenerator(LevelGenerator.LoadLevelDataFromResources("DataRules"));
-
-			Assert.Equal(6.5f, SWGM.shared.pc.speed);
-			Assert.Equal(1.5f, lg.multiForNextFlightMode);
-		} finally {
-			CultureInfo.CurrentCulture = culture;
-		}
 	}
 
 	// Decoded numbers are doubles: an int is cut toward zero, a score past the int range keeps its

@@ -21,11 +21,6 @@ public class PlayMakerFSM : MonoBehaviour
 	private readonly Fsm fsm = new Fsm();
 	private int entries;
 
-	public Fsm Fsm
-	{
-		get { return fsm; }
-	}
-
 	public string StartState
 	{
 		get { return fsm.StartState; }

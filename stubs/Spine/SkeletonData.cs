@@ -60,15 +60,13 @@ namespace Spine
 		}
 	}
 
-	/// <summary>The posed skeleton: skin and setup pose are kept, nothing is drawn.</summary>
+	/// <summary>The posed skeleton: skin and setup pose calls are accepted, nothing is drawn.</summary>
 	public class Skeleton
 	{
 		internal object owner;
-		public string Skin { get; private set; }
 
 		public void SetSkin(string skinName)
 		{
-			Skin = skinName;
 		}
 
 		public void SetSlotsToSetupPose()

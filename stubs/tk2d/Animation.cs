@@ -6,8 +6,6 @@ using UnityEngine;
 [Serializable]
 public class tk2dSpriteAnimationFrame
 {
-	public tk2dSpriteCollectionData spriteCollection;
-	public int spriteId;
 }
 
 [Serializable]
@@ -21,15 +19,8 @@ public class tk2dSpriteAnimationClip
 	public WrapMode wrapMode = WrapMode.Loop;
 }
 
-public class tk2dSpriteAnimation : MonoBehaviour
-{
-	public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
-}
-
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-	public tk2dSpriteAnimation Library;
-	public int DefaultClipId;
 	public bool playAutomatically = true;
 	public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
 
@@ -38,13 +29,9 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	bool playing;
 	bool paused;
 
-	// A clip the library lacks (no animation data here) plays once, 8 frames at 16 fps.
+	// There is no animation library here: every clip plays once, 8 frames at 16 fps.
 	public tk2dSpriteAnimationClip GetClipByName(string name)
 	{
-		if (Library != null)
-			foreach (tk2dSpriteAnimationClip clip in Library.clips)
-				if (clip != null && clip.name == name)
-					return clip;
 		return new tk2dSpriteAnimationClip
 		{
 			name = name,
@@ -56,23 +43,13 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	public tk2dSpriteAnimationClip DefaultClip
 	{
-		get
-		{
-			if (Library != null && DefaultClipId >= 0 && DefaultClipId < Library.clips.Length)
-				return Library.clips[DefaultClipId];
-			return GetClipByName("");
-		}
+		get { return GetClipByName(""); }
 	}
 
 	void OnEnable()
 	{
 		if (playAutomatically)
 			Play(DefaultClip);
-	}
-
-	public bool IsPlaying(string name)
-	{
-		return playing && !paused && currentClip.name == name;
 	}
 
 	public void Play()
@@ -102,7 +79,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		clipTime = time;
 		playing = true;
 		paused = false;
-		ShowFrame();
 	}
 
 	public void Stop()
@@ -120,34 +96,11 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		paused = false;
 	}
 
-	int FrameIndex
-	{
-		get
-		{
-			int count = currentClip.frames.Length;
-			if (count == 0 || currentClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single)
-				return 0;
-			int index = (int)(clipTime * currentClip.fps);
-			return currentClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Loop ? index % count : Mathf.Min(index, count - 1);
-		}
-	}
-
-	void ShowFrame()
-	{
-		if (currentClip.frames.Length == 0)
-			return;
-		tk2dSpriteAnimationFrame frame = currentClip.frames[FrameIndex];
-		tk2dBaseSprite sprite = GetComponent<tk2dBaseSprite>();
-		if (frame != null && frame.spriteCollection != null && sprite != null)
-			sprite.SetSprite(frame.spriteCollection, frame.spriteId);
-	}
-
 	void Update()
 	{
 		if (!playing || paused)
 			return;
 		clipTime += Time.deltaTime;
-		ShowFrame();
 		if (currentClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && currentClip.fps > 0f
 			&& clipTime * currentClip.fps >= currentClip.frames.Length)
 		{

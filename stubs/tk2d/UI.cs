@@ -23,8 +23,6 @@ public class tk2dUIItem : MonoBehaviour
 	public event Action<tk2dUIItem> OnClickUIItem;
 	public event Action<tk2dUIItem> OnReleaseUIItem;
 
-	public bool IsPressed { get; private set; }
-
 	// A tap on this item, as a real touch down and up inside it would give: down, up, click,
 	// release, each raising its event, then its ...UIItem event, then sending its message (with
 	// this item as argument) to sendMessageTarget when a method name is set. An item that is
@@ -33,9 +31,7 @@ public class tk2dUIItem : MonoBehaviour
 	{
 		if (!enabled || !gameObject.activeInHierarchy)
 			return;
-		IsPressed = true;
 		Raise(OnDown, OnDownUIItem, SendMessageOnDownMethodName);
-		IsPressed = false;
 		Raise(OnUp, OnUpUIItem, SendMessageOnUpMethodName);
 		Raise(OnClick, OnClickUIItem, SendMessageOnClickMethodName);
 		Raise(OnRelease, OnReleaseUIItem, SendMessageOnReleaseMethodName);
@@ -57,16 +53,14 @@ public class tk2dUIBaseItemControl : MonoBehaviour
 	public tk2dUIItem uiItem;
 }
 
-// A click on its item flips IsOn, raises OnToggle and sends SendMessageOnToggleMethodName to
-// sendMessageTarget; setting IsOn in code does neither.
+// A click on its item flips IsOn and sends SendMessageOnToggleMethodName to sendMessageTarget;
+// setting IsOn in code does not.
 public class tk2dUIToggleControl : tk2dUIBaseItemControl
 {
 	public tk2dTextMesh descriptionTextMesh;
 	public bool IsOn;
 	public GameObject sendMessageTarget;
 	public string SendMessageOnToggleMethodName = "";
-
-	public event Action<tk2dUIToggleControl> OnToggle;
 
 	void OnEnable()
 	{
@@ -83,8 +77,6 @@ public class tk2dUIToggleControl : tk2dUIBaseItemControl
 	void Toggle()
 	{
 		IsOn = !IsOn;
-		if (OnToggle != null)
-			OnToggle(this);
 		if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnToggleMethodName))
 			sendMessageTarget.SendMessage(SendMessageOnToggleMethodName, this, SendMessageOptions.RequireReceiver);
 	}

@@ -9,14 +9,11 @@ namespace UnityEngine
 	public sealed class Application
 	{
 		public static string loadedLevelName { get { return Scenes.loadedName; } }
-		public static int loadedLevel { get { return Scenes.loadedIndex; } }
 		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version { get { return "1.0"; } }
 
 		public static string persistentDataPath { get { return Folder("persistent"); } }
 		public static string temporaryCachePath { get { return Folder("cache"); } }
@@ -29,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public static void LoadLevel(string name) { Scenes.Request(name, false, null); }
-		public static void LoadLevel(int index) { LoadLevel(Scenes.NameOf(index)); }
 		public static AsyncOperation LoadLevelAsync(string levelName) { var op = new AsyncOperation(); Scenes.Request(levelName, false, op); return op; }
 		public static void LoadLevelAdditive(string name) { Scenes.Request(name, true, null); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { var op = new AsyncOperation(); Scenes.Request(levelName, true, op); return op; }
@@ -55,18 +51,14 @@ namespace UnityEngine
 	internal static class Scenes
 	{
 		static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-		static readonly List<string> order = new List<string>();
 		static readonly List<Action> requests = new List<Action>();
 		internal static string loadedName = "";
-		internal static int loadedIndex;
 		static bool loading;
 
 		internal static void Register(string name, Action build)
 		{
 			builders[name] = build;
-			if (!order.Contains(name)) order.Add(name);
 		}
-		internal static string NameOf(int index) { return index >= 0 && index < order.Count ? order[index] : index.ToString(); }
 
 		internal static void Request(string name, bool additive, AsyncOperation op)
 		{
@@ -97,10 +89,8 @@ namespace UnityEngine
 				foreach (GameObject go in Runtime.objects.ToArray())
 					if (!go.destroyed && !go.isAsset && !go.keepOnLoad && go.transform.parent == null)
 						Runtime.DestroyNow(go);
-				Time.levelLoadTime = Time.now;
 			}
 			loadedName = name;
-			loadedIndex = order.IndexOf(name);
 			loading = true;
 			Runtime.BeginDefer();
 			try { build(); }
@@ -116,11 +106,9 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			builders.Clear();
-			order.Clear();
 			requests.Clear();
 			loading = false;
 			loadedName = "";
-			loadedIndex = 0;
 		}
 	}
 

@@ -16,8 +16,6 @@ namespace UnityEngine
 		public override string name { get { return owner.name; } set { owner.name = value; } }
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
-		public bool CompareTag(string tag) { return owner.tag == tag; }
-
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 		public Component GetComponent(string type) { return owner.GetComponent(type); }
@@ -86,7 +84,5 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
 		public bool IsInvoking() { return Invokes.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

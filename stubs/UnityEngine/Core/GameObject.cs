@@ -50,8 +50,6 @@ namespace UnityEngine
 
 		internal void SetActiveQuietly(bool value) { active = value; }
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public Component AddComponent(Type componentType) { return Runtime.AddComponent(this, componentType); }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 

@@ -4,7 +4,7 @@ namespace UnityEngine
 	public sealed class Time
 	{
 		internal const float Step = 1f / 60f;
-		internal static double now, unscaledNow, fixedNow, levelLoadTime, fixedAccumulator;
+		internal static double now, unscaledNow, fixedNow, fixedAccumulator;
 		internal static bool inFixedStep;
 		static int frames;
 
@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return Step; } }
 		public static float fixedDeltaTime { get; set; } = Step;
 		public static float realtimeSinceStartup { get { return (float)unscaledNow; } }
-		public static float timeSinceLevelLoad { get { return (float)(now - levelLoadTime); } }
 		public static int frameCount { get { return frames; } }
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float timeScale { get; set; } = 1f;
@@ -27,7 +26,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			now = unscaledNow = fixedNow = levelLoadTime = fixedAccumulator = 0;
+			now = unscaledNow = fixedNow = fixedAccumulator = 0;
 			frames = 0;
 			inFixedStep = false;
 			timeScale = 1f;

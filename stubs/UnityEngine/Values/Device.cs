@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
 	}
 
 	public static class SleepTimeout
@@ -34,7 +33,6 @@ namespace UnityEngine
 				Resolution r = new Resolution();
 				r.width = width;
 				r.height = height;
-				r.refreshRate = 60;
 				return r;
 			}
 		}

@@ -77,12 +77,6 @@ namespace UnityEngine
 		DontRequireReceiver = 1,
 	}
 
-	public enum Space
-	{
-		World = 0,
-		Self = 1,
-	}
-
 	public enum NetworkReachability
 	{
 		NotReachable = 0,

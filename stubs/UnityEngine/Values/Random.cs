@@ -1,22 +1,11 @@
-// Stand-in for the Unity engine (UnityEngine): Random, seeded pseudo-random numbers with Unity's ranges.
+// Stand-in for the Unity engine (UnityEngine): Random, pseudo-random numbers with Unity's ranges.
 using System;
 
 namespace UnityEngine
 {
 	public static class Random
 	{
-		static System.Random generator = new System.Random();
-		static int currentSeed;
-
-		public static int seed
-		{
-			get { return currentSeed; }
-			set
-			{
-				currentSeed = value;
-				generator = new System.Random(value);
-			}
-		}
+		static readonly System.Random generator = new System.Random();
 
 		// 0 to 1, both included.
 		public static float value { get { return (float)(generator.Next(0, 16777217) / 16777216.0); } }
