@@ -29,10 +29,12 @@ public class WindowTutorial : WindowAlert
 
     private void OnEnable()
     {
+        EasyTouch.On_TouchStart += On_TouchStart;
     }
 
     private void OnDisable()
     {
+        EasyTouch.On_TouchStart -= On_TouchStart;
     }
 
     public override void OnDestroy()
