@@ -50,6 +50,22 @@ public class RunTests : GameTest
 		Assert.Equal(Scenes.StartScene, Application.loadedLevelName);
 	}
 
+	// Run again (with hearts left): the game scene asks the server for a new start and reloads
+	// through the transition scene into a new run; the results window goes.
+	[Fact]
+	public void RunAgainStartsANewRunThroughTheTransitionScene()
+	{
+		StartAtTheStartView();
+		RunToResults();
+		int starts = Sent("\"eventKey\":\"EVT_STARTGAME\"");
+
+		ExampleHost.Tap("ButtonAgainPressed");
+		Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == RunScenes.TransitionScene, 10f), ExampleHost.Screen());
+		Assert.True(StandIn.RunUntil(() => RunScenes.GameSceneFsm != null && RunScenes.GameSceneFsm.ActiveStateName == RunScenes.Running, 30f), ExampleHost.Screen());
+		Assert.Equal(starts + 1, Sent("\"eventKey\":\"EVT_STARTGAME\""));
+		Assert.True(StandIn.RunUntil(() => UnityEngine.Object.FindObjectOfType<WindowResults>() == null, 5f), ExampleHost.Screen());
+	}
+
 	[Fact]
 	public void RestartWithNoHeartsLeftShowsTheHeartsAlertAndStaysOnTheResults()
 	{
