@@ -10,7 +10,7 @@ namespace Example
 {
 	/// <summary>
 	/// The host's part, shared by the program and the tests: registers the scenes and prefabs,
-	/// loads the start-up scene and runs the commands (wait, tap, touch, screen, quit).
+	/// loads the start-up scene and runs the commands (wait, tap, type, touch, screen, quit).
 	/// </summary>
 	public static class ExampleHost
 	{
@@ -81,15 +81,22 @@ namespace Example
 			}
 		}
 
-		/// <summary>Joins arguments into commands: "wait" and "tap" take the next word.</summary>
+		/// <summary>
+		/// Joins arguments into commands: "wait", "tap" and "type" take the next word, "tap" also a
+		/// number after it.
+		/// </summary>
 		public static List<string> ParseCommands(IEnumerable<string> words)
 		{
 			List<string> commands = new List<string>();
 			List<string> list = words.Where(w => !string.IsNullOrWhiteSpace(w)).Select(w => w.Trim()).ToList();
 			for (int i = 0; i < list.Count; i++) {
 				string word = list[i];
-				if ((word == "wait" || word == "tap") && i + 1 < list.Count) {
-					commands.Add(word + " " + list[++i]);
+				if ((word == "wait" || word == "tap" || word == "type") && i + 1 < list.Count) {
+					string command = word + " " + list[++i];
+					if (word == "tap" && i + 1 < list.Count && int.TryParse(list[i + 1], out _)) {
+						command += " " + list[++i];
+					}
+					commands.Add(command);
 				} else {
 					commands.Add(word);
 				}
@@ -119,7 +126,14 @@ namespace Example
 				if (arg == null) {
 					return "== tap: needs METHOD\n";
 				}
-				return Tap(arg);
+				string[] tapArgs = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				int n = 1;
+				if (tapArgs.Length > 1 && (!int.TryParse(tapArgs[1], out n) || n < 1)) {
+					return "== tap: N must be a number from 1\n";
+				}
+				return Tap(tapArgs[0], n);
+			case "type":
+				return Type(arg ?? string.Empty);
 			case "touch":
 				EasyTouch.SimulateTouch(new Vector2(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f));
 				StandIn.Frame();
@@ -129,7 +143,7 @@ namespace Example
 			case "quit":
 				return null;
 			default:
-				return "== unknown command: " + command + " (wait SECONDS, tap METHOD, touch, screen, quit)\n";
+				return "== unknown command: " + command + " (wait SECONDS, tap METHOD [N], type TEXT, touch, screen, quit)\n";
 			}
 		}
 
@@ -140,21 +154,49 @@ namespace Example
 		}
 
 		/// <summary>
-		/// A tap on the button wired to METHOD: the top-most (nearest the camera) active tk2dUIItem
-		/// that sends it to a target having it; else the message goes to the top-most active object
-		/// that has such a method.
+		/// The item a tap on a button wired to method clicks, in hierarchy order under t: a
+		/// tk2dUIItem sending method to a target having it, or the item of a toggle that sends it
+		/// (the click flips the toggle first, as a player's tap does).
 		/// </summary>
-		public static string Tap(string method)
+		static void CollectButtons(Transform t, string method, List<tk2dUIItem> buttons)
 		{
-			tk2dUIItem button = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>()
-				.Where(i => i != null && i.gameObject.activeInHierarchy && IsMethodOf(i, method)
-					&& i.sendMessageTarget != null && Parts.HasMethod(i.sendMessageTarget, method))
-				.OrderBy(i => i.transform.position.z)
-				.FirstOrDefault();
-			if (button != null) {
+			if (!t.gameObject.activeInHierarchy) {
+				return;
+			}
+			tk2dUIItem item = t.GetComponent<tk2dUIItem>();
+			if (item != null && IsMethodOf(item, method) && item.sendMessageTarget != null && Parts.HasMethod(item.sendMessageTarget, method)) {
+				buttons.Add(item);
+			}
+			tk2dUIToggleControl toggle = t.GetComponent<tk2dUIToggleControl>();
+			if (toggle != null && toggle.SendMessageOnToggleMethodName == method && toggle.uiItem != null
+				&& toggle.sendMessageTarget != null && Parts.HasMethod(toggle.sendMessageTarget, method)) {
+				buttons.Add(toggle.uiItem);
+			}
+			for (int i = 0; i < t.childCount; i++) {
+				CollectButtons(t.GetChild(i), method, buttons);
+			}
+		}
+
+		/// <summary>
+		/// A tap on the n-th button wired to METHOD: the active ones, top-most (nearest the camera)
+		/// first and, at the same depth, in hierarchy order. With none, the message goes to the
+		/// top-most active object that has such a method.
+		/// </summary>
+		public static string Tap(string method, int n = 1)
+		{
+			List<tk2dUIItem> buttons = new List<tk2dUIItem>();
+			foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)) {
+				CollectButtons(root.transform, method, buttons);
+			}
+			if (buttons.Count > 0) {
+				if (n > buttons.Count) {
+					return "== tap " + method + " " + n + ": only " + buttons.Count + " such buttons\n";
+				}
+				tk2dUIItem button = buttons.OrderBy(i => i.transform.position.z).ElementAt(n - 1);
+				string path = Parts.PathOf(button.transform);
 				button.SimulateClick();
 				StandIn.Frame();
-				return "== tap " + method + " (button " + Parts.PathOf(button.transform) + ")\n";
+				return "== tap " + method + (n > 1 ? " " + n : "") + " (button " + path + ")\n";
 			}
 			GameObject target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
 				.Where(b => b != null && b.gameObject.activeInHierarchy && Parts.HasMethod(b.gameObject, method))
@@ -167,6 +209,21 @@ namespace Example
 			target.SendMessage(method);
 			StandIn.Frame();
 			return "== tap " + method + " (object " + Parts.PathOf(target.transform) + ")\n";
+		}
+
+		/// <summary>Types text into the top-most active text input, as a player's keyboard would.</summary>
+		public static string Type(string text)
+		{
+			tk2dUITextInput input = UnityEngine.Object.FindObjectsOfType<tk2dUITextInput>()
+				.Where(i => i != null && i.gameObject.activeInHierarchy)
+				.OrderBy(i => i.transform.position.z)
+				.FirstOrDefault();
+			if (input == null) {
+				return "== type: no text input on screen\n";
+			}
+			input.Text = text;
+			StandIn.Frame();
+			return "== type " + text + " (input " + Parts.PathOf(input.transform) + ")\n";
 		}
 
 		/// <summary>
