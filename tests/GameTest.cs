@@ -29,6 +29,7 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		GSStandIn.AnswersFolder = null;
+		Environment.SetEnvironmentVariable("UNITY_PING_HOST", null);
 		if (answers != null && Directory.Exists(answers)) {
 			Directory.Delete(answers, true);
 		}

@@ -62,6 +62,23 @@ public class StartUpTests : GameTest
 	}
 
 	[Fact]
+	public void NotConnectedShowsNoConnectionWhileThePingAnswersAndNoInternetWhenItDoesNot()
+	{
+		AnswersWith("AccountDetailsRequest.json", "{\"@class\":\".AccountDetailsResponse\",\"errors\":\"NOT_CONNECTED\"}");
+		StartGame();
+
+		Assert.False(ExampleHost.RunUntilStartView(60f));
+		Assert.Equal("No Connection!", Assert.IsType<WindowConfirm>(ExampleHost.TopWindow).textHeadline.text);
+
+		// The ping finds no host now: the retry's answer waits out the 5 s check and shows the no-internet alert.
+		Environment.SetEnvironmentVariable("UNITY_PING_HOST", "nohost.invalid");
+		ExampleHost.Tap("ButtonConfirmPressed");
+		Assert.False(ExampleHost.RunUntilStartView(60f));
+		Assert.Equal("No Internet!", Assert.IsType<WindowConfirm>(ExampleHost.TopWindow).textHeadline.text);
+		Assert.Equal(2, Sent("AccountDetailsRequest"));
+	}
+
+	[Fact]
 	public void OlderClientThanTheServersShowsTheUpdateClientWindow()
 	{
 		// The client is 1.3.5 (SWGM.clientVersion); the server asks for 1.4.0.

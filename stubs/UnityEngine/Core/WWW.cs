@@ -68,7 +68,8 @@ namespace UnityEngine
 			catch (Exception) { time = -1; }
 		}
 
-		public bool isDone { get { return true; } }
+		// As in the engine, a ping with no reply is never done.
+		public bool isDone { get { return time >= 0; } }
 		public int time { get; private set; }
 	}
 }
