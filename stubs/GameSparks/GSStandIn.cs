@@ -1,5 +1,6 @@
 // Stand-in for the GameSparks server (used by the GameSparks SDK stand-in): answers each request
-// on a later frame from a JSON answer file, and keeps the JSON of every request sent.
+// 0.1 s of game time later, as a network would, from a JSON answer file, and keeps the JSON of
+// every request sent.
 //
 // Answer folder: AnswersFolder if set, else the environment variable GAMESPARKS_ANSWERS, else the
 // first "stubs/GameSparks/answers" found walking up from the current directory or from
@@ -30,12 +31,13 @@ namespace GameSparks.Core
 		static readonly Queue<Pending> pending = new Queue<Pending>();
 		static Driver driver;
 		static int startFrame;
+		const float Delay = 0.1f;
 
 		class Pending
 		{
 			public string requestClass;
 			public string fileName;
-			public int frame;
+			public float time;
 			public Action<IDictionary<string, object>> answer;
 		}
 
@@ -118,7 +120,7 @@ namespace GameSparks.Core
 					request.fileName = Path.ChangeExtension(request.fileName, shortCode + ".json");
 				}
 			}
-			request.frame = Time.frameCount;
+			request.time = Time.time + Delay;
 			request.answer = answer;
 			pending.Enqueue(request);
 		}
@@ -134,7 +136,7 @@ namespace GameSparks.Core
 					GS.GameSparksAvailable(true);
 				}
 			}
-			while (pending.Count > 0 && pending.Peek().frame < frame)
+			while (pending.Count > 0 && pending.Peek().time <= Time.time)
 			{
 				Pending request = pending.Dequeue();
 				IDictionary<string, object> response = ReadAnswer(request.fileName);
