@@ -49,7 +49,8 @@ public class SWTimerManager : MonoBehaviour
 					registeredTimers.Remove(timer);
 				toDeleteTimers.Clear();
 			}
-			foreach (SWTimer timer in registeredTimers)
+			// A copy: a finished timer's callback may register timers during the loop.
+			foreach (SWTimer timer in registeredTimers.ToArray())
 				timer.UpdateTimerByManager(Time.deltaTime);
 		}
 	}
