@@ -26,6 +26,7 @@ namespace Example
 			case WindowLiveStock w: LiveStock(w); break;
 			case WindowInbox w: Inbox(w); break;
 			case WindowLeaderboards w: Leaderboards(w); break;
+			case WindowSocialResults w: SocialResults(w); break;
 			case WindowFriendDetails w: FriendDetails(w); break;
 			case WindowShop w: Shop(w); break;
 			case WindowFuse w: Fuse(w); break;
@@ -237,6 +238,13 @@ namespace Example
 			Parts.Row(row.background.gameObject);
 			row.spriteFlag.transform.parent = Parts.Make("flag", row.transform).transform;
 			Parts.Button(row.textName.gameObject, row.gameObject, "ButtonUserDetails");
+		}
+
+		/// <summary>Last week's results: the template row (a sliced sprite the row height is measured by) and the Ok button.</summary>
+		static void SocialResults(WindowSocialResults w)
+		{
+			Parts.Row(w.baseLeaderboardElement.gameObject);
+			Parts.Button(Parts.Make("buttonOk", w.transform), w.gameObject, "ButtonOkPressed");
 		}
 
 		/// <summary>

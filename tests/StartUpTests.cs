@@ -79,6 +79,24 @@ public class StartUpTests : GameTest
 	}
 
 	[Fact]
+	public void AFinishedFriendsBoardShowsLastWeeksResultsOverTheStartView()
+	{
+		string account = File.ReadAllText(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"));
+		AnswersWith("AccountDetailsRequest.json", account.Replace("\"scriptData\":{", "\"scriptData\":{\"finishedSLB\":\"SLB_WEEKLY\","));
+		StartGame();
+
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+
+		// The board's three rows (LeaderboardDataRequest), then the start view under it.
+		WindowSocialResults results = Assert.IsType<WindowSocialResults>(ExampleHost.TopWindow);
+		string[] names = results.GetComponentsInChildren<LeaderboardElementController>().Select(e => e.textName.text).ToArray();
+		Assert.Equal(new[] {"Mina", "Vlad", "Jonathan"}, names);
+		ExampleHost.Tap("ButtonOkPressed");
+		StandIn.Run(1f);
+		Assert.Null(ExampleHost.TopWindow);
+	}
+
+	[Fact]
 	public void OlderClientThanTheServersShowsTheUpdateClientWindow()
 	{
 		// The client is 1.3.5 (SWGM.clientVersion); the server asks for 1.4.0.
