@@ -40,8 +40,9 @@ public class GeneralRightInterfaceController : MonoBehaviour {
 		SWHelper.AdjustHorizontalTextSize(textButtonBack, 2.6f, false, false);
 
 
-		((tk2dTextMesh)buttonShop.GetComponentInChildren(typeof(tk2dTextMesh))).text = SWHelper.GetLocalizedString ("Shop").ToUpper();
-		SWHelper.AdjustHorizontalTextSize((tk2dTextMesh)buttonShop.GetComponentInChildren(typeof(tk2dTextMesh)), 3.7f, false, true);
+		tk2dTextMesh tmShop = buttonShop.GetComponentsInChildren<tk2dTextMesh>(true)[0];
+		tmShop.text = SWHelper.GetLocalizedString ("Shop").ToUpper();
+		SWHelper.AdjustHorizontalTextSize(tmShop, 3.7f, false, true);
 
 		if(tmMails != null) {
 			tmMails.text = SWHelper.GetLocalizedString ("Mailbox");
