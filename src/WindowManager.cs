@@ -1189,7 +1189,7 @@ public partial class WindowManager : MonoBehaviour {
 				WindowReward rewardWindow = CreateRewardWindowWithDescription();
 				rewardWindow.InitWithContent(htReward);
 				
-				rewardWindow.textHeadline.text = GetLocalizedPlaceholderExchangedString(title, htPlaceholder);
+				rewardWindow.SetRawHeadline(GetLocalizedPlaceholderExchangedString(title, htPlaceholder));
 				rewardWindow.textDescription.text = GetLocalizedPlaceholderExchangedString(description, htPlaceholder);
 				
 				InsertWindowAsChild(rewardWindow);
@@ -1216,7 +1216,7 @@ public partial class WindowManager : MonoBehaviour {
 				WindowReward rewardWindow = CreateRewardWindowWithDescription();
 				rewardWindow.InitWithContent(htReward);
 				
-				rewardWindow.textHeadline.text = SWHelper.GetLocalizedString(title);
+				rewardWindow.SetRawHeadline(SWHelper.GetLocalizedString(title));
 				rewardWindow.textDescription.text = SWHelper.GetLocalizedPlaceholderExchangedString(description, htPlaceholder);
 				
 				InsertWindowAsChild(rewardWindow,WindowPosition.CenterButUseWindowLocalY);
@@ -1252,7 +1252,7 @@ public partial class WindowManager : MonoBehaviour {
 				rewardWindow.InitWithContent(htReward);
 				
 				if (title != null){
-					rewardWindow.textHeadline.text = SWHelper.GetLocalizedString(title);
+					rewardWindow.SetRawHeadline(SWHelper.GetLocalizedString(title));
 				}
 				
 				string order = null;
