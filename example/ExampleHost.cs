@@ -82,8 +82,8 @@ namespace Example
 		}
 
 		/// <summary>
-		/// Joins arguments into commands: "wait", "tap" and "type" take the next word, "tap" also a
-		/// number after it.
+		/// Joins arguments into commands: "wait", "tap" and "type" take the next word, "tap" and
+		/// "type" also a number after it.
 		/// </summary>
 		public static List<string> ParseCommands(IEnumerable<string> words)
 		{
@@ -93,7 +93,7 @@ namespace Example
 				string word = list[i];
 				if ((word == "wait" || word == "tap" || word == "type") && i + 1 < list.Count) {
 					string command = word + " " + list[++i];
-					if (word == "tap" && i + 1 < list.Count && int.TryParse(list[i + 1], out _)) {
+					if (word != "wait" && i + 1 < list.Count && int.TryParse(list[i + 1], out _)) {
 						command += " " + list[++i];
 					}
 					commands.Add(command);
@@ -133,7 +133,12 @@ namespace Example
 				}
 				return Tap(tapArgs[0], n);
 			case "type":
-				return Type(arg ?? string.Empty);
+				string[] typeArgs = (arg ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				int m = 1;
+				if (typeArgs.Length > 1 && (!int.TryParse(typeArgs[1], out m) || m < 1)) {
+					return "== type: N must be a number from 1\n";
+				}
+				return Type(typeArgs.Length > 0 ? typeArgs[0] : string.Empty, m);
 			case "touch":
 				EasyTouch.SimulateTouch(new Vector2(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f));
 				StandIn.Frame();
@@ -143,7 +148,7 @@ namespace Example
 			case "quit":
 				return null;
 			default:
-				return "== unknown command: " + command + " (wait SECONDS, tap METHOD [N], type TEXT, touch, screen, quit)\n";
+				return "== unknown command: " + command + " (wait SECONDS, tap METHOD [N], type TEXT [N], touch, screen, quit)\n";
 			}
 		}
 
@@ -211,19 +216,22 @@ namespace Example
 			return "== tap " + method + " (object " + Parts.PathOf(target.transform) + ")\n";
 		}
 
-		/// <summary>Types text into the top-most active text input, as a player's keyboard would.</summary>
-		public static string Type(string text)
+		/// <summary>
+		/// Types text into the n-th active text input, top-most first (as a player's keyboard would
+		/// into the field the player chose).
+		/// </summary>
+		public static string Type(string text, int n = 1)
 		{
 			tk2dUITextInput input = UnityEngine.Object.FindObjectsOfType<tk2dUITextInput>()
 				.Where(i => i != null && i.gameObject.activeInHierarchy)
 				.OrderBy(i => i.transform.position.z)
-				.FirstOrDefault();
+				.ElementAtOrDefault(n - 1);
 			if (input == null) {
-				return "== type: no text input on screen\n";
+				return "== type: no text input " + n + " on screen\n";
 			}
 			input.Text = text;
 			StandIn.Frame();
-			return "== type " + text + " (input " + Parts.PathOf(input.transform) + ")\n";
+			return "== type " + text + (n > 1 ? " " + n : "") + " (input " + Parts.PathOf(input.transform) + ")\n";
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Example
 	/// <summary>
 	/// The start: loads the start-up scene and runs frames. Commands come from the arguments or,
 	/// when there are none and input is redirected, from standard input:
-	///   wait SECONDS | tap METHOD [N] | type TEXT | touch | screen | quit
+	///   wait SECONDS | tap METHOD [N] | type TEXT [N] | touch | screen | quit
 	/// The game first runs until the start scene shows its start view (or the flow waits on a
 	/// window for the player); then the commands run in order. With no commands the screen is
 	/// printed then.

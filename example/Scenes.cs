@@ -385,7 +385,7 @@ namespace Example
 			fsm.AddTransition("OpenLoginWindow", "GameSparks: Login Successful", requests[0]);
 			fsm.AddTransition("OpenLoginWindow", "GameSparks: Registration Successful", requests[0]);
 			fsm.AddTransition("GameSparks_DeviceAuth", "GameSparks: DeviceAuth Succesful", requests[0]);
-			fsm.AddGlobalTransition("GameSparks: NotAuthorized", "GameSparks_DeviceAuth");
+			fsm.AddGlobalTransition("GameSparks: NotAuthorized", "LoginDataIsAvailable");
 
 			// The data requests, one after the other.
 			for (int i = 0; i + 1 < requests.Length; i++) {

@@ -27,6 +27,7 @@ namespace Example
 			case WindowInbox w: Inbox(w); break;
 			case WindowLeaderboards w: Leaderboards(w); break;
 			case WindowSocialResults w: SocialResults(w); break;
+			case WindowLogin w: Login(w); break;
 			case WindowFriendDetails w: FriendDetails(w); break;
 			case WindowShop w: Shop(w); break;
 			case WindowFuse w: Fuse(w); break;
@@ -245,6 +246,14 @@ namespace Example
 		{
 			Parts.Row(w.baseLeaderboardElement.gameObject);
 			Parts.Button(Parts.Make("buttonOk", w.transform), w.gameObject, "ButtonOkPressed");
+		}
+
+		/// <summary>Registration and login: the password fields, Continue sending the fields, the switch changing the mode.</summary>
+		static void Login(WindowLogin w)
+		{
+			w.tiPassword.isPasswordField = w.tiReenterPassword.isPasswordField = true;
+			Wire(w, "buttonContinue", w, "ButtonContinue");
+			Wire(w, "buttonSwitchRegisterLogin", w, "ButtonSwitchRegisterLogin");
 		}
 
 		/// <summary>

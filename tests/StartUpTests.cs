@@ -79,6 +79,34 @@ public class StartUpTests : GameTest
 	}
 
 	[Fact]
+	public void NotAuthorizedOpensTheLoginWindowWhereRegisteringReachesTheStartView()
+	{
+		string folder = AnswersWith("AccountDetailsRequest.json",
+			"{\"@class\":\".AccountDetailsResponse\",\"error\":{\"authentication\":\"NOTAUTHORIZED\"}}");
+		StartGame();
+
+		Assert.False(ExampleHost.RunUntilStartView(60f));
+		Assert.IsType<WindowLogin>(ExampleHost.TopWindow);
+
+		// Name, password and its repeat: a password under 4 characters is refused, nothing is sent.
+		ExampleHost.Type("mina");
+		ExampleHost.Type("abc", 2);
+		ExampleHost.Type("abc", 3);
+		ExampleHost.Tap("ButtonContinue");
+		Assert.Equal("Password too short", Assert.IsType<WindowAlert>(ExampleHost.TopWindow).textHeadline.text);
+		Assert.Equal(0, Sent("RegistrationRequest"));
+
+		// Registered, the player is signed in and the server answers the account again.
+		File.Copy(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"), Path.Combine(folder, "AccountDetailsRequest.json"), true);
+		ExampleHost.Tap("ButtonConfirmPressed");
+		ExampleHost.Type("secret", 2);
+		ExampleHost.Type("secret", 3);
+		ExampleHost.Tap("ButtonContinue");
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+		Assert.Contains(GSStandIn.SentRequests, r => r.Contains("RegistrationRequest") && r.Contains("\"userName\":\"mina\"") && r.Contains("\"password\":\"secret\""));
+	}
+
+	[Fact]
 	public void AFinishedFriendsBoardShowsLastWeeksResultsOverTheStartView()
 	{
 		string account = File.ReadAllText(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"));
