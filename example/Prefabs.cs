@@ -80,6 +80,8 @@ namespace Example
 			StandIn.RegisterPrefab("Prefabs/Misc/TextFont1", () => Text("TextFont1"));
 			StandIn.RegisterPrefab("Prefabs/Misc/TextFont2", () => Text("TextFont2"));
 			StandIn.RegisterPrefab("Prefabs/Interface/TutorialManager", TutorialManagerPrefab);
+			StandIn.RegisterPrefab("Prefabs/Interface/PopUpMapLocation", () => MapPopUp<PopUpMapLocation>("buttonClaim", "OnButtonClaimPressed"));
+			StandIn.RegisterPrefab("Prefabs/Interface/PopUpMapCinema", () => MapPopUp<PopUpMapCinema>("buttonWatch", "ButtonWatchPressed"));
 			// The buttons that a window (and a tutorial step's window) adds from data.
 			foreach (string name in new[] {"ButtonTextLarge", "ButtonTextMedium", "ButtonTextSmall", "ButtonRun", "ButtonFacebookLogin"}) {
 				string n = name;
@@ -148,6 +150,24 @@ namespace Example
 			Parts.Under(tm, tm.goWindow.transform, "backgroundWindow", "textWindowDescription", "textWindowIndicator",
 				"goTutor1", "goTutor2");
 			Parts.Under(tm, tm.goExplanationWindow.transform, "textExplanationWindowDescription");
+			return go;
+		}
+
+		/// <summary>
+		/// A map pop-up: the close area (a collider stretched over the screen) and the close button
+		/// close it, its action button (a location's claim, the cinema's watch) sends method; the
+		/// cinema's next reward sits on a row of its own.
+		/// </summary>
+		static GameObject MapPopUp<T>(string button, string method) where T : PopUp
+		{
+			GameObject go = One<T>(typeof(T).Name);
+			T popUp = go.GetComponent<T>();
+			Parts.Button(popUp._CloseArea.gameObject, go, "OnCloseCallback");
+			Parts.Button(popUp._closeButtonX.gameObject, go, "OnCloseCallback");
+			Parts.Button(popUp, button, go, method);
+			if (popUp is PopUpMapCinema cinema) {
+				Parts.Under(cinema, Parts.Make("nextRewardRow", go.transform).transform, "nextReward", "textNextReward");
+			}
 			return go;
 		}
 

@@ -148,6 +148,7 @@ namespace Example
 			// scene started on its own, then removes itself.
 			WindowManagerObject();
 			Parts.Make("ResourceHolder").AddComponent<ResourceHolder>();
+			Parts.Make("AdvertizingManager").AddComponent<AdvertizingManager>();
 
 			GameObject go = Parts.Make("StartSceneController", null, false);
 			StartSceneController ssc = go.AddComponent<StartSceneController>();
@@ -240,8 +241,9 @@ namespace Example
 
 			MapLocationElement location = map.baseLocationElement;
 			location.mapController = map;
-			Parts.Collider(location.gameObject);
-			Parts.Collider(location.colliderLocation.gameObject);
+			// The location and its touch area open its pop-up.
+			Parts.Button(location.gameObject, location.gameObject, "OnButtonInfoPressed");
+			Parts.Button(location.colliderLocation.gameObject, location.gameObject, "OnButtonInfoPressed");
 			location.slicedBackground.GetComponent<Renderer>().localBounds = new Bounds(Vector3.zero, new Vector3(5f, 1f, 0f));
 
 			Transform hud = map.goHUD.transform;

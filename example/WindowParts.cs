@@ -33,6 +33,10 @@ namespace Example
 			case WindowLevelUpOverview w: LevelUpOverview(w); break;
 			case WindowInviteFacebookFriends w: InviteFacebookFriends(w); break;
 			case WindowActiveMissions w: ActiveMissions(w); break;
+			case WindowActiveEvents w: ActiveEvents(w); break;
+			case WindowDailyLeagueFinishedContest w: FinishedContest(w); break;
+			case WindowFacebookLogin w: FacebookLogin(w); break;
+			case WindowWatchRewardedVideo w: WatchRewardedVideo(w); break;
 			}
 			Common(window);
 		}
@@ -179,6 +183,7 @@ namespace Example
 			PetCardController pet = Parts.Own<PetCardController>(w, "baseCardPet", content);
 			Toggle(pet.buttonSelect, pet, "ButtonSelectCallback");
 			Parts.Under(pet, pet.goCounter.transform, "textCounter");
+			Parts.Under(pet, Parts.Make("stars", pet.transform).transform, "spriteStar");
 			Parts.Button(pet.spritePortrait.gameObject, pet.gameObject, "ButtonOpenPetDetailsCallback");
 
 			string[] tabs = {"Tab1", "Tab2", "Tab3"};
@@ -306,6 +311,7 @@ namespace Example
 			PetCardController pet = Parts.Own<PetCardController>(w, "baseCardPet", select);
 			Toggle(pet.buttonSelect, pet, "ButtonSelectCallback");
 			Parts.Under(pet, pet.goCounter.transform, "textCounter");
+			Parts.Under(pet, Parts.Make("stars", pet.transform).transform, "spriteStar");
 			Parts.Under(w, select, "textSideCardDescription", "goSideButtons", "textHint");
 			GameObject back = Parts.Make("buttonBack", select);
 			Parts.Under(w, back.transform, "textButtonBack");
@@ -356,9 +362,23 @@ namespace Example
 			Parts.Own<RewardElementController>(w.facebookBadge, "baseReward", w.facebookBadge.transform);
 		}
 
+		/// <summary>The rewarded video: WATCH, and the next reward on a row of its own.</summary>
+		static void WatchRewardedVideo(WindowWatchRewardedVideo w)
+		{
+			Wire(w, "buttonConfirm", w, "ButtonWatchPressed");
+			Parts.Under(w, Parts.Make("nextRewardRow", w.transform).transform, "nextReward", "textNextReward");
+		}
+
+		/// <summary>The Facebook login: its badge's reward row is whole.</summary>
+		static void FacebookLogin(WindowFacebookLogin w)
+		{
+			Parts.Own<RewardElementController>(w.badgeController, "baseReward", w.badgeController.transform);
+		}
+
 		/// <summary>
 		/// The missions: the daily mission's row and the template row of the other missions (each
-		/// with its stars, its rewards, its timer and its claim button), in the scrolled list.
+		/// with its stars, its rewards and its timer; the other missions' with a claim button), in
+		/// the scrolled list.
 		/// </summary>
 		static void ActiveMissions(WindowActiveMissions w)
 		{
@@ -372,6 +392,34 @@ namespace Example
 				Parts.Label(row.goNewMission);
 				Wire(row, "buttonClaim", row, "ButtonClaimTouched");
 			}
+			// The daily mission's row has no claim button: the game neither labels nor uses one there.
+			Parts.Unset(w.dailyMissionController, "buttonClaim");
+		}
+
+		/// <summary>
+		/// The events: three tabs, each event's description under its tab's content, no banner
+		/// until one is loaded, and the template event button in a container of its own (the
+		/// window clears that container's buttons).
+		/// </summary>
+		static void ActiveEvents(WindowActiveEvents w)
+		{
+			for (int i = 1; i <= 3; i++) {
+				Wire(w, "buttonTab" + i, w, "TabButton" + i + "Pressed");
+				Parts.Under(w, Parts.Obj(w, "Content" + i).transform, "textDescription" + i);
+				Parts.Unset(w, "spriteImage" + i);
+			}
+			Parts.Under(w, Parts.Make("EventButtons", w.transform).transform, "baseEventButton");
+			Wire(w, "baseEventButton", w, "ButtonEventPressed");
+		}
+
+		/// <summary>
+		/// A finished contest: the race's scene with its scrolling background, and the curtain that
+		/// holds the loading text and bar until the race starts.
+		/// </summary>
+		static void FinishedContest(WindowDailyLeagueFinishedContest w)
+		{
+			Parts.Under(w, w.goCurtain.transform, "textGettingResult", "progressBar");
+			Parts.Make("Parallax", w.goScene.transform).AddComponent<CustomParallaxController>();
 		}
 	}
 }
