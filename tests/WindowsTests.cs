@@ -6,8 +6,9 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-// The start view's windows: what the shop and the inbox do with the player's taps, against the
-// answers of the GameSparks server stand-in (40 skulls, a heart from Mina in the inbox).
+// The start view's windows: what the shop, the inbox, the events and the map do with the player's
+// taps, against the answers of the GameSparks server stand-in (12,500 coins, 40 skulls, a heart
+// from Mina in the inbox, an event to join, 500 coins to claim in the Black Forest, a video to watch).
 public class WindowsTests : GameTest
 {
 	// Taps the buy button of the shop entry for that store item.
@@ -69,5 +70,66 @@ public class WindowsTests : GameTest
 		Assert.Equal(1, Sent("\"eventKey\":\"EVT_CLAIMMSG\""));
 		Assert.Equal(6, SWUserData.shared.Hearts);
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<MessageElementController>(), m => m.gameObject.activeInHierarchy);
+	}
+	[Fact]
+	public void JoiningTheEventInTheEventsWindowSendsTheJoinAndShowsJoined()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonOpenMissionOverviewWindow");
+		StandIn.Run(1f);
+		ExampleHost.Tap("ButtonCallback_OpenActiveEvents");
+		StandIn.Run(2f);
+		WindowActiveEvents events = Assert.IsType<WindowActiveEvents>(ExampleHost.TopWindow);
+		Assert.Equal("Full Moon", events.buttonTab1.GetComponentInChildren<tk2dTextMesh>().text);
+		Assert.Equal("Bat Race", events.buttonTab2.GetComponentInChildren<tk2dTextMesh>().text);
+
+		ExampleHost.Tap("ButtonEventPressed");
+		StandIn.Run(2f);
+
+		Assert.Equal(1, Sent("\"eventKey\":\"EVT_JOINEVENT\""));
+		tk2dUIItem join = events.GetComponentsInChildren<tk2dUIItem>().Single(i => i.name == "buttonJoin");
+		Assert.Equal("Joined", join.GetComponentInChildren<tk2dTextMesh>().text);
+	}
+
+	[Fact]
+	public void ClaimingAMapLocationSendsTheClaimCreditsTheCoinsAndClosesThePopUp()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonOpenMissionOverviewWindow");
+		StandIn.Run(1f);
+		ExampleHost.Tap("ButtonCallback_OpenMap");
+		StandIn.Run(2f);
+		// The second location, the Black Forest.
+		ExampleHost.Tap("OnButtonInfoPressed", 2);
+		StandIn.Run(1f);
+		Assert.Equal("Black Forest", UnityEngine.Object.FindObjectOfType<PopUpMapLocation>().textHeadline.text);
+
+		ExampleHost.Tap("OnButtonClaimPressed");
+		StandIn.Run(2f);
+
+		Assert.Equal(1, Sent("\"eventKey\":\"EVT_PROCMAPACTION\""));
+		Assert.Equal(13000, SWUserData.shared.Coins);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpMapLocation>());
+	}
+
+	[Fact]
+	public void WatchingTheRewardedVideoInTheShopPlaysItAndCreditsItsReward()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonOpenCoinShop");
+		StandIn.Run(1f);
+		ExampleHost.Tap("Tab3Pressed");
+		StandIn.Run(1f);
+		// The video entry is the extras' entry without a store item.
+		BuyInShop(null);
+		Assert.IsType<WindowWatchRewardedVideo>(ExampleHost.TopWindow);
+
+		ExampleHost.Tap("ButtonWatchPressed");
+		StandIn.Run(2f);
+
+		// The advert of the EVT_GETRVCINEMA answer plays to its end, then its completion event is sent.
+		Assert.Equal(1, Sent("\"eventKey\":\"EVT_GETRVCINEMA\""));
+		Assert.Equal(1, Sent("\"eventKey\":\"EVT_RVCOMPLETED\""));
+		Assert.Equal(12750, SWUserData.shared.Coins);
 	}
 }
