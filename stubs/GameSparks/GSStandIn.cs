@@ -5,9 +5,11 @@
 // first "stubs/GameSparks/answers" found walking up from the current directory or from
 // AppContext.BaseDirectory.
 // Answer file: "<eventKey>.json" for a ".LogEventRequest", else the request's "@class" without the
-// leading dot (e.g. "AccountDetailsRequest.json"); a request with a shortCode takes
-// "<name>.<shortCode>.json" where there is one. "{answers}" in a file stands for the folder. Its
-// content is the response object as the server sends it; an "error" key makes it an error answer.
+// leading dot (e.g. "AccountDetailsRequest.json"); a request with a shortCode (or a
+// leaderboardShortCode) takes "<name>.<shortCode>.json" where there is one. "{answers}" in a file
+// stands for the folder. Its content is the response object as the server sends it; an "error" key
+// makes it an error answer. An "@push" list in it is taken out of the answer: its messages (each
+// as the server pushes it, with its "@class") go to GSMessageHandler, one a frame, after the answer.
 // No file: {"error":{"stand-in":"no answer file"}}. JSON becomes Dictionary<string, object>,
 // List<object>, double, bool and string.
 using System;
@@ -17,6 +19,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.Json;
+using GameSparks.Api.Messages;
 using UnityEngine;
 
 namespace GameSparks.Core
@@ -28,6 +31,7 @@ namespace GameSparks.Core
 
 		static string answersFolder;
 		static readonly Queue<Pending> pending = new Queue<Pending>();
+		static readonly Queue<IDictionary<string, object>> pushed = new Queue<IDictionary<string, object>>();
 		static Driver driver;
 		static int startFrame;
 
@@ -72,6 +76,7 @@ namespace GameSparks.Core
 		public static void Reset()
 		{
 			pending.Clear();
+			pushed.Clear();
 			SentRequests.Clear();
 			if (driver != null)
 			{
@@ -83,7 +88,7 @@ namespace GameSparks.Core
 			GS.GSPlatform = null;
 			GS.GameSparksAvailable = null;
 			GS.GameSparksAuthenticated = null;
-			GameSparks.Api.Messages.GSMessageHandler._AllMessages = null;
+			GSMessageHandler._AllMessages = null;
 		}
 
 		/// <summary>Starts the server stand-in; GS becomes available on a later frame.</summary>
@@ -113,7 +118,7 @@ namespace GameSparks.Core
 			{
 				string name = request.requestClass ?? "";
 				request.fileName = (name.StartsWith(".") ? name.Substring(1) : name) + ".json";
-				if (data.TryGetValue("shortCode", out object shortCode) && File.Exists(Path.Combine(AnswersFolder ?? "", Path.ChangeExtension(request.fileName, shortCode + ".json"))))
+				if ((data.TryGetValue("shortCode", out object shortCode) || data.TryGetValue("leaderboardShortCode", out shortCode)) && File.Exists(Path.Combine(AnswersFolder ?? "", Path.ChangeExtension(request.fileName, shortCode + ".json"))))
 				{
 					request.fileName = Path.ChangeExtension(request.fileName, shortCode + ".json");
 				}
@@ -134,10 +139,27 @@ namespace GameSparks.Core
 					GS.GameSparksAvailable(true);
 				}
 			}
+			if (pushed.Count > 0)
+			{
+				GSMessage message = new GSMessage();
+				message.JSONData = pushed.Dequeue();
+				if (GSMessageHandler._AllMessages != null)
+				{
+					GSMessageHandler._AllMessages(message);
+				}
+			}
 			while (pending.Count > 0 && pending.Peek().frame < frame)
 			{
 				Pending request = pending.Dequeue();
 				IDictionary<string, object> response = ReadAnswer(request.fileName);
+				if (response.TryGetValue("@push", out object push))
+				{
+					response.Remove("@push");
+					foreach (object message in (List<object>)push)
+					{
+						pushed.Enqueue((IDictionary<string, object>)message);
+					}
+				}
 				if (request.requestClass == ".DeviceAuthenticationRequest" && !response.ContainsKey("error"))
 				{
 					GS.Authenticated = true;

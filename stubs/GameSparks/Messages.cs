@@ -1,5 +1,5 @@
 // Stand-in for the GameSparks SDK (GameSparks.Api.Messages): the messages the server pushes. The
-// stand-in server pushes none.
+// stand-in server pushes those of an answer's "@push" list (see GSStandIn).
 using System;
 using GameSparks.Core;
 
