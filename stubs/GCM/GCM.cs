@@ -1,10 +1,11 @@
-// Stand-in for the Google Cloud Messaging plug-in for Unity (GCM): calls are accepted; the device never registers and no message arrives.
+// Stand-in for the Google Cloud Messaging plug-in for Unity (GCM): Register answers at once through the registered callback with a registration id of its own making; no message arrives. Whether the id is registered on the game's server is kept in PlayerPrefs, as on the device.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class GCM
 {
-	static bool registeredOnServer;
+	static Action<string> registeredCallback;
 
 	public static void Initialize()
 	{
@@ -28,10 +29,15 @@ public static class GCM
 
 	public static void SetRegisteredCallback(Action<string> callback)
 	{
+		registeredCallback = callback;
 	}
 
 	public static void Register(params string[] senderIds)
 	{
+		if (registeredCallback != null)
+		{
+			registeredCallback("gcm-standin-" + Guid.NewGuid().ToString("N"));
+		}
 	}
 
 	public static void Unregister()
@@ -45,11 +51,11 @@ public static class GCM
 
 	public static bool IsRegisteredOnServer()
 	{
-		return registeredOnServer;
+		return PlayerPrefs.GetInt("GCM registered on server", 0) == 1;
 	}
 
 	public static void SetRegisteredOnServer(bool isRegistered)
 	{
-		registeredOnServer = isRegistered;
+		PlayerPrefs.SetInt("GCM registered on server", isRegistered ? 1 : 0);
 	}
 }
