@@ -87,6 +87,7 @@ namespace Example
 			}
 			StandIn.RegisterPrefab("Prefabs/Pets/Misc/PetShadow", () => One<tk2dSprite>("PetShadow"));
 			StandIn.RegisterPrefab(MasterAudioWrapperPath, () => One<MasterAudioWrapper>("MasterAudioWrapper"));
+			StandIn.RegisterPrefab("NosferatuSettings", ProjectSettings);
 
 			// The window manager's windows.
 			foreach (KeyValuePair<string, string> entry in WindowFields) {
@@ -131,6 +132,14 @@ namespace Example
 		static GameObject Text(string name)
 		{
 			return One<tk2dTextMesh>(name);
+		}
+
+		/// <summary>The project's settings asset (a Resources asset, not a prefab): tracking on, every other value at its default.</summary>
+		static SWProjectSettings ProjectSettings()
+		{
+			SWProjectSettings settings = ScriptableObject.CreateInstance<SWProjectSettings>();
+			Parts.Set(settings, "_enableTracking", true);
+			return settings;
 		}
 
 		/// <summary>

@@ -1,4 +1,7 @@
-// Stand-in for the GameAnalytics SDK for Unity (GA, GA.API.Design/Business, GA.SettingsGA): calls are accepted; nothing is sent.
+// Stand-in for the GameAnalytics SDK for Unity (GA, GA.API.Design/Business, GA.SettingsGA): nothing is sent; each event is written to the log, one line: design or business, name, value.
+using System.Globalization;
+using UnityEngine;
+
 public class GA
 {
 	public static GA_API API = new GA_API();
@@ -17,10 +20,12 @@ public class GA_Design
 {
 	public void NewEvent(string eventName)
 	{
+		Debug.Log("GameAnalytics: design " + eventName);
 	}
 
 	public void NewEvent(string eventName, float eventValue)
 	{
+		Debug.Log("GameAnalytics: design " + eventName + " " + eventValue.ToString(CultureInfo.InvariantCulture));
 	}
 }
 
@@ -28,6 +33,7 @@ public class GA_Business
 {
 	public void NewEvent(string eventName, string currency, int amount)
 	{
+		Debug.Log("GameAnalytics: business " + eventName + " " + amount + " " + currency);
 	}
 }
 

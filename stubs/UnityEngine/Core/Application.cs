@@ -112,14 +112,15 @@ namespace UnityEngine
 		}
 	}
 
-	// The host's prefab builders: each is built once, as an asset (no lifecycle), and then cloned.
+	// The host's prefab builders: each is built once, as an asset (no lifecycle), and then cloned. A
+	// builder may also give another asset, such as a ScriptableObject.
 	internal static class Assets
 	{
-		static readonly Dictionary<string, Func<GameObject>> builders = new Dictionary<string, Func<GameObject>>();
-		static readonly Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
+		static readonly Dictionary<string, Func<Object>> builders = new Dictionary<string, Func<Object>>();
+		static readonly Dictionary<string, Object> built = new Dictionary<string, Object>();
 		static readonly Dictionary<string, TextAsset> texts = new Dictionary<string, TextAsset>();
 
-		internal static void Register(string path, Func<GameObject> build)
+		internal static void Register(string path, Func<Object> build)
 		{
 			builders[path] = build;
 			built.Remove(path);
@@ -138,10 +139,10 @@ namespace UnityEngine
 			return builders.Keys.FirstOrDefault(k => string.Equals(Path.GetFileNameWithoutExtension(k), shortName, StringComparison.OrdinalIgnoreCase));
 		}
 
-		internal static GameObject Prefab(string path)
+		internal static Object Prefab(string path)
 		{
 			if (path == null || !builders.ContainsKey(path)) return null;
-			if (built.TryGetValue(path, out GameObject go) && go != null) return go;
+			if (built.TryGetValue(path, out Object go) && go != null) return go;
 			Runtime.buildingAsset++;
 			Runtime.BeginDefer();
 			try { go = builders[path](); }
@@ -158,11 +159,11 @@ namespace UnityEngine
 		// An asset of the asked type: the prefab (or a component on it), or for textures a blank one.
 		internal static Object Load(string name, Type type)
 		{
-			GameObject prefab = Prefab(Match(name));
+			Object prefab = Prefab(Match(name));
 			if (prefab != null)
 			{
 				if (type.IsInstanceOfType(prefab)) return prefab;
-				if (typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
+				if (prefab is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
 			}
 			if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(name) };
 			return null;
@@ -197,11 +198,11 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			GameObject prefab = Assets.Prefab(path);
+			Object prefab = Assets.Prefab(path);
 			if (prefab != null)
 			{
 				if (systemTypeInstance.IsInstanceOfType(prefab)) return prefab;
-				if (typeof(Component).IsAssignableFrom(systemTypeInstance)) return prefab.GetComponent(systemTypeInstance);
+				if (prefab is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
 			}
 			if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return Assets.Text(path);
 			return null;

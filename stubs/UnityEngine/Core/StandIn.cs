@@ -12,8 +12,9 @@ namespace UnityEngine
 		// The scene of that name is built by this action (Application.LoadLevel and LoadScene run it).
 		public static void RegisterScene(string name, Action build) { Scenes.Register(name, build); }
 
-		// Resources.Load(path) and asset bundle loads give the GameObject this builds (built once, as an asset).
-		public static void RegisterPrefab(string path, Func<GameObject> build) { Assets.Register(path, build); }
+		// Resources.Load(path) and asset bundle loads give the GameObject (or other asset, such as a ScriptableObject)
+		// this builds (built once, as an asset).
+		public static void RegisterPrefab(string path, Func<Object> build) { Assets.Register(path, build); }
 
 		// persistentDataPath, temporaryCachePath, dataPath and PlayerPrefs live under it; a fresh temp dir by default.
 		public static string DataFolder
