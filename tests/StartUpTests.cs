@@ -94,7 +94,7 @@ public class StartUpTests : GameTest
 		ExampleHost.Type("abc", 3);
 		ExampleHost.Tap("ButtonContinue");
 		Assert.Equal("Password too short", Assert.IsType<WindowAlert>(ExampleHost.TopWindow).textHeadline.text);
-		Assert.Equal(0, Sent("RegistrationRequest"));
+		Assert.Equal(0, Sent("\".RegistrationRequest\""));
 
 		// Registered, the player is signed in and the server answers the account again.
 		File.Copy(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"), Path.Combine(folder, "AccountDetailsRequest.json"), true);
@@ -103,7 +103,7 @@ public class StartUpTests : GameTest
 		ExampleHost.Type("secret", 3);
 		ExampleHost.Tap("ButtonContinue");
 		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
-		Assert.Contains(GSStandIn.SentRequests, r => r.Contains("RegistrationRequest") && r.Contains("\"userName\":\"mina\"") && r.Contains("\"password\":\"secret\""));
+		Assert.Contains(GSStandIn.SentRequests, r => r.Contains("\".RegistrationRequest\"") && r.Contains("\"userName\":\"mina\"") && r.Contains("\"password\":\"secret\""));
 	}
 
 	[Fact]
