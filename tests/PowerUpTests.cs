@@ -1,0 +1,58 @@
+using System.IO;
+using System.Linq;
+using Example;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// The store view's power-up store: an extra (the magnet buff, 10 skulls) bought with skulls, and
+// its timer from the answer's active buffs.
+public class PowerUpTests : GameTest
+{
+	// The store view's Extras tab, and its magnet buff row.
+	static BuffElementController OpenExtras()
+	{
+		ExampleHost.Tap("ButtonGoToStoreView");
+		StandIn.Run(1f);
+		ExampleHost.Tap("ButtonRider3Touched");
+		StandIn.Run(1f);
+		return Object.FindObjectsOfType<BuffElementController>().Single(b => b.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void BuyingTheBuffWithSkullsTakesThemAndStartsItsTimer()
+	{
+		StartAtTheStartView();
+		Assert.False(OpenExtras().goCounter.activeSelf);
+
+		ExampleHost.Tap("ButtonBuyTouched");
+		StandIn.Run(2f);
+
+		// BuyVirtualGoodsRequest.BUFF_MAGNET: 30 skulls left and the buff active for an hour.
+		Assert.Equal(1, Sent("\"shortCode\":\"BUFF_MAGNET\""));
+		Assert.Equal(30, SWUserData.shared.Skulls);
+		BuffElementController buff = Object.FindObjectsOfType<BuffElementController>().Single(b => b.gameObject.activeInHierarchy);
+		Assert.True(buff.goCounter.activeSelf);
+		Assert.StartsWith("59:5", buff.textCounter.text);
+		Assert.False(buff.buttonPurchase.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TooFewSkullsForTheBuffShowTheAlertAndBuyNothing()
+	{
+		string account = File.ReadAllText(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"));
+		Assert.Contains("\"currency2\":40", account);
+		AnswersWith("AccountDetailsRequest.json", account.Replace("\"currency2\":40", "\"currency2\":5"));
+		StartAtTheStartView();
+		BuffElementController buff = OpenExtras();
+
+		ExampleHost.Tap("ButtonBuyTouched");
+		StandIn.Run(1f);
+
+		WindowConfirm alert = Assert.IsType<WindowConfirm>(ExampleHost.TopWindow);
+		Assert.Equal("You don't have enough skulls.", alert.textDescription.text);
+		Assert.Equal(0, Sent("BuyVirtualGoodsRequest"));
+		Assert.Equal(5, SWUserData.shared.Skulls);
+		Assert.False(buff.goCounter.activeSelf);
+	}
+}
