@@ -35,7 +35,7 @@ public class SocialTests : GameTest
 	[Fact]
 	public void MyPositionOnABoardWithoutTheUsersEntryShowsTheNoEntryText()
 	{
-		AnswersWith("AroundMeLeaderboardRequest.json",
+		AnswersWith("AroundMeLeaderboardRequest.LB_WORLD.json",
 			"{\"@class\":\".AroundMeLeaderboardResponse\",\"error\":{\"leaderboardShortCode\":\"NO_ENTRY\"}}");
 		StartAtTheStartView();
 		ExampleHost.Tap("OpenLeaderboardsWindow");
