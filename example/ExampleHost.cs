@@ -227,7 +227,7 @@ namespace Example
 		}
 
 		/// <summary>
-		/// The renderer's stand-in: the open windows and every visible text.
+		/// The renderer's stand-in: the open windows and every visible text and model.
 		/// </summary>
 		public static string Screen()
 		{
@@ -268,7 +268,7 @@ namespace Example
 			return sb.ToString();
 		}
 
-		/// <summary>The visible texts under t, in hierarchy order.</summary>
+		/// <summary>The visible texts and models (Spine skeletons, by their data's name) under t, in hierarchy order.</summary>
 		static void AppendTexts(StringBuilder sb, Transform t)
 		{
 			if (!t.gameObject.activeInHierarchy) {
@@ -277,6 +277,10 @@ namespace Example
 			tk2dTextMesh text = t.GetComponent<tk2dTextMesh>();
 			if (text != null && !string.IsNullOrEmpty(text.text)) {
 				sb.Append("  ").Append(Parts.PathOf(t)).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
+			}
+			SkeletonAnimation model = t.GetComponent<SkeletonAnimation>();
+			if (model != null && !string.IsNullOrEmpty(model.skeletonDataAsset.name)) {
+				sb.Append("  ").Append(Parts.PathOf(t)).Append(": model ").Append(model.skeletonDataAsset.name).Append('\n');
 			}
 			for (int i = 0; i < t.childCount; i++) {
 				AppendTexts(sb, t.GetChild(i));

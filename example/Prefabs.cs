@@ -105,7 +105,7 @@ namespace Example
 			StandIn.RegisterPrefab("MapAsset", MapAsset);
 			foreach (string name in Characters) {
 				string n = name;
-				StandIn.RegisterPrefab(n, () => One<SkeletonAnimation>(n));
+				StandIn.RegisterPrefab(n, () => Model(One<SkeletonAnimation>(n).GetComponent<SkeletonAnimation>(), n));
 			}
 			foreach (string name in Mounts) {
 				string n = name;
@@ -131,6 +131,13 @@ namespace Example
 		static GameObject Text(string name)
 		{
 			return One<tk2dTextMesh>(name);
+		}
+
+		/// <summary>A Spine model: its skeleton data named after the art it shows.</summary>
+		static GameObject Model(SkeletonAnimation skeleton, string name)
+		{
+			skeleton.skeletonDataAsset.name = name;
+			return skeleton.gameObject;
 		}
 
 		/// <summary>
@@ -204,6 +211,7 @@ namespace Example
 			Parts.Unset(mount, "pc");
 			// The shield the player wears on it, at its natural size.
 			mount.scaleShield = Vector3.one;
+			Model(mount.skeletonMount, name);
 			return go;
 		}
 
@@ -215,7 +223,7 @@ namespace Example
 			if (type == PetType.RunningPet) {
 				go.AddComponent<CharacterController>();
 			}
-			Parts.Make("Skeleton", go.transform).AddComponent<SkeletonAnimation>();
+			Model(Parts.Make("Skeleton", go.transform).AddComponent<SkeletonAnimation>(), name);
 			return go;
 		}
 

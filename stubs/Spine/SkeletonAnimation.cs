@@ -2,8 +2,8 @@
 using Spine;
 using UnityEngine;
 
-/// <summary>The skeleton data that a SkeletonRenderer shows; shared by clones, as an asset is.</summary>
-public class SkeletonDataAsset
+/// <summary>The skeleton data that a SkeletonRenderer shows; an asset, so shared by clones.</summary>
+public class SkeletonDataAsset : ScriptableObject
 {
 	private readonly SkeletonData skeletonData = new SkeletonData();
 
