@@ -71,7 +71,7 @@ namespace Example
 		public static readonly string[] Characters = {"CharNosferatu", "CharVampiress"};
 		public static readonly string[] Mounts = {"MountBat", "MountWolf"};
 		public static readonly string[] FlyingPets = {"PetRaven"};
-		public static readonly string[] RunningPets = {"PetPug"};
+		public static readonly string[] RunningPets = {"PetPug", "PetRat"};
 
 		public static void Register()
 		{
@@ -269,7 +269,8 @@ namespace Example
 		/// <summary>
 		/// The results window's parts: the rows that Init hides or clears as a whole (the treasure
 		/// row, the mount's level bar, each pet's stars), the labels of the advantage hints, and the
-		/// buttons whose methods are not named after them (Back is ButtonOkPressed).
+		/// buttons whose methods are not named after them (Back is ButtonOkPressed), the share button
+		/// with its label.
 		/// </summary>
 		static void ResultsWindowParts(WindowResults results)
 		{
@@ -290,6 +291,9 @@ namespace Example
 			Parts.Button(results.buttonBuyCoins.gameObject, go, "ButtonOpenShop");
 			Parts.Under(results, results.buttonBuyCoins.transform, "textBuyCoins");
 			Parts.Under(results, results.buttonAgain.transform, "textHearts");
+			GameObject share = Parts.Make("buttonShare", go.transform);
+			Parts.Under(results, share.transform, "textButtonShare");
+			Parts.Button(share, go, "ButtonSharePressed");
 		}
 	}
 }

@@ -190,7 +190,7 @@ namespace Example
 			Parts.Own<LeaderboardController>(ssc, "leaderboard", ssc.goFriendLeaderboard.transform);
 			Parts.Under(ssc, ssc.goFriendLeaderboard.transform, "pbFriendpoints",
 				"textFriendpointsTitle", "textFriendpointsCount", "textButtonLeaderboards", "tmTimeSLB");
-			Parts.Own<DailyLeagueFinishedController>(ssc, "dailyLeagueFinishedContestController", ssc.goDailyLeague.transform);
+			ContestParts(Parts.Own<DailyLeagueFinishedController>(ssc, "dailyLeagueFinishedContestController", ssc.goDailyLeague.transform));
 			Parts.Under(ssc, ssc.goFinishedContestCounter.transform, "textFinishedContestCounter");
 			Parts.Under(ssc, ssc.goRankingsTab1.transform, "textTabFriendsRankings");
 			Parts.Under(ssc, ssc.goRankingsTab2.transform, "textTabDailyLeague");
@@ -198,6 +198,8 @@ namespace Example
 			Parts.Button(ssc.goRankingsTab2, me, "ButtonTabDailyLeague");
 			Parts.Button(ssc.textButtonLeaderboards.gameObject, me, "OpenLeaderboardsWindow");
 			Parts.Button(ssc.pbFriendpoints.gameObject, me, "OpenFriendPointsWindow");
+			Parts.Button(Parts.Make("buttonMap", rankings), me, "ButtonOpenMap");
+			Parts.Button(Parts.Make("buttonDailyMission", rankings), me, "ButtonOpenDailyMissionWindow");
 			LeaderboardParts(ssc.leaderboard);
 
 			// Store view: power-up store and the level-up bar.
@@ -253,30 +255,54 @@ namespace Example
 			Parts.Button(map.buttonContinue.gameObject, me, "ButtonCallbackContinue");
 		}
 
+		/// <summary>
+		/// The friends board: each row's buttons (the share button posts the player's score through
+		/// the board), a friend's row's lucky bag, and the free hearts banner.
+		/// </summary>
 		static void LeaderboardParts(LeaderboardController leaderboard)
 		{
 			foreach (LeaderboardElementController element in new[] {leaderboard.baseElement, leaderboard.randomFriendElement}) {
 				Parts.Row(element.gameObject);
-				foreach (string field in new[] {"ButtonSendHeart", "ButtonShowDetails", "ButtonFacebookPost"}) {
+				foreach (string field in new[] {"ButtonSendHeart", "ButtonShowDetails"}) {
 					// ButtonX sends ButtonCallbackX to its row, when the row has it.
 					string method = "ButtonCallback" + field.Substring(6);
 					Parts.Button(element, field, element.gameObject, Parts.HasMethod(element.gameObject, method) ? method : null);
 				}
+				Parts.Button(element, "ButtonFacebookPost", leaderboard.gameObject, "ButtonCallback_PostOnFacebook");
 			}
+			GameObject row = leaderboard.baseElement.gameObject;
+			Parts.Button(Parts.Make("ButtonSendLuckybag", row.transform), row, "ButtonCallbackSendLuckybag");
 			if (leaderboard.goEngagementHearts != null) {
 				Parts.Label(leaderboard.goEngagementHearts);
 				Parts.Row(Parts.Make("Background", leaderboard.goEngagementHearts.transform));
+				Parts.Button(leaderboard.goEngagementHearts, leaderboard.gameObject, "ButtonCallback_GetFreeHearts");
 			}
 		}
 
 		/// <summary>
+		/// The finished contests: each row (its background gives the row height) with its Show
+		/// button, and the contest leaderboards button carrying its label.
+		/// </summary>
+		static void ContestParts(DailyLeagueFinishedController contests)
+		{
+			DailyLeagueFinishedElementController row = contests.baseElement;
+			Parts.Row(row.background.gameObject);
+			Parts.Button(row.textButtonShow.gameObject, row.gameObject, "ButtonShow");
+			Parts.Button(contests.textButtonLeaderboards.gameObject, contests.gameObject, "ButtonOpenDailyLeagueRankings");
+		}
+
+		/// <summary>
 		/// The power-up store's three tabs (boosters, summoning, extras), each label on its tab
-		/// button, and the summoning tab's two summon buttons (normal and premium).
+		/// button, each booster's checkbox, and the summoning tab's two summon buttons (normal and
+		/// premium).
 		/// </summary>
 		static void PowerUpStoreParts(PPUStoreController store)
 		{
 			// The boosters and the extras are listed on their own tabs' pages.
 			Parts.Under(store, store.Content_1.transform, "baseElement");
+			// A booster's checkbox: a tap flips it, then tells the booster.
+			tk2dUIToggleControl checkbox = store.baseElement.checkbox;
+			Parts.Button(Parts.Own<tk2dUIItem>(checkbox, "uiItem", checkbox.transform).gameObject, store.baseElement.gameObject, "CheckboxToggled");
 			Parts.Under(store, store.Content_3.transform, "baseBuffElement");
 			Parts.Button(store.baseBuffElement, "buttonPurchase", store.baseBuffElement.gameObject, "ButtonBuyTouched");
 			Parts.Under(store.baseBuffElement, store.baseBuffElement.goCounter.transform, "textCounter");

@@ -33,6 +33,9 @@ namespace Example
 			case WindowLevelUpOverview w: LevelUpOverview(w); break;
 			case WindowInviteFacebookFriends w: InviteFacebookFriends(w); break;
 			case WindowActiveMissions w: ActiveMissions(w); break;
+			case WindowPetDetails w: PetDetails(w); break;
+			case WindowCountrySelector w: CountrySelector(w); break;
+			case WindowDailyLeagueFinishedContest w: FinishedContest(w); break;
 			}
 			Common(window);
 		}
@@ -107,6 +110,15 @@ namespace Example
 			toggle.SendMessageOnToggleMethodName = method;
 		}
 
+		/// <summary>
+		/// The template star of a rarity row on a node of its own: laying out the stars clears every
+		/// other sprite beside the template.
+		/// </summary>
+		static void Stars(Component owner, string field)
+		{
+			Parts.Under(owner, Parts.Make("stars", owner.transform).transform, field);
+		}
+
 		//===================================
 		// Windows
 		//===================================
@@ -160,7 +172,7 @@ namespace Example
 
 		/// <summary>
 		/// Characters, mounts and pets: the template cards (real objects, so that their advantage
-		/// rows and buttons are whole), the tabs with their labels and the paging buttons.
+		/// rows and buttons are whole), the tabs with their labels, the paging and close buttons.
 		/// </summary>
 		static void LiveStock(WindowLiveStock w)
 		{
@@ -178,6 +190,7 @@ namespace Example
 
 			PetCardController pet = Parts.Own<PetCardController>(w, "baseCardPet", content);
 			Toggle(pet.buttonSelect, pet, "ButtonSelectCallback");
+			Stars(pet, "spriteStar");
 			Parts.Under(pet, pet.goCounter.transform, "textCounter");
 			Parts.Button(pet.spritePortrait.gameObject, pet.gameObject, "ButtonOpenPetDetailsCallback");
 
@@ -196,6 +209,7 @@ namespace Example
 			GameObject shop = Parts.Make("buttonShop", w.transform);
 			Parts.Under(w, shop.transform, "textButtonShop");
 			Parts.Button(shop, w.gameObject, "ButtonOpenShop");
+			Wire(w, "buttonClose", w, "ButtonOkPressed");
 		}
 
 		/// <summary>The message rows (a template row whose button claims, reads or deletes) and the buttons.</summary>
@@ -305,6 +319,7 @@ namespace Example
 			Transform select = w.goContentSelect.transform;
 			PetCardController pet = Parts.Own<PetCardController>(w, "baseCardPet", select);
 			Toggle(pet.buttonSelect, pet, "ButtonSelectCallback");
+			Stars(pet, "spriteStar");
 			Parts.Under(pet, pet.goCounter.transform, "textCounter");
 			Parts.Under(w, select, "textSideCardDescription", "goSideButtons", "textHint");
 			GameObject back = Parts.Make("buttonBack", select);
@@ -348,6 +363,34 @@ namespace Example
 			GameObject pets = Parts.Make("buttonMyPets", w.transform);
 			Parts.Under(w, pets.transform, "textButtonMyPets");
 			Parts.Button(pets, w.gameObject, "ButtonCallback_OpenPetsView");
+		}
+
+		/// <summary>A pet's details: its select toggle and the paging to the other pets.</summary>
+		static void PetDetails(WindowPetDetails w)
+		{
+			Toggle(w.buttonToggleSelect, w, "ButtonSelectPressed");
+			Stars(w, "spriteStar");
+			Parts.Button(Parts.Make("buttonNext", w.transform), w.gameObject, "OnButtonNext");
+			Parts.Button(Parts.Make("buttonPrevious", w.transform), w.gameObject, "OnButtonPrevious");
+		}
+
+		/// <summary>The countries: the template row (its background gives the row height) and the confirm button.</summary>
+		static void CountrySelector(WindowCountrySelector w)
+		{
+			CountryElementController row = Parts.Own<CountryElementController>(w, "baseElement", w.scrollableArea.contentContainer.transform);
+			Parts.Row(row.background.gameObject);
+			Wire(row, "buttonSelect", row, "ButtonSelectPressed");
+			Parts.Button(Parts.Make("buttonConfirm", w.transform), w.gameObject, "ButtonConfirmPressed");
+		}
+
+		/// <summary>
+		/// A finished contest: the scene the runners race into scrolls by on its parallax; the
+		/// loading text and bar sit on the curtain that lifts when the runners are in.
+		/// </summary>
+		static void FinishedContest(WindowDailyLeagueFinishedContest w)
+		{
+			Parts.Make("parallax", w.goScene.transform).AddComponent<CustomParallaxController>();
+			Parts.Under(w, w.goCurtain.transform, "textGettingResult", "progressBar");
 		}
 
 		/// <summary>The friend invitations: the Facebook badge's reward row is whole.</summary>

@@ -6,8 +6,8 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-// The start view's windows: what the shop and the inbox do with the player's taps, against the
-// answers of the GameSparks server stand-in (40 skulls, a heart from Mina in the inbox).
+// The start view's windows: what the shop, the inbox and the options do with the player's taps,
+// against the answers of the GameSparks server stand-in (40 skulls, a heart from Mina in the inbox).
 public class WindowsTests : GameTest
 {
 	// Taps the buy button of the shop entry for that store item.
@@ -69,5 +69,21 @@ public class WindowsTests : GameTest
 		Assert.Equal(1, Sent("\"eventKey\":\"EVT_CLAIMMSG\""));
 		Assert.Equal(6, SWUserData.shared.Hearts);
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<MessageElementController>(), m => m.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void ANameTypedInTheOptionsIsSentAndShown()
+	{
+		StartAtTheStartView();
+		foreach (string method in new[] {"ButtonOpenOptionsWindow", "TabButton2Pressed", "ButtonChangeNickPressed"}) {
+			ExampleHost.Tap(method);
+			StandIn.Run(1f);
+		}
+		ExampleHost.Type("Renfield");
+		ExampleHost.Tap("ButtonConfirmPressed");
+		StandIn.Run(1f);
+
+		Assert.Contains(GSStandIn.SentRequests, r => r.Contains("EVT_CHANGEDISPLAYNAME") && r.Contains("\"name\":\"Renfield\""));
+		Assert.Contains("Content2_nickname: Renfield", ExampleHost.Screen());
 	}
 }
