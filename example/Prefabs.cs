@@ -71,7 +71,7 @@ namespace Example
 		public static readonly string[] Characters = {"CharNosferatu", "CharVampiress"};
 		public static readonly string[] Mounts = {"MountBat", "MountWolf"};
 		public static readonly string[] FlyingPets = {"PetRaven"};
-		public static readonly string[] RunningPets = {"PetPug"};
+		public static readonly string[] RunningPets = {"PetPug", "PetRat"};
 
 		public static void Register()
 		{
@@ -108,7 +108,7 @@ namespace Example
 			StandIn.RegisterPrefab("MapAsset", MapAsset);
 			foreach (string name in Characters) {
 				string n = name;
-				StandIn.RegisterPrefab(n, () => One<SkeletonAnimation>(n));
+				StandIn.RegisterPrefab(n, () => Model(One<SkeletonAnimation>(n).GetComponent<SkeletonAnimation>(), n));
 			}
 			foreach (string name in Mounts) {
 				string n = name;
@@ -142,6 +142,13 @@ namespace Example
 			SWProjectSettings settings = ScriptableObject.CreateInstance<SWProjectSettings>();
 			Parts.Set(settings, "_enableTracking", true);
 			return settings;
+		}
+
+		/// <summary>A Spine model: its skeleton data named after the art it shows.</summary>
+		static GameObject Model(SkeletonAnimation skeleton, string name)
+		{
+			skeleton.skeletonDataAsset.name = name;
+			return skeleton.gameObject;
 		}
 
 		/// <summary>
@@ -233,6 +240,7 @@ namespace Example
 			Parts.Unset(mount, "pc");
 			// The shield the player wears on it, at its natural size.
 			mount.scaleShield = Vector3.one;
+			Model(mount.skeletonMount, name);
 			return go;
 		}
 
@@ -244,7 +252,7 @@ namespace Example
 			if (type == PetType.RunningPet) {
 				go.AddComponent<CharacterController>();
 			}
-			Parts.Make("Skeleton", go.transform).AddComponent<SkeletonAnimation>();
+			Model(Parts.Make("Skeleton", go.transform).AddComponent<SkeletonAnimation>(), name);
 			return go;
 		}
 
@@ -290,7 +298,8 @@ namespace Example
 		/// <summary>
 		/// The results window's parts: the rows that Init hides or clears as a whole (the treasure
 		/// row, the mount's level bar, each pet's stars), the labels of the advantage hints, and the
-		/// buttons whose methods are not named after them (Back is ButtonOkPressed).
+		/// buttons whose methods are not named after them (Back is ButtonOkPressed), the share button
+		/// with its label.
 		/// </summary>
 		static void ResultsWindowParts(WindowResults results)
 		{
@@ -311,6 +320,9 @@ namespace Example
 			Parts.Button(results.buttonBuyCoins.gameObject, go, "ButtonOpenShop");
 			Parts.Under(results, results.buttonBuyCoins.transform, "textBuyCoins");
 			Parts.Under(results, results.buttonAgain.transform, "textHearts");
+			GameObject share = Parts.Make("buttonShare", go.transform);
+			Parts.Under(results, share.transform, "textButtonShare");
+			Parts.Button(share, go, "ButtonSharePressed");
 		}
 	}
 }

@@ -6,9 +6,10 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-// The start view's windows: what the shop, the inbox, the events and the map do with the player's
-// taps, against the answers of the GameSparks server stand-in (12,500 coins, 40 skulls, a heart
-// from Mina in the inbox, an event to join, 500 coins to claim in the Black Forest, a video to watch).
+// The start view's windows: what the shop, the inbox, the options, the events and the map do with
+// the player's taps, against the answers of the GameSparks server stand-in (12,500 coins, 40
+// skulls, a heart from Mina in the inbox, an event to join, 500 coins to claim in the Black
+// Forest, a video to watch).
 public class WindowsTests : GameTest
 {
 	// Taps the buy button of the shop entry for that store item.
@@ -71,6 +72,7 @@ public class WindowsTests : GameTest
 		Assert.Equal(6, SWUserData.shared.Hearts);
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<MessageElementController>(), m => m.gameObject.activeInHierarchy);
 	}
+
 	[Fact]
 	public void JoiningTheEventInTheEventsWindowSendsTheJoinAndShowsJoined()
 	{
@@ -131,5 +133,21 @@ public class WindowsTests : GameTest
 		Assert.Equal(1, Sent("\"eventKey\":\"EVT_GETRVCINEMA\""));
 		Assert.Equal(1, Sent("\"eventKey\":\"EVT_RVCOMPLETED\""));
 		Assert.Equal(12750, SWUserData.shared.Coins);
+	}
+
+	[Fact]
+	public void ANameTypedInTheOptionsIsSentAndShown()
+	{
+		StartAtTheStartView();
+		foreach (string method in new[] {"ButtonOpenOptionsWindow", "TabButton2Pressed", "ButtonChangeNickPressed"}) {
+			ExampleHost.Tap(method);
+			StandIn.Run(1f);
+		}
+		ExampleHost.Type("Renfield");
+		ExampleHost.Tap("ButtonConfirmPressed");
+		StandIn.Run(1f);
+
+		Assert.Contains(GSStandIn.SentRequests, r => r.Contains("EVT_CHANGEDISPLAYNAME") && r.Contains("\"name\":\"Renfield\""));
+		Assert.Contains("Content2_nickname: Renfield", ExampleHost.Screen());
 	}
 }
