@@ -69,6 +69,21 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void ALuckyBagSentToAFriendGoesOutAsAGiftRequestAndStartsTheRowsCooldownFromTheAnswer()
+	{
+		StartAtTheStartView();
+		LeaderboardElementController mina = BoardRows().Single(r => r.userId == "u-2002");
+
+		mina.GetComponentsInChildren<tk2dUIItem>().Single(i => i.SendMessageOnClickMethodName == "ButtonCallbackSendLuckybag").SimulateClick();
+		StandIn.Run(1f);
+
+		// EVT_GIFTREQUEST: tRem 24 h.
+		Assert.Contains(GSStandIn.SentRequests, r => r.Contains("\"eventKey\":\"EVT_GIFTREQUEST\"") && r.Contains("\"gameFriends\":[\"u-2002\"]"));
+		Assert.Equal("23:59 h", mina.textTimerHearts.text);
+		Assert.False(mina.ButtonSendHeart.enabled);
+	}
+
+	[Fact]
 	public void ARefusedHeartShowsTheAlertAndStartsNoCooldown()
 	{
 		// The refusal carries the time left, which only a sent heart starts.
