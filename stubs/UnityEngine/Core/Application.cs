@@ -47,13 +47,12 @@ namespace UnityEngine
 		public float progress { get { return done ? 1f : 0f; } }
 	}
 
-	// Scenes are the host's builders, run by name. A load asked for during a frame happens at its end.
+	// Scenes are the host's builders, run by name. A load asked for happens at the end of the frame.
 	internal static class Scenes
 	{
 		static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
 		static readonly List<Action> requests = new List<Action>();
 		internal static string loadedName = "";
-		static bool loading;
 
 		internal static void Register(string name, Action build)
 		{
@@ -62,8 +61,7 @@ namespace UnityEngine
 
 		internal static void Request(string name, bool additive, AsyncOperation op)
 		{
-			if (Runtime.inFrame || loading) requests.Add(() => Load(name, additive, op));
-			else Load(name, additive, op);
+			requests.Add(() => Load(name, additive, op));
 		}
 
 		internal static void LoadPending()
@@ -91,15 +89,10 @@ namespace UnityEngine
 						Runtime.DestroyNow(go);
 			}
 			loadedName = name;
-			loading = true;
 			Runtime.BeginDefer();
 			try { build(); }
 			catch (Exception e) { Debug.LogException(e); }
-			finally
-			{
-				Runtime.EndDefer();
-				loading = false;
-			}
+			finally { Runtime.EndDefer(); }
 			if (op != null) op.done = true;
 		}
 
@@ -107,7 +100,6 @@ namespace UnityEngine
 		{
 			builders.Clear();
 			requests.Clear();
-			loading = false;
 			loadedName = "";
 		}
 	}
