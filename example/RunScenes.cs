@@ -147,6 +147,9 @@ namespace Example
 			pc.coinCollider = ChildCollider(goPlayer, "coinCollider", new Vector3(0f, 0f, 0f), new Vector3(1.2f, 2f, 1f));
 			pc.cam2d = cam2d;
 			cam2d.target = goPlayer;
+			// The dash effect, a sprite animation shown while dashing.
+			pc.goDashEffect = Parts.Make("goDashEffect", goPlayer.transform, false);
+			pc.goDashEffect.AddComponent<tk2dSpriteAnimator>();
 			// The mount and the pets come from the user's choice (LoadCharacters); the scene has none.
 			Parts.Unset(pc, "mountController");
 			Parts.Unset(pc, "flyingPet");
