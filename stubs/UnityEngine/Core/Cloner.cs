@@ -126,7 +126,7 @@ namespace UnityEngine
 
 	// A still-null serialized field gets a blank stand-in for what the scene would have wired: a child
 	// GameObject named after the field carrying that component; strings get "", arrays and lists an
-	// empty one. Placeholders get their own placeholders down to MaxDepth, so that cycles end. They are
+	// empty one, curves an empty curve. Placeholders get their own placeholders down to MaxDepth, so that cycles end. They are
 	// made at once (a host may set them up); one whose field the host has set otherwise by the end of
 	// the build is dropped before anything wakes.
 	internal static class Placeholders
@@ -162,6 +162,7 @@ namespace UnityEngine
 				if (ft == typeof(string)) blank = "";
 				else if (ft.IsArray) blank = Array.CreateInstance(ft.GetElementType(), 0);
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) blank = Activator.CreateInstance(ft);
+				else if (ft == typeof(AnimationCurve)) blank = new AnimationCurve();
 				else if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract))
 				{
 					var go = new GameObject(f.Name);
