@@ -7,6 +7,8 @@ namespace PathologicalGames
 	/// <summary>
 	/// Spawn reuses a despawned instance of the prefab or clones a new one, activates it under the
 	/// pool's transform and broadcasts OnSpawned; Despawn broadcasts OnDespawned and deactivates.
+	/// An instance with the game's SWActivatorScript is (de)activated through it, as the game's
+	/// copy of the plug-in does (its patterns require one), else directly.
 	/// The pool's name is poolName, else its GameObject's name without "Pool".
 	/// </summary>
 	public class SpawnPool : MonoBehaviour
@@ -75,7 +77,7 @@ namespace PathologicalGames
 			if (!prefabPool.spawned.Remove(instance))
 				return;
 			instance.gameObject.BroadcastMessage("OnDespawned", null, SendMessageOptions.DontRequireReceiver);
-			instance.gameObject.SetActive(false);
+			PrefabPool.SetActive(instance, false);
 			instance.parent = group;
 			prefabPool.despawned.Add(instance);
 		}
@@ -108,7 +110,7 @@ namespace PathologicalGames
 			while (totalCount < preloadAmount)
 			{
 				Transform inst = SpawnNew();
-				inst.gameObject.SetActive(false);
+				SetActive(inst, false);
 				despawned.Add(inst);
 			}
 		}
@@ -129,8 +131,14 @@ namespace PathologicalGames
 			inst.position = Vector3.zero;
 			inst.rotation = Quaternion.identity;
 			spawned.Add(inst);
-			inst.gameObject.SetActive(true);
+			SetActive(inst, true);
 			return inst;
+		}
+
+		internal static void SetActive(Transform inst, bool state)
+		{
+			if (!DordeNex.SWActivatorUtility.SetActive(inst.gameObject, state))
+				inst.gameObject.SetActive(state);
 		}
 
 		private Transform SpawnNew()
