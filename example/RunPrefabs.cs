@@ -6,9 +6,10 @@ namespace Example
 {
 	/// <summary>
 	/// The prefabs of a run, as blank placeholders: the level's patterns (a PatternController with
-	/// its start and end anchors), its LevelResources, and the objects that the game scene's pools
-	/// Misc and Particles hold, which the code spawns by name. The level prefabs are registered by
-	/// their Resources path, which the asset bundle loads of the level also find them by.
+	/// its start and end anchors, coins, an enemy and a jump's landing), its LevelResources, and the
+	/// objects that the game scene's pools Misc, Enemies and Particles hold, which the code spawns
+	/// by name. The level prefabs are registered by their Resources path, which the asset bundle
+	/// loads of the level also find them by.
 	/// The names are those of the level data (stubs/GameSparks/answers/files/level_01.json).
 	/// </summary>
 	public static class RunPrefabs
@@ -20,16 +21,25 @@ namespace Example
 		/// <summary>Pattern length: the end anchor's distance from the start anchor.</summary>
 		public const float PatternLength = 30f;
 
-		/// <summary>The Misc pool's objects, spawned by name, and the component each carries.</summary>
-		static readonly (string name, Type component)[] Misc = {
-			("Coin", typeof(CoinController)),
-			("SafetyBridge", typeof(SafetyBridgeController)),
-			("tk2dSpriteDummy", typeof(tk2dSprite)),
-			("Digit", typeof(DigitController)),
-			("CoinExplosion", typeof(CoinExplosionController)),
-			("JumpOffFlash", typeof(tk2dSprite)),
-			("FlyingCrown", typeof(FlyingCrownController)),
+		/// <summary>
+		/// The height the runner runs at: it is dropped from 100 by 1000 at the start
+		/// (playerController.SetStartPosition) and no ground stops it.
+		/// </summary>
+		public const float RunnerHeight = -900f;
+
+		/// <summary>The Misc pool's objects, spawned by name, and the components each carries.</summary>
+		static readonly (string name, Type[] components)[] Misc = {
+			("Coin", new[] {typeof(CoinController)}),
+			("SafetyBridge", new[] {typeof(SafetyBridgeController)}),
+			("tk2dSpriteDummy", new[] {typeof(tk2dSprite)}),
+			("Digit", new[] {typeof(tk2dTextMesh), typeof(DigitController)}),
+			("CoinExplosion", new[] {typeof(CoinExplosionController)}),
+			("JumpOffFlash", new[] {typeof(tk2dSprite)}),
+			("FlyingCrown", new[] {typeof(tk2dSpriteAnimator), typeof(FlyingCrownController)}),
 		};
+
+		/// <summary>The Enemies pool's enemy, spawned by a pattern's EnemyPlaceholder (a Garlian).</summary>
+		const string Enemy = "Enemy_Garlic";
 
 		/// <summary>The Particles pool's effects, spawned by name.</summary>
 		static readonly string[] Particles = {"Explosion", "klitzer", "KnobloidExplosion", "AirExplosion", "JumpEffect"};
@@ -52,12 +62,14 @@ namespace Example
 				string n = name;
 				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "_Fly/" + n, () => Pattern(n));
 			}
-			foreach ((string name, Type component) in Misc) {
+			foreach ((string name, Type[] components) in Misc) {
 				string n = name;
-				Type t = component;
+				Type[] types = components;
 				StandIn.RegisterPrefab(PoolPath("Misc", n), () => {
 					GameObject go = new GameObject(n);
-					go.AddComponent(t);
+					foreach (Type t in types) {
+						go.AddComponent(t);
+					}
 					return go;
 				});
 			}
@@ -65,11 +77,14 @@ namespace Example
 				string n = name;
 				StandIn.RegisterPrefab(PoolPath("Particles", n), () => Prefabs.One<ParticleSystem>(n));
 			}
+			StandIn.RegisterPrefab(PoolPath("Enemies", Enemy), Garlic);
 		}
 
 		/// <summary>
 		/// A pattern: its PatternController with a start anchor at its origin and an end anchor
-		/// PatternLength further right. There is no ground in it: the runner falls.
+		/// PatternLength further right. There is no ground in it: the runner falls. On its way, at
+		/// the runner's height: a row of coins, then a garlic enemy whose body the falling runner
+		/// runs into, and the mark where a jump over the pattern lands (a revive lands there).
 		/// </summary>
 		public static GameObject Pattern(string name)
 		{
@@ -79,29 +94,82 @@ namespace Example
 			pattern.endAnchor = Anchor(go, "EndAnchor", PatternLength);
 			pattern.storedStartAnchor = pattern.startAnchor;
 			pattern.storedEndAnchor = pattern.endAnchor;
+			for (int i = 0; i < 5; i++) {
+				Coin(Place(go, "Coin", 4f + i, RunnerHeight));
+			}
+			// The placeholder's enemy is spawned when the pattern is activated; its body kills.
+			// The runner has fallen half a unit when it gets there.
+			EnemyPlaceholder enemy = Place(go, "EnemyPlaceholder", 14f, RunnerHeight - 0.53f).AddComponent<EnemyPlaceholder>();
+			enemy.killColliderPriority = KillColliderPriority.Kill;
+			Parts.Unset(enemy, "enemyController");
+			Anchor(go, "PetJumpEnd", PatternLength * 0.5f, RunnerHeight);
 			// Found in the scene when the pattern wakes (Awake, Start): not wired in the prefab.
 			Parts.Unset(pattern, "plc");
 			Parts.Unset(pattern, "lg");
 			return go;
 		}
 
-		static GameObject Anchor(GameObject pattern, string tag, float x)
+		static GameObject Anchor(GameObject pattern, string tag, float x, float y = 0f)
 		{
-			GameObject anchor = Parts.Make(tag, pattern.transform);
+			GameObject anchor = Place(pattern, tag, x, y);
 			anchor.tag = tag;
-			anchor.transform.localPosition = new Vector3(x, 0f, 0f);
 			return anchor;
 		}
 
-		/// <summary>
-		/// Gives the Misc and Particles pools the objects that their scene set holds (a real scene
-		/// configures them in the pool's inspector); the level's pools are filled by LevelGenerator.
-		/// </summary>
-		public static void FillPools(SpawnPool misc, SpawnPool particles)
+		static GameObject Place(GameObject pattern, string name, float x, float y)
 		{
-			foreach ((string name, Type component) in Misc) {
+			GameObject go = Parts.Make(name, pattern.transform);
+			go.transform.localPosition = new Vector3(x, y, 0f);
+			return go;
+		}
+
+		/// <summary>A coin: its sprite, and the renderer and trigger that its activation switches on.</summary>
+		static void Coin(GameObject go)
+		{
+			go.AddComponent<tk2dSprite>();
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			go.AddComponent<CoinController>();
+		}
+
+		/// <summary>
+		/// The garlic enemy, standing on its origin: a kill collider over its body and a jump
+		/// collider on top, where a falling runner's feet stomp it.
+		/// </summary>
+		static GameObject Garlic()
+		{
+			GameObject go = new GameObject(Enemy);
+			// Its placeholder is handed on when it is spawned, its colliders' controller when it starts.
+			Parts.Unset(go.AddComponent<EnemyController>(), "enemyPlaceholder");
+			EnemyCollider(go, "KillCollider", EnemyColliderType.KillCollider, 0.33f, 0.66f).tag = "EnemyKillCollider";
+			EnemyCollider(go, "JumpCollider", EnemyColliderType.JumpCollider, 0.76f, 0.2f);
+			return go;
+		}
+
+		static GameObject EnemyCollider(GameObject enemy, string name, EnemyColliderType type, float y, float height)
+		{
+			GameObject go = Parts.Make(name, enemy.transform);
+			go.transform.localPosition = new Vector3(0f, y, 0f);
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(0.66f, height, 1f);
+			EnemyColliderController collider = go.AddComponent<EnemyColliderController>();
+			collider.colliderType = type;
+			Parts.Unset(collider, "ec");
+			return go;
+		}
+
+		/// <summary>
+		/// Gives the Misc, Enemies and Particles pools the objects that their scene set holds (a real
+		/// scene configures them in the pool's inspector); the level's pools are filled by
+		/// LevelGenerator.
+		/// </summary>
+		public static void FillPools(SpawnPool misc, SpawnPool enemies, SpawnPool particles)
+		{
+			foreach ((string name, Type[] components) in Misc) {
 				AddToPool(misc, PoolPath("Misc", name));
 			}
+			AddToPool(enemies, PoolPath("Enemies", Enemy));
 			foreach (string name in Particles) {
 				AddToPool(particles, PoolPath("Particles", name));
 			}

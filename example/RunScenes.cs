@@ -137,7 +137,7 @@ namespace Example
 			GameObject tempContainer = Parts.Make("TempContainer");
 			tempContainer.tag = "TempContainer";
 
-			// The player: character controller, foot, body and coin colliders.
+			// The player: character controller, foot, body (taking the enemies' hits) and coin colliders.
 			GameObject goPlayer = Parts.Make("playerController", gameLayer.transform);
 			goPlayer.transform.localPosition = new Vector3(1.5f, 0f, 0f);
 			goPlayer.AddComponent<CharacterController>();
@@ -145,6 +145,7 @@ namespace Example
 			pc.footCollider = ChildCollider(goPlayer, "footCollider", new Vector3(0f, -0.9f, 0f), new Vector3(0.6f, 0.2f, 1f));
 			pc.bodyCollider = ChildCollider(goPlayer, "bodyCollider", new Vector3(0f, 0f, 0f), new Vector3(0.8f, 1.6f, 1f));
 			pc.coinCollider = ChildCollider(goPlayer, "coinCollider", new Vector3(0f, 0f, 0f), new Vector3(1.2f, 2f, 1f));
+			pc.bodyCollider.gameObject.AddComponent<BodyColliderController>();
 			pc.cam2d = cam2d;
 			cam2d.target = goPlayer;
 			// The dash effect, a sprite animation shown while dashing.
@@ -186,16 +187,19 @@ namespace Example
 
 			// The pools: PatternsPool, MiscPool, EnemiesPool, ParticlesPool (named by their objects).
 			SpawnPool misc = null;
+			SpawnPool enemies = null;
 			SpawnPool particles = null;
 			foreach (string name in new[] {"Patterns", "Misc", "Enemies", "Particles"}) {
 				SpawnPool pool = Parts.Make(name + "Pool").AddComponent<SpawnPool>();
 				if (name == "Misc") {
 					misc = pool;
+				} else if (name == "Enemies") {
+					enemies = pool;
 				} else if (name == "Particles") {
 					particles = pool;
 				}
 			}
-			RunPrefabs.FillPools(misc, particles);
+			RunPrefabs.FillPools(misc, enemies, particles);
 
 			// LevelGenerator and GameSceneController, and the FSM that runs them.
 			GameObject goLg = Parts.Make("LevelGenerator", gameLayer.transform);

@@ -23,12 +23,14 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void ARunFallsIntoTheDeathZoneShowsTheServersResultsAndOkLeadsBackToTheStartView()
+	public void ARunEndsOnAnEnemyShowsTheServersResultsAndOkLeadsBackToTheStartView()
 	{
 		StartAtTheStartView();
 		WindowResults results = RunToResults();
 
-		Assert.Equal("FallingDown", Parts.Get(SWGM.shared.pc, "deathType").ToString());
+		// The first pattern's coins collected on the way, then its enemy hit.
+		Assert.Equal(1, Sent("igs_coinsCollected:5"));
+		Assert.Equal("CollisionWithGarlian", Parts.Get(SWGM.shared.pc, "deathType").ToString());
 		// EVT_CALCSCORE: results and the account update (coins and hearts after the run).
 		Assert.Equal("42m", results.valTopDistance.text);
 		Assert.Equal("1,250", results.valScore.text);
@@ -48,6 +50,52 @@ public class RunTests : GameTest
 		ExampleHost.Tap("ButtonCallbackContinue");
 		Assert.True(ExampleHost.RunUntilStartView(30f), "the start view did not come back");
 		Assert.Equal(Scenes.StartScene, Application.loadedLevelName);
+
+		// The start scene's windows open again: its window manager took over from the game scene's.
+		ExampleHost.Tap("ButtonOpenOptionsWindow");
+		StandIn.Run(1f);
+		Assert.IsType<WindowOptions>(ExampleHost.TopWindow);
+	}
+
+	// Pause: the pause window, the runner and its animation standing while it is open; Continue
+	// resumes the run.
+	[Fact]
+	public void PauseHoldsTheRunnerAndContinueResumesTheRun()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonStartNormalGame");
+		Assert.True(StandIn.RunUntil(() => RunScenes.GameSceneFsm != null && RunScenes.GameSceneFsm.ActiveStateName == RunScenes.Running, 30f));
+		StandIn.Run(0.5f);
+		playerController pc = SWGM.shared.pc;
+
+		ExampleHost.Tap("ButtonPause");
+		Assert.Equal("Game Paused", Assert.IsType<WindowConfirm>(ExampleHost.TopWindow).textHeadline.text);
+		float x = pc.transform.position.x;
+		StandIn.Run(2f);
+		Assert.Equal(x, pc.transform.position.x);
+		Assert.Equal(0f, pc.skeletonAnimation.timeScale);
+
+		ExampleHost.Tap("ButtonConfirmPressed");
+		StandIn.Run(5f);
+		Assert.False(SWGM.shared.GameisPaused);
+		Assert.Equal(1f, pc.skeletonAnimation.timeScale);
+		Assert.True(pc.transform.position.x > x);
+	}
+
+	// A character with the advantage "ressurection" survives the enemy once: it dashes on from the
+	// next landing mark, falls later and the run ends in the results.
+	[Fact]
+	public void ARessurectionRevivesTheRunnerOnceAndTheRunStillEndsInTheResults()
+	{
+		string data = File.ReadAllText(Path.Combine(defaultAnswers, "EVT_GETGAMEDATA.json"));
+		Assert.Contains("\"advantages\":{\"score\":5}", data);
+		AnswersWith("EVT_GETGAMEDATA.json", data.Replace("\"advantages\":{\"score\":5}", "\"advantages\":{\"score\":5,\"ressurection\":1}"));
+
+		StartAtTheStartView();
+		RunToResults();
+		Assert.Equal("FallingDown", Parts.Get(SWGM.shared.pc, "deathType").ToString());
+		Assert.True(SWGM.shared.pc.transform.position.x > RunPrefabs.PatternLength);
+		Assert.Equal(1, Sent("EVT_CALCSCORE"));
 	}
 
 	// Run again (with hearts left): the game scene asks the server for a new start and reloads
