@@ -260,12 +260,14 @@ namespace Example
 
 		/// <summary>
 		/// The results window's parts: the rows that Init hides or clears as a whole (the treasure
-		/// row, the mount's level bar, each pet's stars), the labels of the advantage hints, and the
-		/// buttons whose methods are not named after them (Back is ButtonOkPressed).
+		/// row, the mount's level bar, each pet's stars), the labels of the advantage hints, the
+		/// buttons whose methods are not named after them (Back is ButtonOkPressed), and the ticker
+		/// of the finished missions with its scroller.
 		/// </summary>
 		static void ResultsWindowParts(WindowResults results)
 		{
 			GameObject go = results.gameObject;
+			Parts.Own<MessageDisplayController>(results, "messageDisplay", go.transform);
 			foreach (string field in new[] {"textTreasureFound", "progBarMountLevel", "starRunningPet", "starFlyingPet"}) {
 				Parts.Under(results, Parts.Make(field + "Row", go.transform).transform, field);
 			}
