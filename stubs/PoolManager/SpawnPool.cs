@@ -7,8 +7,9 @@ namespace PathologicalGames
 	/// <summary>
 	/// Spawn reuses a despawned instance of the prefab or clones a new one, activates it under the
 	/// pool's transform and broadcasts OnSpawned; Despawn broadcasts OnDespawned and deactivates.
-	/// An instance with the game's SWActivatorScript is (de)activated through it, as the game's
-	/// copy of the plug-in does (its patterns require one), else directly.
+	/// An instance with the game's SWActivatorScript is (de)activated through SWActivatorUtility,
+	/// which is written for the pooled patterns (they require the script) and which nothing else
+	/// calls, else directly.
 	/// The pool's name is poolName, else its GameObject's name without "Pool".
 	/// </summary>
 	public class SpawnPool : MonoBehaviour
