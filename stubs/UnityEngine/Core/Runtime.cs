@@ -227,11 +227,18 @@ namespace UnityEngine
 			return behaviours.ToArray().Where(mb => mb.started && !mb.destroyed && mb.enabled && !mb.owner.isAsset && mb.owner.activeInHierarchy);
 		}
 
+		// As in the engine, a behaviour destroyed before its first frame (in its Awake, say) never starts.
+		static bool DestroyedThisFrame(MonoBehaviour mb)
+		{
+			return destroyQueue.Any(e => e.Value <= Time.now + 1e-9
+				&& (e.Key == mb || e.Key is GameObject go && go.transform.SelfAndDescendants().Contains(mb.owner)));
+		}
+
 		static void StartPending()
 		{
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 			{
-				if (mb.started || !mb.awoken || mb.destroyed || !mb.enabled || mb.owner.isAsset || !mb.owner.activeInHierarchy) continue;
+				if (mb.started || !mb.awoken || mb.destroyed || !mb.enabled || mb.owner.isAsset || !mb.owner.activeInHierarchy || DestroyedThisFrame(mb)) continue;
 				mb.started = true;
 				Messages.Lifecycle(mb, "Start", null, true);
 			}
