@@ -114,6 +114,12 @@ namespace Example
 				return string.Empty;
 			}
 			string arg = parts.Length > 1 ? parts[1].Trim() : null;
+			// tap and type: a word, then an optional N (from 1).
+			string[] words = (arg ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			int n = 1;
+			if ((parts[0] == "tap" || parts[0] == "type") && words.Length > 1 && (!int.TryParse(words[1], out n) || n < 1)) {
+				return "== " + parts[0] + ": N must be a number from 1\n";
+			}
 			switch (parts[0]) {
 			case "wait":
 				float seconds;
@@ -126,19 +132,9 @@ namespace Example
 				if (arg == null) {
 					return "== tap: needs METHOD\n";
 				}
-				string[] tapArgs = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				int n = 1;
-				if (tapArgs.Length > 1 && (!int.TryParse(tapArgs[1], out n) || n < 1)) {
-					return "== tap: N must be a number from 1\n";
-				}
-				return Tap(tapArgs[0], n);
+				return Tap(words[0], n);
 			case "type":
-				string[] typeArgs = (arg ?? string.Empty).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				int m = 1;
-				if (typeArgs.Length > 1 && (!int.TryParse(typeArgs[1], out m) || m < 1)) {
-					return "== type: N must be a number from 1\n";
-				}
-				return Type(typeArgs.Length > 0 ? typeArgs[0] : string.Empty, m);
+				return Type(words.Length > 0 ? words[0] : string.Empty, n);
 			case "touch":
 				EasyTouch.SimulateTouch(new Vector2(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f));
 				StandIn.Frame();
