@@ -403,10 +403,6 @@ namespace Example
 			Parts.Button(Parts.Make("buttonConfirm", w.transform), w.gameObject, "ButtonConfirmPressed");
 		}
 
-		/// <summary>
-		/// A finished contest: the scene the runners race into scrolls by on its parallax; the
-		/// loading text and bar sit on the curtain that lifts when the runners are in.
-		/// </summary>
 		/// <summary>The friend invitations: the Facebook badge's reward row is whole.</summary>
 		static void InviteFacebookFriends(WindowInviteFacebookFriends w)
 		{

@@ -126,9 +126,9 @@ namespace UnityEngine
 
 	// A still-null serialized field gets a blank stand-in for what the scene would have wired: a child
 	// GameObject named after the field carrying that component; strings get "", arrays and lists an
-	// empty one, curves an empty curve. Placeholders get their own placeholders down to MaxDepth, so that cycles end. They are
-	// made at once (a host may set them up); one whose field the host has set otherwise by the end of
-	// the build is dropped before anything wakes.
+	// empty one, curves an empty curve. Placeholders get their own placeholders down to MaxDepth, so
+	// that cycles end. They are made at once (a host may set them up); one whose field the host has
+	// set otherwise by the end of the build is dropped before anything wakes.
 	internal static class Placeholders
 	{
 		const int MaxDepth = 2;
