@@ -6,8 +6,8 @@ namespace Example
 {
 	/// <summary>
 	/// The prefabs of a run, as blank placeholders: the level's patterns (a PatternController with
-	/// its start and end anchors, coins, an enemy and a jump's landing), its LevelResources, and the
-	/// objects that the game scene's pools Misc, Enemies and Particles hold, which the code spawns
+	/// its start and end anchors, coins, two enemies and a jump's landing), its LevelResources, and
+	/// the objects that the game scene's pools Misc, Enemies and Particles hold, which the code spawns
 	/// by name. The level prefabs are registered by their Resources path, which the asset bundle
 	/// loads of the level also find them by.
 	/// The names are those of the level data (stubs/GameSparks/answers/files/level_01.json).
@@ -83,8 +83,9 @@ namespace Example
 		/// <summary>
 		/// A pattern: its PatternController with a start anchor at its origin and an end anchor
 		/// PatternLength further right. There is no ground in it: the runner falls. On its way, at
-		/// the runner's height: a row of coins, then a garlic enemy whose body the falling runner
-		/// runs into, and the mark where a jump over the pattern lands (a revive lands there).
+		/// the runner's height: a row of coins, then a garlic enemy that the falling runner stomps and
+		/// one whose body it runs into, and the mark where a jump over the pattern lands (a revive
+		/// lands there).
 		/// </summary>
 		public static GameObject Pattern(string name)
 		{
@@ -97,16 +98,23 @@ namespace Example
 			for (int i = 0; i < 5; i++) {
 				Coin(Place(go, "Coin", 4f + i, RunnerHeight));
 			}
-			// The placeholder's enemy is spawned when the pattern is activated; its body kills.
-			// The runner has fallen half a unit when it gets there.
-			EnemyPlaceholder enemy = Place(go, "EnemyPlaceholder", 14f, RunnerHeight - 0.53f).AddComponent<EnemyPlaceholder>();
-			enemy.killColliderPriority = KillColliderPriority.Kill;
-			Parts.Unset(enemy, "enemyController");
+			// The placeholders' enemies are spawned when the pattern is activated. The first stands
+			// low: the runner (fallen a fifth of a unit, its feet, on the mount, at its middle)
+			// stomps its top and bounces up slowly, into the body of the second, which stands higher.
+			PlaceEnemy(go, "EnemyPlaceholderStomped", 10f, RunnerHeight - 0.69f);
+			PlaceEnemy(go, "EnemyPlaceholder", 12f, RunnerHeight + 0.12f);
 			Anchor(go, "PetJumpEnd", PatternLength * 0.5f, RunnerHeight);
 			// Found in the scene when the pattern wakes (Awake, Start): not wired in the prefab.
 			Parts.Unset(pattern, "plc");
 			Parts.Unset(pattern, "lg");
 			return go;
+		}
+
+		static void PlaceEnemy(GameObject pattern, string name, float x, float y)
+		{
+			EnemyPlaceholder enemy = Place(pattern, name, x, y).AddComponent<EnemyPlaceholder>();
+			enemy.killColliderPriority = KillColliderPriority.Kill;
+			Parts.Unset(enemy, "enemyController");
 		}
 
 		static GameObject Anchor(GameObject pattern, string tag, float x, float y = 0f)

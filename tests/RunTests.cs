@@ -28,8 +28,9 @@ public class RunTests : GameTest
 		StartAtTheStartView();
 		WindowResults results = RunToResults();
 
-		// The first pattern's coins collected on the way, then its enemy hit.
+		// The first pattern's coins collected on the way, its first enemy stomped, then its second hit.
 		Assert.Equal(1, Sent("igs_coinsCollected:5"));
+		Assert.Equal(1, Sent("igs_jumpedOnSmallGarlian:1;"));
 		Assert.Equal("CollisionWithGarlian", Parts.Get(SWGM.shared.pc, "deathType").ToString());
 		// EVT_CALCSCORE: results and the account update (coins and hearts after the run).
 		Assert.Equal("42m", results.valTopDistance.text);
