@@ -403,10 +403,18 @@ namespace Example
 			Parts.Button(Parts.Make("buttonConfirm", w.transform), w.gameObject, "ButtonConfirmPressed");
 		}
 
-		/// <summary>The friend invitations: the Facebook badge's reward row is whole.</summary>
+		/// <summary>
+		/// The friend invitations: the Facebook badge's reward row is whole; the friends' template
+		/// row (its background gives the row height) with its checkbox and a place for the picture,
+		/// which the window loads.
+		/// </summary>
 		static void InviteFacebookFriends(WindowInviteFacebookFriends w)
 		{
 			Parts.Own<RewardElementController>(w.facebookBadge, "baseReward", w.facebookBadge.transform);
+			FacebookFriendElementController row = Parts.Own<FacebookFriendElementController>(w, "baseEntry", w.scrollableArea.contentContainer.transform);
+			Parts.Row(row.spriteBackground.gameObject);
+			Toggle(row.checkbox, row, "ToggleCheckbox");
+			Parts.Unset(row, "spriteImage");
 		}
 
 		/// <summary>The rewarded video: WATCH, and the next reward on a row of its own.</summary>

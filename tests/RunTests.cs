@@ -10,7 +10,7 @@ using Xunit;
 public class RunTests : GameTest
 {
 	// Taps Run and plays until the results window has revealed its values and buttons.
-	static WindowResults RunToResults()
+	internal static WindowResults RunToResults()
 	{
 		ExampleHost.Tap("ButtonStartNormalGame");
 		WindowResults results = null;
