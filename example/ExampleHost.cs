@@ -136,7 +136,11 @@ namespace Example
 			case "type":
 				return Type(words.Length > 0 ? words[0] : string.Empty, n);
 			case "touch":
-				EasyTouch.SimulateTouch(new Vector2(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f));
+				// The finger rests a frame, as a player's tap lasts at least one.
+				Vector2 centre = new Vector2(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f);
+				EasyTouch.SimulateTouchDown(centre);
+				StandIn.Frame();
+				EasyTouch.SimulateTouchUp(centre);
 				StandIn.Frame();
 				return "== touch\n";
 			case "screen":

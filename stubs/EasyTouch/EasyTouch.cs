@@ -22,7 +22,7 @@ public class Gesture : HedgehogTeam.EasyTouch.BaseFinger
 
 /// <summary>
 /// The static gesture events. Nothing reads a touch screen; the host raises a tap with
-/// SimulateTouch.
+/// SimulateTouchDown and, a frame or more later, SimulateTouchUp.
 /// </summary>
 public class EasyTouch : MonoBehaviour
 {
@@ -36,12 +36,18 @@ public class EasyTouch : MonoBehaviour
 	public static event TouchUpHandler On_TouchUp;
 	public static event SimpleTapHandler On_SimpleTap;
 
-	/// <summary>A tap at screenPos: touch start, touch down, simple tap and touch up, in that order.</summary>
-	public static void SimulateTouch(Vector2 screenPos)
+	/// <summary>A finger put down at screenPos: touch start, then touch down.</summary>
+	public static void SimulateTouchDown(Vector2 screenPos)
 	{
 		var gesture = new Gesture { position = screenPos };
 		On_TouchStart?.Invoke(gesture);
 		On_TouchDown?.Invoke(gesture);
+	}
+
+	/// <summary>The finger lifted at screenPos: simple tap, then touch up.</summary>
+	public static void SimulateTouchUp(Vector2 screenPos)
+	{
+		var gesture = new Gesture { position = screenPos };
 		On_SimpleTap?.Invoke(gesture);
 		On_TouchUp?.Invoke(gesture);
 	}
