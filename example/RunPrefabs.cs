@@ -11,12 +11,15 @@ namespace Example
 	/// by name. The level prefabs are registered by their Resources path, which the asset bundle
 	/// loads of the level also find them by.
 	/// The names are those of the level data (stubs/GameSparks/answers/files/level_01.json).
+	/// The tutorial's patterns (files/level_tut.json) hold its event triggers; its start answer names
+	/// no bundles of its own, so they are loaded from the level's, by name.
 	/// </summary>
 	public static class RunPrefabs
 	{
 		public const string Level = "Level_01";
 		public static readonly string[] Patterns = {"Pattern_01", "Pattern_02", "Pattern_03", "Pattern_FlyEnd"};
 		public static readonly string[] FlyPatterns = {"FlyPattern_01", "FlyPattern_02"};
+		public const string Tutorial = "Tutorial";
 
 		/// <summary>Pattern length: the end anchor's distance from the start anchor.</summary>
 		public const float PatternLength = 30f;
@@ -62,6 +65,19 @@ namespace Example
 				string n = name;
 				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "_Fly/" + n, () => Pattern(n));
 			}
+			StandIn.RegisterPrefab("Prefabs/Levels/" + Tutorial + "/Tutorial_Jump",
+				() => TutorialPattern("Tutorial_Jump", Window("tut_jump", "Tutorial:Jump", WindowActionType.CharacterJump)));
+			StandIn.RegisterPrefab("Prefabs/Levels/" + Tutorial + "/Tutorial_DoubleJump",
+				() => TutorialPattern("Tutorial_DoubleJump", Window("tut_doublejump", "Tutorial:DoubleJump", WindowActionType.CharacterDoubleJump)));
+			StandIn.RegisterPrefab("Prefabs/Levels/" + Tutorial + "/Tutorial_Flight",
+				() => TutorialPattern("Tutorial_Flight", null, SWEventTriggerType.InitFlightMode));
+			// The one flight pattern, placed at the camera's height (LevelGenerator.CreateFlyingLevel):
+			// the flight ends, and on the way down the last window.
+			StandIn.RegisterPrefab("Prefabs/Levels/" + Tutorial + "_Fly/TutorialFly_01", () => {
+				GameObject go = TutorialPattern("TutorialFly_01", null, SWEventTriggerType.EndFlightMode, 0f);
+				Trigger(go, 10f, 0f, SWEventTriggerType.PauseAndShowWindow, Window("tut_done", "Tutorial:Done", WindowActionType.LoadMainGame));
+				return go;
+			});
 			foreach ((string name, Type[] components) in Misc) {
 				string n = name;
 				Type[] types = components;
@@ -89,12 +105,7 @@ namespace Example
 		/// </summary>
 		public static GameObject Pattern(string name)
 		{
-			GameObject go = new GameObject(name);
-			PatternController pattern = go.AddComponent<PatternController>();
-			pattern.startAnchor = Anchor(go, "StartAnchor", 0f);
-			pattern.endAnchor = Anchor(go, "EndAnchor", PatternLength);
-			pattern.storedStartAnchor = pattern.startAnchor;
-			pattern.storedEndAnchor = pattern.endAnchor;
+			GameObject go = EmptyPattern(name);
 			for (int i = 0; i < 5; i++) {
 				Coin(Place(go, "Coin", 4f + i, RunnerHeight));
 			}
@@ -104,10 +115,63 @@ namespace Example
 			PlaceEnemy(go, "EnemyPlaceholderStomped", 10f, RunnerHeight - 0.69f);
 			PlaceEnemy(go, "EnemyPlaceholder", 12f, RunnerHeight + 0.12f);
 			Anchor(go, "PetJumpEnd", PatternLength * 0.5f, RunnerHeight);
+			return go;
+		}
+
+		/// <summary>
+		/// A pattern's PatternController with its start anchor at its origin and its end anchor
+		/// PatternLength further right.
+		/// </summary>
+		static GameObject EmptyPattern(string name)
+		{
+			GameObject go = new GameObject(name);
+			PatternController pattern = go.AddComponent<PatternController>();
+			pattern.startAnchor = Anchor(go, "StartAnchor", 0f);
+			pattern.endAnchor = Anchor(go, "EndAnchor", PatternLength);
+			pattern.storedStartAnchor = pattern.startAnchor;
+			pattern.storedEndAnchor = pattern.endAnchor;
 			// Found in the scene when the pattern wakes (Awake, Start): not wired in the prefab.
 			Parts.Unset(pattern, "plc");
 			Parts.Unset(pattern, "lg");
 			return go;
+		}
+
+		/// <summary>A tutorial pattern: an empty pattern with one event trigger early on, at height y.</summary>
+		static GameObject TutorialPattern(string name, WindowTemplate window,
+			SWEventTriggerType type = SWEventTriggerType.PauseAndShowWindow, float y = RunnerHeight)
+		{
+			GameObject go = EmptyPattern(name);
+			Trigger(go, 6f, y, type, window);
+			return go;
+		}
+
+		/// <summary>
+		/// An event trigger: its type and window, as the editor fills them in, on a trigger box tall
+		/// enough for the runner's body collider to pass through it whether it falls, jumps or flies.
+		/// </summary>
+		static void Trigger(GameObject pattern, float x, float y, SWEventTriggerType type, WindowTemplate window)
+		{
+			GameObject go = Place(pattern, "EventTrigger", x, y);
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(1f, 40f, 1f);
+			SWEventTrigger trigger = go.AddComponent<SWEventTrigger>();
+			trigger.triggerType = type;
+			trigger.windowTemplate = window;
+		}
+
+		/// <summary>
+		/// A tutorial window: its headline and description keys (KEY_headline and KEY_desc in en.loc),
+		/// its tracking event and what closing it does.
+		/// </summary>
+		static WindowTemplate Window(string key, string trackingEvent, WindowActionType action)
+		{
+			WindowTemplate window = new WindowTemplate();
+			window.headline = key + "_headline";
+			window.description = key + "_desc";
+			window.trackingEvent = trackingEvent;
+			window.actionOnWindowClose = action;
+			return window;
 		}
 
 		static void PlaceEnemy(GameObject pattern, string name, float x, float y)
