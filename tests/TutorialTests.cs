@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using Example;
 using GameSparks.Core;
 using UnityEngine;
@@ -59,5 +61,51 @@ public class TutorialTests : GameTest
 		Assert.NotNull(TutorialManager.instance);
 		Assert.False(TutorialManager.isVisible);
 		Assert.DoesNotContain("Welcome!", ExampleHost.Screen());
+	}
+
+	// A new player's tutorial run: the start answer gives the level "Tutorial". Its patterns'
+	// triggers each pause the run with a window that a touch closes, doing the window's action;
+	// the last sends EVT_TUTPLAYED, then EVT_STARTGAME (the server's answer is the main level's once
+	// the tutorial is played) and leaves for the start scene, whose run is the main level.
+	[Fact]
+	public void ATutorialRunsWindowsPauseItATouchJumpsAndTheLastLeadsToTheMainLevel()
+	{
+		string level01 = File.ReadAllText(Path.Combine(defaultAnswers, "EVT_STARTGAME.json"));
+		string answers = AnswersWith("EVT_STARTGAME.json", """{"@class":".LogEventResponse","scriptData":{"lvldat":"Tutorial","lvldatShortcode":"LVLTUT"}}""");
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonStartNormalGame");
+
+		Assert.Equal("Jump", NextTutorialWindow().textHeadline.text);
+		Assert.True(SWGM.shared.lg.isTutorial);
+		Vector3 at = SWGM.shared.pc.transform.position;
+		StandIn.Run(1f);
+		Assert.Equal(at, SWGM.shared.pc.transform.position);
+		ExampleHost.RunCommand("touch");
+		StandIn.Run(0.5f);
+		Assert.True(SWGM.shared.pc.transform.position.y > at.y);
+		File.WriteAllText(Path.Combine(answers, "EVT_STARTGAME.json"), level01);
+
+		Assert.Equal("Double jump", NextTutorialWindow().textHeadline.text);
+		ExampleHost.RunCommand("touch");
+		Assert.Equal("Well done!", NextTutorialWindow().textHeadline.text);
+		int sent = GSStandIn.SentRequests.Count;
+		ExampleHost.RunCommand("touch");
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+		string[] after = GSStandIn.SentRequests.Skip(sent).Take(2).ToArray();
+		Assert.Contains("\"eventKey\":\"EVT_TUTPLAYED\"", after[0]);
+		Assert.Contains("\"eventKey\":\"EVT_STARTGAME\"", after[1]);
+
+		ExampleHost.Tap("ButtonStartNormalGame");
+		Assert.True(StandIn.RunUntil(() => RunScenes.GameSceneFsm != null && RunScenes.GameSceneFsm.ActiveStateName == RunScenes.Running, 30f));
+		Assert.Equal("Level_01", SWGM.shared.lg.currentLevel);
+		Assert.False(SWGM.shared.lg.isTutorial);
+	}
+
+	static WindowTutorial NextTutorialWindow()
+	{
+		WindowTutorial window = null;
+		StandIn.RunUntil(() => (window = ExampleHost.TopWindow as WindowTutorial) != null, 30f);
+		Assert.True(window != null, ExampleHost.Screen());
+		return window;
 	}
 }
