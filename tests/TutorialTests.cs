@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using Example;
 using GameSparks.Core;
 using UnityEngine;
@@ -83,17 +82,17 @@ public class TutorialTests : GameTest
 		ExampleHost.RunCommand("touch");
 		StandIn.Run(0.5f);
 		Assert.True(SWGM.shared.pc.transform.position.y > at.y);
-		File.WriteAllText(Path.Combine(answers, "EVT_STARTGAME.json"), level01);
 
 		Assert.Equal("Double jump", NextTutorialWindow().textHeadline.text);
 		ExampleHost.RunCommand("touch");
 		Assert.Equal("Well done!", NextTutorialWindow().textHeadline.text);
 		int sent = GSStandIn.SentRequests.Count;
 		ExampleHost.RunCommand("touch");
+		Assert.Contains("\"eventKey\":\"EVT_TUTPLAYED\"", GSStandIn.SentRequests[sent]);
+		// Once the tutorial is played, the server's start answer is the main level's.
+		File.WriteAllText(Path.Combine(answers, "EVT_STARTGAME.json"), level01);
 		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
-		string[] after = GSStandIn.SentRequests.Skip(sent).Take(2).ToArray();
-		Assert.Contains("\"eventKey\":\"EVT_TUTPLAYED\"", after[0]);
-		Assert.Contains("\"eventKey\":\"EVT_STARTGAME\"", after[1]);
+		Assert.Contains("\"eventKey\":\"EVT_STARTGAME\"", GSStandIn.SentRequests[sent + 1]);
 
 		ExampleHost.Tap("ButtonStartNormalGame");
 		Assert.True(StandIn.RunUntil(() => RunScenes.GameSceneFsm != null && RunScenes.GameSceneFsm.ActiveStateName == RunScenes.Running, 30f));
