@@ -7,7 +7,6 @@
 // friend of FB.invitable_friends.json, as a player who picks them all. Feed answers as a post.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -150,9 +149,7 @@ public static class FB
 	/// <summary>The text of the answer file FB.NAME.json, or null.</summary>
 	static string ReadAnswer(string name)
 	{
-		string folder = GameSparks.Core.GSStandIn.AnswersFolder;
-		string path = folder == null ? null : Path.Combine(folder, "FB." + name + ".json");
-		return path == null || !File.Exists(path) ? null : File.ReadAllText(path).Replace("{answers}", folder.Replace('\\', '/'));
+		return GameSparks.Core.GSStandIn.AnswerText("FB." + name + ".json");
 	}
 
 	static string Json(Dictionary<string, object> values)

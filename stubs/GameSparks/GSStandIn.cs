@@ -174,20 +174,27 @@ namespace GameSparks.Core
 			}
 		}
 
-		static IDictionary<string, object> ReadAnswer(string fileName)
+		/// <summary>The text of an answer file, "{answers}" standing for the folder; null with no such file.</summary>
+		internal static string AnswerText(string fileName)
 		{
 			string folder = AnswersFolder;
 			string path = folder != null ? Path.Combine(folder, fileName) : null;
-			if (path == null || !File.Exists(path))
+			return path == null || !File.Exists(path) ? null : File.ReadAllText(path).Replace("{answers}", folder.Replace('\\', '/'));
+		}
+
+		static IDictionary<string, object> ReadAnswer(string fileName)
+		{
+			string text = AnswerText(fileName);
+			if (text == null)
 			{
-				Debug.Log("GameSparks stand-in: no answer file " + fileName + " in " + (folder ?? "(no answers folder)"));
+				Debug.Log("GameSparks stand-in: no answer file " + fileName + " in " + (AnswersFolder ?? "(no answers folder)"));
 				Dictionary<string, object> error = new Dictionary<string, object>();
 				error["stand-in"] = "no answer file";
 				Dictionary<string, object> response = new Dictionary<string, object>();
 				response["error"] = error;
 				return response;
 			}
-			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path).Replace("{answers}", folder.Replace('\\', '/'))))
+			using (JsonDocument document = JsonDocument.Parse(text))
 			{
 				return (Dictionary<string, object>)FromJson(document.RootElement);
 			}
