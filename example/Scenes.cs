@@ -259,7 +259,8 @@ namespace Example
 
 		/// <summary>
 		/// The friends board: each row's buttons (the share button posts the player's score through
-		/// the board), a friend's row's lucky bag, and the free hearts banner.
+		/// the board), the suggested friend's row (a tap invites that friend), a friend's row's lucky
+		/// bag, and the free hearts banner.
 		/// </summary>
 		static void LeaderboardParts(LeaderboardController leaderboard)
 		{
@@ -272,6 +273,7 @@ namespace Example
 				}
 				Parts.Button(element, "ButtonFacebookPost", leaderboard.gameObject, "ButtonCallback_PostOnFacebook");
 			}
+			Parts.Button(leaderboard.randomFriendElement.gameObject, leaderboard.gameObject, "ButtonCallback_InviteRandomFriend");
 			GameObject row = leaderboard.baseElement.gameObject;
 			Parts.Button(Parts.Make("ButtonSendLuckybag", row.transform), row, "ButtonCallbackSendLuckybag");
 			if (leaderboard.goEngagementHearts != null) {

@@ -27,7 +27,7 @@ public class FacebookTests : GameTest
 
 		window.badgeController.buttonFacebookLogin.SimulateClick();
 		Assert.True(StandIn.RunUntil(() => Sent("FacebookConnectRequest") == 1, 5f));
-		Assert.True(FB.IsLoggedIn);
+		Assert.NotEmpty(FB.AccessToken);
 		Assert.Equal(1, Sent("\"accessToken\":\"" + FB.AccessToken + "\""));
 		Assert.True(StandIn.RunUntil(() => Application.loadedLevelName == Scenes.StartUpScene, 5f));
 		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());

@@ -45,12 +45,12 @@ public class FBResult
 
 public static class FB
 {
-	/// <summary>The SDK's object: it keeps the login and runs each answer on the frame after the call.</summary>
+	/// <summary>The SDK's object: it keeps the login (out of the engine's serialized fields) and runs each answer on the frame after the call.</summary>
 	class Sdk : MonoBehaviour
 	{
-		public string userId;
-		public string accessToken;
-		public int posts;
+		internal string userId;
+		internal string accessToken;
+		internal int posts;
 		public readonly List<KeyValuePair<int, Action>> answers = new List<KeyValuePair<int, Action>>();
 
 		void Update()
