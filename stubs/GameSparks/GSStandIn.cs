@@ -14,12 +14,10 @@
 // No file: {"error":{"stand-in":"no answer file"}}. JSON becomes Dictionary<string, object>,
 // List<object>, double, bool and string.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using GameSparks.Api.Messages;
 using UnityEngine;
 
@@ -36,6 +34,8 @@ namespace GameSparks.Core
 		static Driver driver;
 		static int startFrame;
 		const float Delay = 0.1f;
+		// How SentRequests writes a request: enums by name.
+		static readonly JsonSerializerOptions requestJson = new JsonSerializerOptions { Converters = { new JsonStringEnumConverter() } };
 
 		class Pending
 		{
@@ -109,7 +109,7 @@ namespace GameSparks.Core
 		internal static void Send(IDictionary<string, object> data, Action<IDictionary<string, object>> answer)
 		{
 			Connect();
-			SentRequests.Add(ToJson(data));
+			SentRequests.Add(JsonSerializer.Serialize<object>(data, requestJson));
 			Pending request = new Pending();
 			request.requestClass = data.TryGetValue("@class", out object requestClass) ? requestClass as string : null;
 			if (request.requestClass == ".LogEventRequest")
@@ -241,68 +241,6 @@ namespace GameSparks.Core
 					return false;
 				default:
 					return null;
-			}
-		}
-
-		static string ToJson(object value)
-		{
-			StringBuilder sb = new StringBuilder();
-			WriteJson(sb, value);
-			return sb.ToString();
-		}
-
-		static void WriteJson(StringBuilder sb, object value)
-		{
-			if (value == null)
-			{
-				sb.Append("null");
-			}
-			else if (value is string || value is Enum || value is char)
-			{
-				sb.Append(JsonSerializer.Serialize(value.ToString()));
-			}
-			else if (value is bool)
-			{
-				sb.Append((bool)value ? "true" : "false");
-			}
-			else if (value is IDictionary)
-			{
-				sb.Append('{');
-				bool first = true;
-				foreach (DictionaryEntry entry in (IDictionary)value)
-				{
-					if (!first)
-					{
-						sb.Append(',');
-					}
-					first = false;
-					sb.Append(JsonSerializer.Serialize(entry.Key.ToString())).Append(':');
-					WriteJson(sb, entry.Value);
-				}
-				sb.Append('}');
-			}
-			else if (value is IEnumerable)
-			{
-				sb.Append('[');
-				bool first = true;
-				foreach (object item in (IEnumerable)value)
-				{
-					if (!first)
-					{
-						sb.Append(',');
-					}
-					first = false;
-					WriteJson(sb, item);
-				}
-				sb.Append(']');
-			}
-			else if (value is IFormattable)
-			{
-				sb.Append(((IFormattable)value).ToString(null, CultureInfo.InvariantCulture));
-			}
-			else
-			{
-				sb.Append(JsonSerializer.Serialize(value.ToString()));
 			}
 		}
 	}
