@@ -325,10 +325,11 @@ public class AdvertizingManager : MonoBehaviour,  IInterstitialAdListener, IVide
     {
         SWDebug.Log("Video closed");
         // isShowVideo is cleared after a finished video, so a close that follows onVideoFinished
-        // returns here before unmuting or unlocking the views. The unmute then comes from
+        // only unlocks the views here and returns before unmuting. The unmute then comes from
         // OnCompletedRewardedVideo instead.
         if (!isShowVideo)
         {
+            UnlockCinemaViews();
             return;
         }
         mainthreadUnmuteMusicVolume = true;
