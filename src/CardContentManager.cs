@@ -156,10 +156,10 @@ public class CardContentManager : MonoBehaviour {
 					// Set Price
 					int price1 = SWHelper.SafeIntCast(value["currency1Cost"]);
 					int price2 = SWHelper.SafeIntCast(value["currency2Cost"]);
-					// Currency 1 wins when both costs are set; the currency icon is still switched
-					// whenever currency 2 is positive.
+					// Currency 1 wins when both costs are set, as the purchase charges it; the
+					// currency icon follows the price.
 					int price = price1>0 ? price1 : price2;
-					if(price2>0) {
+					if(price1<=0 && price2>0) {
 						go.spriteIconCurrency.SetSprite("KristallSchaedel");
 					}
 					go.textPrice.text = "" + price;
@@ -409,7 +409,7 @@ public class CardContentManager : MonoBehaviour {
 
 	private IEnumerator SetRelayCharacter(string shortCode) {
 		if(gsc == null) {
-			SWUserData.shared.SetCurrentCharacterShortCode(shortCode);
+			SWUserData.shared.SetRelayCharacterShortCode(shortCode);
 			SWGM.shared.RaiseEvent_UpdateCharacterViews();
 			UpdateCard(shortCode);
 			yield break;
