@@ -197,18 +197,22 @@ public class CharacterViewController : MonoBehaviour {
 		// next to a new one.
 		if(goCharacter != null && scCharacter != shortCodeCharacter){
 			DestroyImmediate(goCharacter);
+			shortCodeCharacter = null;
 		}
 		
 		if(goMount != null && scMount != shortCodeMount){
 			DestroyImmediate(goMount);
+			shortCodeMount = null;
 		}
 		
 		if(goFlyingPet != null && flyingPetShortCode != shortCodeFlyingPet){
 			DestroyImmediate(goFlyingPet);
+			shortCodeFlyingPet = null;
 		}
 		
 		if(goRunningPet != null && runningPetShortCode != shortCodeRunningPet){
 			DestroyImmediate(goRunningPet);
+			shortCodeRunningPet = null;
 		}
 		
 		SkeletonAnimation saCharacter = goCharacter != null ? goCharacter.GetComponent<SkeletonAnimation>() : null;
