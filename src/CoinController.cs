@@ -235,6 +235,8 @@ public class CoinController : MonoBehaviour
 				}
 				box.size = new Vector3(origColliderSize.x * newScale.x, origColliderSize.y * newScale.y, origColliderSize.z * newScale.z);
 				return true;
+			} else if(origColliderSize.x != 0){
+				((BoxCollider)GetComponent<Collider>()).size = origColliderSize;
 			}
 		}
 		
