@@ -168,14 +168,20 @@ public class DeathAnimationController : MonoBehaviour
 					//		DOWNLOAD ASSET BUNDLE
 					string pathBundle = ResourcesDownloadManager.GetAssetBundlePath("deathAnimations");
 					
-					// Any missing bundle path ends the coroutine; then only forcedFinish never
-					// starts, so Finished must come from elsewhere.
+					// Any missing bundle path ends the coroutine; the background is restored and
+					// Finished is called right away.
 					if(pathBundle == null)
+					{
+						background.transform.localPosition -= offsetBackground;
+						Finished();
 						yield break;
+					}
 					
 					if (!ResourcesDownloadManager.AssetBundleExistsAtPath(pathBundle))
 					{
 						Debug.LogWarning("File not found:" + pathBundle);
+						background.transform.localPosition -= offsetBackground;
+						Finished();
 						yield break;
 					}
 					WWW www = new WWW (pathBundle);
@@ -184,7 +190,14 @@ public class DeathAnimationController : MonoBehaviour
 					if (!string.IsNullOrEmpty(www.error))
 						SWDebug.LogError( "Error:" + www.error );
 					
-					aBundle = www.assetBundle;
+					aBundle = string.IsNullOrEmpty(www.error) ? www.assetBundle : null;
+					if (aBundle == null)
+					{
+						www.Dispose();
+						background.transform.localPosition -= offsetBackground;
+						Finished();
+						yield break;
+					}
 					Debug.Log("First asset:" + aBundle.GetAllAssetNames()[0]);
 					
 					htAssetBundles.Add(assetBundleName, aBundle);
