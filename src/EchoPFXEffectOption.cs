@@ -297,7 +297,6 @@ public class EchoPFXEffectOption
         }
         _autoTime = 0;
         _autoTimeTotal = _autoAttack + _autoSustain + _autoRelease;
-        fadeCur = fadeMin;
         if (startDelay <= 0.00001f)
         {
             _autoMode = 2;
@@ -394,7 +393,7 @@ public class EchoPFXEffectOption
                 _autoAttackCur -= Time.deltaTime;
                 if (_autoAttackCur > 0)
                 {
-                    fadeCur = Mathf.Lerp(fadeMin, fadeMax, releaseCurve.Evaluate(Mathf.Clamp(_autoAttackCur / _autoAttack, 0.0f, 1.0f)));
+                    fadeCur = Mathf.Lerp(fadeMin, fadeMax, attackCurve.Evaluate(Mathf.Clamp((_autoAttack - _autoAttackCur) / _autoAttack, 0.0f, 1.0f)));
                 }
                 else
                 {
@@ -472,7 +471,7 @@ public class EchoPFXEffectOption
         {
             // _percent is divided by _autoTimeTotal, so the gradient is only indexed when the
             // envelope has length.
-            if (_autoTimeTotal > 0)
+            if (_autoTimeTotal > 0 && _gradient != null)
             {
                 // Maps percent onto the sampled gradient, e.g. 256 entries at 0.5 gives
                 // Lerp(0,255,0.5)=127.5, which is index 127.
