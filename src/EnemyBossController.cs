@@ -122,10 +122,9 @@ public class EnemyBossController : MonoBehaviour {
         if (enemyData.ContainsKey("hitpoints"))
         {
             hitpoints = SWHelper.SafeFloatCast(enemyData["hitpoints"]);
-            // curHitpoints is only reset when the data holds "hitpoints". Otherwise it keeps its
-            // last value, which is 0 before the first Init.
-            curHitpoints = hitpoints;
         }
+        // curHitpoints is reset to the maximum on every Init.
+        curHitpoints = hitpoints;
 
         if (enemyData.ContainsKey("points"))
         {
