@@ -125,6 +125,7 @@ public class EnemyController : MonoBehaviour {
 		rocketLaunched = false;
 		triggerActivated = false;
 		warnAtPosition = 0;
+		evaded = false;
 
 		if (enemyType == EnemyPlaceholderType.Rocket) {
 			spriteWarning.GetComponent<Renderer>().enabled = false;
@@ -255,7 +256,7 @@ public class EnemyController : MonoBehaviour {
 
 			if (!evaded) {
 				// Counted as evaded once the rocket is 2.5 units behind the player; evaded is
-				// never reset, so a reused instance counts only on its first life.
+				// reset in OnActivated, so a reused instance counts once per life.
 				if (transform.position.x < SWGM.shared.pc.transform.position.x - 2.5f) {
 					evaded = true;
 					SWGM.shared.pc.RecordStatistics_SkunkEvaded();
