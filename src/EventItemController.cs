@@ -56,6 +56,7 @@ public class EventItemController : MonoBehaviour {
 	}
 
 	private void OnSpawned() {
+		Go.killAllTweensWithTarget(this);
 		collected = false;
 		isBypassingGap = false;
 		isActive = false;
