@@ -192,7 +192,7 @@ public class FacebookController : MonoBehaviour
     private void LoginCallback(FBResult result)
     {
         SWGM.shared.facebookLoginStarted = false;
-        SWDebug.Log("FACEBOOK: LoginCallback:" + result.Error + " Text:" + result.Text + "ID:"+FB.UserId);
+        SWDebug.Log("FACEBOOK: LoginCallback:" + result.Error + " ID:"+FB.UserId);
         if (FB.IsLoggedIn)
         {
             OnLoggedIn();
@@ -211,7 +211,7 @@ public class FacebookController : MonoBehaviour
 
     private void OnLoggedIn()
     {
-        SWDebug.Log("Logged in. ID: " + FB.UserId + "Token:"+FB.AccessToken);
+        SWDebug.Log("Logged in. ID: " + FB.UserId);
 		facebookToken = FB.AccessToken;
         if (facebookDoGamesparkFacebookAuthentication)
         {
