@@ -407,6 +407,12 @@ public class LeaderboardController : MonoBehaviour
     /// </summary>
     void ClearContent()
     {
+        StopAllCoroutines();
+        if (www != null) {
+            www.Dispose();
+            www = null;
+        }
+
         LeaderboardElementController[] list =
             transform.GetComponentsInChildren<LeaderboardElementController>();
 
