@@ -1006,7 +1006,7 @@ public class LevelGenerator : MonoBehaviour
     IEnumerator CreateSpawnPoolsFromAssetBundles()
     {
         SWDebug.Log("CreateSpawnPoolsFromAssetBundles");
-        string pathMain = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abMain" ) );
+        string pathMain = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abMain" ) ) ?? "level_01";
 		string pathBundle = ResourcesDownloadManager.GetAssetBundlePath( pathMain != null ? pathMain : "level_01" );
         if (pathBundle == null) {
             yield break;
@@ -1131,7 +1131,7 @@ public class LevelGenerator : MonoBehaviour
 
         // FLY PATTERNS
 
-        string pathFly = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abFly" ) );
+        string pathFly = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abFly" ) ) ?? "level_01_fly";
 		pathBundle = ResourcesDownloadManager.GetAssetBundlePath( pathFly != null ? pathFly : "level_01_fly" );
 
         if (pathBundle == null) {
@@ -1171,7 +1171,7 @@ public class LevelGenerator : MonoBehaviour
             SWDebug.Log( "Load second level part..." );
             // load second bundle
 
-            pathMain = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abMain2" ) );
+            pathMain = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abMain2" ) ) ?? "level_01";
             pathBundle = ResourcesDownloadManager.GetAssetBundlePath( pathMain != null ? pathMain : "level_01" );
             if ( pathBundle == null ) {
                 yield break;
@@ -1205,7 +1205,7 @@ public class LevelGenerator : MonoBehaviour
 
             // FLY PATTERNS
 
-            pathFly = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abFly2" ) );
+            pathFly = SWHelper.SafeStringCast( SWGM.shared.GetTemporaryValue( "abFly2" ) ) ?? "level_01_fly";
             pathBundle = ResourcesDownloadManager.GetAssetBundlePath( pathFly != null ? pathFly : "level_01_fly" );
             if ( pathBundle == null ) {
                 yield break;
