@@ -54,9 +54,9 @@ public class LiveStockCardController : MonoBehaviour
 		int market1Cost = SWHelper.SafeIntCast (htItem ["currency1Cost"]);
 		int market2Cost = SWHelper.SafeIntCast (htItem ["currency2Cost"]);
 
-		// The first currency wins when both costs are set, but the symbol follows the second; e.g.
-		// 100 and 5 gives "100" with the second currency's sign.
-		int price = market1Cost > 0 ? market1Cost : market2Cost;
+		// The second currency wins when both costs are set, as the purchase charges it; e.g.
+		// 100 and 5 gives "5" with the second currency's sign.
+		int price = market2Cost > 0 ? market2Cost : market1Cost;
 		string market = market2Cost > 0 ? SWGM.constants.charSkulls : SWGM.constants.charGold;
 		
 		Hashtable placeholders = new Hashtable ();
