@@ -230,9 +230,11 @@ public class MapLocationElement : MonoBehaviour
 	public void SetIsCinema()
 	{
 		this.isCinema = true;
-		// Also subscribes directly, so if OnEnable later runs with the flag set the handler is
-		// added a second time.
-		SWGM.On_UpdateRemainingRewardedVideos += this.UpdateRemainingRewardedVideosCounter;
+		// Subscribes directly only while enabled; otherwise OnEnable subscribes once the flag is set.
+		if (base.isActiveAndEnabled)
+		{
+			SWGM.On_UpdateRemainingRewardedVideos += this.UpdateRemainingRewardedVideosCounter;
+		}
 		this.UpdateRemainingRewardedVideosCounter();
 	}
 

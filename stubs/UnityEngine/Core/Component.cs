@@ -58,6 +58,9 @@ namespace UnityEngine
 				if (this is MonoBehaviour mb) Runtime.EnabledChanged(mb);
 			}
 		}
+
+		// True once OnEnable has been delivered, as the engine reports it.
+		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy && (!(this is MonoBehaviour mb) || mb.onEnableCalled); } }
 	}
 
 	public class MonoBehaviour : Behaviour
