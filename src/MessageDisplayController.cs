@@ -102,13 +102,13 @@ public class MessageDisplayController : MonoBehaviour
 						return;
 
 		if (isVisible == true && !TutorialManager.isVisible) {
-			// Starts scrolling only when the queue was empty; otherwise the message waits its
-			// turn.
-			if (listMessages.Count == 0) {
-				scroller.gameObject.SetActive (true);
-				SetScrollText (message);
-			}
+			// Starts scrolling the first waiting message only when nothing is scrolling; otherwise
+			// the message waits its turn.
 			listMessages.Add (message);
+			if (scrollerIsActive == false) {
+				scroller.gameObject.SetActive (true);
+				SetScrollText (SWHelper.SafeStringCast (listMessages [0]));
+			}
 		} else {
 			
 			listMessages.Add (message);
