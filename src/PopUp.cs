@@ -167,6 +167,9 @@ public class PopUpMapCinema : PopUp
 		
 		if( htData != null )
 		{
+			isOutOfVideos = false;
+			currentReward.gameObject.SetActive(true);
+			nextReward.transform.parent.gameObject.SetActive(true);
 			textDescReward.text = SWHelper.GetLocalizedString( "Watch this show and earn:" );
 			textNextReward.text = SWHelper.GetLocalizedString( "The next show will earn you:" );
 			
