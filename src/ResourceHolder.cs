@@ -68,7 +68,7 @@ public class ResourceHolder : MonoBehaviour {
 			string pathBundle = ResourcesDownloadManager.GetAssetBundlePath(swBundleData.bundleName);
 
 			if(pathBundle == null){
-				yield break;
+				continue;
 			}
 			if(ResourcesDownloadManager.AssetBundleExistsAtPath(pathBundle)){
 				
@@ -155,7 +155,7 @@ public class ResourceHolder : MonoBehaviour {
 				
 				SWDebug.LogWarning("File not found:" + pathBundle);
 				
-				yield break;//do nothing
+				continue;//do nothing
 			
 			}
 			
