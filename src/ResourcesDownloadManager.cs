@@ -212,10 +212,11 @@ public class ResourcesDownloadManager : MonoBehaviour {
 					string callback = isMissingDownload ? null : "DownloadFilesAsync";
 					if(!windowManager.HandleErrorWindow(ret, gameObject, callback)) {
 						SWDebug.Log("ERROR DOWNLOADING!");
-						// Here a missing file is only logged, and the pass does not move to the
+						// Here a missing file is only logged, and the pass moves on to the
 						// next file.
 						if(isMissingDownload) {
 							SWDebug.Log(shortCode + " not found on server!");
+							NextUpdateFile();
 						} else {
 							return;
 						}
@@ -257,9 +258,13 @@ public class ResourcesDownloadManager : MonoBehaviour {
 			
 			if(!string.IsNullOrEmpty(www.error)) {
 				// On a failed request the bundle is not marked done and the index stays put, so
-				// the retry callback fetches the same file again.
+				// the retry callback fetches the same file again; the missing-files pass has no
+				// retry and moves on to the next file.
 				windowManager.ShowAlertWindow(AlertWindowType.errorCode, gameObject, callback, null, 5);
 				Debug.LogError("ErrorCode: 5 (" + www.error + ")");
+				if(isMissingDownload) {
+					NextUpdateFile();
+				}
 				yield break;
 			}
 			
