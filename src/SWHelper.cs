@@ -118,7 +118,7 @@ public class SWHelper
 			// AdjustHorizontalTextSize resets x to the y value.
 			tk2dTextMesh buttonTextMesh = button.GetComponentInChildren<tk2dTextMesh>();
 
-			if (htButton.ContainsKey("textScale"))
+			if (buttonTextMesh != null && htButton.ContainsKey("textScale"))
 			{
 				float textScaleX = buttonTextMesh.scale.x;
 				float textScaleY = buttonTextMesh.scale.y;
@@ -201,14 +201,15 @@ public class SWHelper
 				// In recursive mode every text mesh under this object, shadow copies included,
 				// gets the scale measured on this one text, so they stay the same size.
 				tk2dTextMesh[] textMeshes = text.gameObject.GetComponentsInChildren<tk2dTextMesh>();
+				Vector3 baseScale = text.scale;
 				foreach(tk2dTextMesh textMesh in textMeshes)
 				{
 					// The new x scale is the overflow ratio times the y scale. Example: text 5
 					// units wide, maxWidth 4, y scale 1 gives x scale 0.8. With allAxis the y
 					// scale shrinks by the same ratio, and z is left as it was.
 					textMesh.scale = allAxis ?
-						new Vector3(maxWidth / boundsTitle.size.x * text.scale.y, maxWidth / boundsTitle.size.x * text.scale.y, text.scale.z) :
-						new Vector3(maxWidth / boundsTitle.size.x * text.scale.y, text.scale.y, text.scale.z);
+						new Vector3(maxWidth / boundsTitle.size.x * baseScale.y, maxWidth / boundsTitle.size.x * baseScale.y, baseScale.z) :
+						new Vector3(maxWidth / boundsTitle.size.x * baseScale.y, baseScale.y, baseScale.z);
 				}
 			} else {
 				text.scale = allAxis ?
@@ -224,7 +225,7 @@ public class SWHelper
 		Bounds boundsTitle = text.GetEstimatedMeshBoundsForString(text.text);
 		// The shrink loop lowers x and y together in steps of 0.01, remeasuring after each step,
 		// and stops at a scale of 0.06 even if the text is still too tall.
-		while ( boundsTitle.size.y > 1.1f)
+		while ( boundsTitle.size.y > maxHeight)
 		{
 			float newScale = text.scale.x;
 			newScale -= 0.01f;
