@@ -38,8 +38,10 @@ public class SWTimer
 		{
 			if (GOTimerDisplay != null)
 				GOTimerDisplay.SetActive(true);
-			// A zero delta refreshes the text at once without spending time.
-			UpdateTimerByManager(0.0f);
+			// A zero delta refreshes the text at once without spending time. A zero interval is
+			// left to the manager's next update, after the caller has set its callback.
+			if (_timer > 0.0f)
+				UpdateTimerByManager(0.0f);
 		}
 		else 
 		{
@@ -50,7 +52,7 @@ public class SWTimer
 	
 public void UpdateTimerByManager (float deltaTime)
 {
-	if (_timer > 0)
+	if (_timer >= 0 && _registered)
 	{
 		_timer -= deltaTime;
 		
