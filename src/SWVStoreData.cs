@@ -447,8 +447,8 @@ public class SWVStoreData
 	/// <summary>
 	/// Merges per-item extras (advantages, rarity and so on) into the tables from SetVStoreData.
 	/// Keys starting with "@" are skipped. Items unknown to the store are added as-is. Afterwards
-	/// every table is pruned to the keys present in this data, so an item must appear in both
-	/// sources to survive.
+	/// every table whose section is present is pruned to that section's keys, so an item must
+	/// appear in both sources to survive.
 	/// </summary>
 	public void SetVStoreAdditionalData(Hashtable htAdditionalData)
 	{
@@ -558,9 +558,8 @@ public class SWVStoreData
 		ArrayList lSetMountDataKeys = new ArrayList(lHtMountsData.Keys);
 		foreach(string lKey in lSetMountDataKeys)
 		{
-			// This reads lMountData even when the "mounts" section was absent, so all four
-			// sections are needed for the pruning step.
-			if(!lMountData.Contains(lKey))
+			// A section that was absent leaves its table unpruned.
+			if(lMountData != null && !lMountData.Contains(lKey))
 			{
 				lHtMountsData.Remove(lKey);
 			}
@@ -570,7 +569,7 @@ public class SWVStoreData
 		ArrayList lSetCharacterDataKeys = new ArrayList(lHtCharacterData.Keys);
 		foreach(string lKey in lSetCharacterDataKeys)
 		{
-			if(!lCharData.Contains(lKey))
+			if(lCharData != null && !lCharData.Contains(lKey))
 			{
 				lHtCharacterData.Remove(lKey);
 			}
@@ -582,7 +581,7 @@ public class SWVStoreData
 		ArrayList lSetBuffDataKeys = new ArrayList(lHtBuffData.Keys);
 		foreach(string lKey in lSetBuffDataKeys)
 		{
-			if(!lBuffData.Contains(lKey))
+			if(lBuffData != null && !lBuffData.Contains(lKey))
 			{
 				lHtBuffData.Remove(lKey);
 			}
