@@ -55,9 +55,9 @@ public class ShadowController : MonoBehaviour {
 				RaycastHit hit3;
 
 				if(Physics.Raycast(pc.transform.position + offset + Vector3.up,Vector3.down, out hit3,10, groundLayerMask)){
-					// Division binds before subtraction, so with distanceRay 10 and a 2 unit hit
-					// distance fade is 10 - 0.2 = 9.8.
-					float fade = distanceRay - Vector3.Distance(hit3.point,pc.transform.position)/distanceRay;
+					// Fades linearly with height, so with distanceRay 10 and a 2 unit hit
+					// distance fade is (10 - 2) / 10 = 0.8.
+					float fade = (distanceRay - Vector3.Distance(hit3.point,pc.transform.position))/distanceRay;
 
 					sprite.color = new Color(1,1,1,fade);
 					
