@@ -230,6 +230,8 @@ public class SpriteCollector : MonoBehaviour {
 		go.localPosition = dSprite.localPosition;
 		if(!changedCoinType)
 			go.localScale = dSprite.localScale;
+		else
+			go.localScale = Vector3.one;
 		go.localRotation = dSprite.localRotation;
 	}
 
