@@ -526,8 +526,8 @@ public class StartSceneController : MonoBehaviour {
 			windowManager.HideProgressIndicator();
 			
 			// An "UNRECOGNISED" detail gets a specific alert that retries through the login
-			// window. Any other detail is only logged. A missing detail goes to the generic error
-			// window.
+			// window. Any other detail is logged and, like a missing detail, goes to the generic
+			// error window.
 			if(ret.Contains("error") ){
 				Hashtable htError	= ret["error"] as Hashtable;
 				string dtError = htError["DETAILS"] as string;
@@ -537,6 +537,8 @@ public class StartSceneController : MonoBehaviour {
 						windowAlert.SetContent("Unknown User","No user with this name or password found!");
 						windowAlert.SetRetry(gameObject, "OpenLoginWindow");
 						windowManager.InsertWindowAsChild(windowAlert, WindowPosition.UseWindowLocalPosition);					
+					}else{
+						windowManager.HandleErrorWindow(ret, gameObject, "OpenLoginWindow");
 					}
 					SWDebug.Log("Error:"+dtError);
 				}else{
@@ -676,15 +678,17 @@ public class StartSceneController : MonoBehaviour {
 			gsc.HandleCommonResponse(ret);
 			
 			// A NOTAUTHORIZED authentication error is routed to the FSM instead of an error
-			// window. Any other error with an "authentication" key sends no FSM event and leaves
-			// the flow waiting.
+			// window. Any other error with an "authentication" key shows the error window with a
+			// retry.
 			if(ret.Contains("error") || ret.Contains("errors")) {
 				Hashtable htError	= ret["error"] as Hashtable;
 				if(htError != null && htError.Contains("authentication")) {
-					if(htError["authentication"].Equals("NOTAUTHORIZED")) {
-						fsmStartScene.SendEvent("GameSparks: NotAuthorized");					
+					if(!htError["authentication"].Equals("NOTAUTHORIZED")) {
+						windowManager.HandleErrorWindow(ret, gameObject, "GameSparks_getUserAccountDetails");
+					} else {
+						fsmStartScene.SendEvent("GameSparks: NotAuthorized");
 					}
-				} else if(!windowManager.HandleErrorWindow(ret, gameObject, "GameSparks_getUserAccountDetails")) {	
+				} else if(!windowManager.HandleErrorWindow(ret, gameObject, "GameSparks_getUserAccountDetails")) {
 					return;
 				}
 			}else {
@@ -1144,12 +1148,11 @@ public class StartSceneController : MonoBehaviour {
 					}else{
 						Debug.LogError(".LeaderboardDataRequest:Fake leaderboard missing in response!");
 					}
-					// This reads scriptData even when it was null in the check above, so a
-					// NOTSOCIAL response without scriptData throws here.
-					if(scriptData.ContainsKey("engagementHearts")){
+					// The optional entries are read only when scriptData is present.
+					if(scriptData != null && scriptData.ContainsKey("engagementHearts")){
 						SWUserData.shared.engagementHeartsData = scriptData["engagementHearts"] as Hashtable;
 					}
-					if(scriptData.ContainsKey("randomFriend")){
+					if(scriptData != null && scriptData.ContainsKey("randomFriend")){
 						SWUserData.shared.randomFriendProposal = scriptData["randomFriend"] as Hashtable;
 					}
 					fsmStartScene.SendEvent("GameSparks: Request Successful");
@@ -1179,13 +1182,13 @@ public class StartSceneController : MonoBehaviour {
 				// leaderboard lists are already stored.
 				SWUserData.shared.MergeSocialLeaderboardWithGameFriendsList();
 				
-				if(scriptData.ContainsKey("aBoard")){
+				if(scriptData != null && scriptData.ContainsKey("aBoard")){
 					SWUserData.shared.AddFakeBoardToSocialLeaderboard(scriptData["aBoard"] as ArrayList);
 				}
-				if(scriptData.ContainsKey("engagementHearts")){
+				if(scriptData != null && scriptData.ContainsKey("engagementHearts")){
 					SWUserData.shared.engagementHeartsData = scriptData["engagementHearts"] as Hashtable;
 				}
-				if(scriptData.ContainsKey("randomFriend")){
+				if(scriptData != null && scriptData.ContainsKey("randomFriend")){
 					SWUserData.shared.randomFriendProposal = scriptData["randomFriend"] as Hashtable;
 				}
 				fsmStartScene.SendEvent("GameSparks: Request Successful");
@@ -1507,11 +1510,12 @@ public class StartSceneController : MonoBehaviour {
 			}
 			
 			// This runs as a second request only after the friends list has been stored, because
-			// the leaderboard merge below uses it. With no current leaderboard, the progress
-			// indicator is not hidden here.
+			// the leaderboard merge below uses it. With no current leaderboard, only the progress
+			// indicator is hidden here.
 			string shortCode = SWUserData.shared.CurrentSocialLeaderboardShortCode;
 			if(shortCode == null){
 				SWUserData.shared.listSocialLeaderboard = null;
+				windowManager.HideProgressIndicator();
 				return;
 			}
 			
@@ -1541,10 +1545,10 @@ public class StartSceneController : MonoBehaviour {
 						}else{
 							Debug.LogError(".LeaderboardDataRequest:Fake leaderboard missing in response!");
 						}
-						if(fakeScriptData.ContainsKey("engagementHearts")){
+						if(fakeScriptData != null && fakeScriptData.ContainsKey("engagementHearts")){
 							SWUserData.shared.engagementHeartsData = fakeScriptData["engagementHearts"] as Hashtable;
 						}
-						if(fakeScriptData.ContainsKey("randomFriend")){
+						if(fakeScriptData != null && fakeScriptData.ContainsKey("randomFriend")){
 							SWUserData.shared.randomFriendProposal = fakeScriptData["randomFriend"] as Hashtable;
 						}
 						fsmStartScene.SendEvent("GameSparks: Request Successful");
@@ -1572,13 +1576,13 @@ public class StartSceneController : MonoBehaviour {
 					
 					SWUserData.shared.MergeSocialLeaderboardWithGameFriendsList();
 					
-					if(leaderboardScriptData.ContainsKey("aBoard")){
+					if(leaderboardScriptData != null && leaderboardScriptData.ContainsKey("aBoard")){
 						SWUserData.shared.AddFakeBoardToSocialLeaderboard(leaderboardScriptData["aBoard"] as ArrayList);
 					}
-					if(leaderboardScriptData.ContainsKey("engagementHearts")){
+					if(leaderboardScriptData != null && leaderboardScriptData.ContainsKey("engagementHearts")){
 						SWUserData.shared.engagementHeartsData = leaderboardScriptData["engagementHearts"] as Hashtable;
 					}
-					if(leaderboardScriptData.ContainsKey("randomFriend")){
+					if(leaderboardScriptData != null && leaderboardScriptData.ContainsKey("randomFriend")){
 						SWUserData.shared.randomFriendProposal = leaderboardScriptData["randomFriend"] as Hashtable;
 					}
 				}
@@ -2174,7 +2178,7 @@ public class StartSceneController : MonoBehaviour {
 			if(ret.ContainsKey("data")){
 				ArrayList data 			= ret["data"] as ArrayList;
 				Hashtable scriptData 	= ret["scriptData"] as Hashtable;
-				ArrayList fakeBoard 	= scriptData["aBoard"] as ArrayList;
+				ArrayList fakeBoard 	= scriptData != null ? scriptData["aBoard"] as ArrayList : null;
 				WindowSocialResults windowSocialResults = windowManager.CreateSocialResultsWindow();
 				if(fakeBoard != null){
 					SWUserData.shared.AddFakeBoardToLeaderboard(fakeBoard, data);
@@ -2182,7 +2186,7 @@ public class StartSceneController : MonoBehaviour {
 				windowSocialResults.InitContent(data);
 				windowManager.InsertWindowAtTheEnd(windowSocialResults, WindowPosition.UseWindowLocalPosition);
 				
-				if(scriptData.ContainsKey("reward")){
+				if(scriptData != null && scriptData.ContainsKey("reward")){
 					Hashtable reward = scriptData["reward"] as Hashtable;
 					WindowReward windowReward = windowManager.CreateRewardWindowWithDescription();
 					windowReward.InitWithContent(reward);
