@@ -3,7 +3,6 @@ using UnityEngine;
 public class StartScreenBackgroundController : MonoBehaviour
 {
 	public GameObject goMiddle;
-	float defaultRatio = 1.3333334f;
 	Vector2 backgroundReferenceSize = new Vector2(31.5f,20.5f);
 	// Use this for initialization
 	void Start ()
@@ -13,9 +12,9 @@ public class StartScreenBackgroundController : MonoBehaviour
 		// Uses the camera's target resolution, not the device screen, to pick which axis the
 		// background must fill.
 		float cameraRatio = c.TargetResolution.x / c.TargetResolution.y;
-		// Wider than 4:3 scales by width, otherwise by height; scale is uniform so the art is
-		// never stretched.
-		if(cameraRatio > defaultRatio)
+		// Wider than the background's own ratio scales by width, otherwise by height; scale is
+		// uniform so the art is never stretched.
+		if(cameraRatio > backgroundReferenceSize.x / backgroundReferenceSize.y)
 		{
 			// Example: a screen extent 63 units wide over the 31.5 reference gives a scale of 2.
 			float scaleFactor = c.ScreenExtents.size.x / backgroundReferenceSize.x;
