@@ -111,11 +111,20 @@ public class StatsOverviewController : MonoBehaviour
 		{
 			// Textures are cached by URL so a reopened panel does not download again.
 			Texture tex = resHolder.GetTextureFromTemporaryContainer (link);
+			WWW request = null;
 			if(tex == null)
 			{
-				www = new WWW(link);
-				yield return www;
-				tex = www.texture;
+				request = new WWW(link);
+				www = request;
+				yield return request;
+				tex = request.texture;
+				if(spriteProfile != null)
+				{
+					if(www == request)
+						www = null;
+					request.Dispose();
+					yield break;
+				}
 				resHolder.AddTextureToTemporaryContainer(tex,link);
 			}
 		
@@ -131,10 +140,11 @@ public class StatsOverviewController : MonoBehaviour
 			spriteProfile = go.GetComponent<tk2dSprite>();
 			defaultPortrait.gameObject.SetActive(false);
 			
-			if(www!=null)
+			if(request!=null)
 			{
-				www.Dispose();
-				www = null;
+				if(www == request)
+					www = null;
+				request.Dispose();
 			}
 		}
 	}
