@@ -759,7 +759,7 @@ public class Window : MonoBehaviour {
 	
 	/// <summary>
 	/// A timer is registered only when "time" is present; an existing timer passed in is
-	/// reconfigured and added to listTimers again. The default format is "hhmm". A callback entry
+	/// reconfigured and stays in listTimers once. The default format is "hhmm". A callback entry
 	/// re-registers under the timer, replacing any older one.
 	/// </summary>
 	public void InitTimer(Hashtable htTimer, tk2dTextMesh tm, SWTimer timer = null) {
@@ -772,7 +772,9 @@ public class Window : MonoBehaviour {
 			timer.textCounter = tm;
 
 			timer.SetCallbackReceiverTimerFinished(gameObject, "CustomCallback", timer);
-			listTimers.Add(timer);
+			if(!listTimers.Contains(timer)) {
+				listTimers.Add(timer);
+			}
 			
 			string format = "hhmm";
 			if(htTimer.ContainsKey("format")) {
@@ -1076,17 +1078,16 @@ public class Window : MonoBehaviour {
 			uiBut.SendMessageOnClickMethodName = "CustomCallback";
 		}
 		//add new if else statements below order sensitive:
-		InitButton(htButton, uiBut, window);
-		return uiBut;
+		return InitButton(htButton, uiBut, window);
 	}
 	
 	/// <summary>
 	/// Missing position fields keep the current x and y, but z defaults to -1, which places the
 	/// button in front of the content. Dimension values of 0 keep the current size. The "color"
 	/// value goes through SetButtonType, which can swap in a new button; the rest of this method
-	/// keeps configuring the original.
+	/// then configures the replacement, which is returned.
 	/// </summary>
-	public static void InitButton(Hashtable htButton, tk2dUIItem uiBut, Window window) {
+	public static tk2dUIItem InitButton(Hashtable htButton, tk2dUIItem uiBut, Window window) {
 		if(htButton.ContainsKey("position")) {
 			Vector3 position = uiBut.transform.localPosition;
 			position.z = -1;
@@ -1151,7 +1152,7 @@ public class Window : MonoBehaviour {
 		}
 		
 		if(htButton.ContainsKey("color")) {
-			SetButtonType(uiBut, SWHelper.SafeStringCast(htButton["color"]));
+			uiBut = SetButtonType(uiBut, SWHelper.SafeStringCast(htButton["color"]));
 		}
 		
 		if(htButton.ContainsKey("locked")) {
@@ -1188,7 +1189,7 @@ public class Window : MonoBehaviour {
 				SWHelper.TweenScaleHighlight(uiBut.transform);
 			}
 		}
-		
+		return uiBut;
 	}
 	
 	public static void AddTextInputFieldToParent(Hashtable htTextInput, Transform parent, Window window) {
@@ -1283,7 +1284,9 @@ public class Window : MonoBehaviour {
 				string eventname = SWHelper.SafeStringCast(htCallback["scEvent"]);
 				Hashtable parameter = (Hashtable) htCallback["params"];
 				// do additional processing here before firing off the callback, such as processing a variable within that callback and setting it as a parameter
-				PrepareCallbackData(parameter);
+				if(parameter != null) {
+					PrepareCallbackData(parameter);
+				}
 				if(eventname != null) {
 					GameSparksController gsc = GameSparksController.current;
 					windowManager.ShowProgressIndicator();
@@ -1346,7 +1349,7 @@ public class Window : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Iterates over a copy because InitTimer adds timers to listTimers again while the loop runs.
+	/// Iterates over a copy of listTimers; InitTimer reconfigures each matching timer in place.
 	/// Timers are matched by the display object name.
 	/// </summary>
 	private void UpdateTimers(ArrayList listTimers) {
