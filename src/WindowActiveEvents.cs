@@ -181,6 +181,14 @@ public class WindowActiveEvents : Window
         {
             StartCustomImageDownload();
         }
+
+        // Without an image LoadImage is not reached, so the first event is shown here.
+        if (((Hashtable)activeEvents[0]).ContainsKey("img") == false)
+        {
+            textDescription1.gameObject.SetActive(true);
+            ShowButtons((Hashtable)activeEvents[0]);
+            StartCoroutine(LoadImage(null, null, 0, GOImage1));
+        }
     }
 
     /// <summary>
