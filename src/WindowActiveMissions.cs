@@ -68,7 +68,7 @@ public class WindowActiveMissions : Window {
 
                 if (windowManager.HandleErrorWindow(result) == false)
                 {
-                    // The progress indicator is not hidden on this path.
+                    // HandleErrorWindow has already hidden the progress indicator.
                     textStatus.text = "Error... please try again";
                 }
                 else
