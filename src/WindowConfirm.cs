@@ -35,6 +35,7 @@ public class WindowConfirm : Window
 	public GameObject goImagePlaceholder = null;
 	private tk2dSprite spriteImage = null;
 	private WWW wwwConfirm = null;
+	private Texture2D textureImage = null;
 	
 	// description position in extents
 	public Vector2 descExtents;
@@ -354,23 +355,27 @@ public class WindowConfirm : Window
 		// wait for download to complete
 		yield return wwwConfirm;
 		
-		// write to cache
-		if (!isCached) {
-			ResourcesDownloadManager.StoreImageInCache(wwwConfirm, scImage);
-		}
+		// A failed download is neither cached nor shown, but the content and buttons still are.
+		if (string.IsNullOrEmpty(wwwConfirm.error)) {
+			// write to cache
+			if (!isCached) {
+				ResourcesDownloadManager.StoreImageInCache(wwwConfirm, scImage);
+			}
 		
-		// Pivot at the texture's centre, so offsetImage places the image's centre.
-		GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(wwwConfirm.texture,
-			tk2dSpriteCollectionSize.Explicit(10.0f, 640.0f),
-			new Rect(0, 0, wwwConfirm.texture.width, wwwConfirm.texture.height),
-			new Vector2(wwwConfirm.texture.width * 0.5f, wwwConfirm.texture.height * 0.5f));
+			// Pivot at the texture's centre, so offsetImage places the image's centre.
+			textureImage = wwwConfirm.texture;
+			GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(textureImage,
+				tk2dSpriteCollectionSize.Explicit(10.0f, 640.0f),
+				new Rect(0, 0, textureImage.width, textureImage.height),
+				new Vector2(textureImage.width * 0.5f, textureImage.height * 0.5f));
 
-		go.transform.parent = goImagePlaceholder.transform;
-		go.layer = LayerMask.NameToLayer("HUD");
-		spriteImage = go.GetComponent<tk2dSprite>();
-		spriteImage.scale = GetDownloadableImageScale();
-		go.transform.localScale = Vector3.one;
-		go.transform.localPosition = offsetImage;
+			go.transform.parent = goImagePlaceholder.transform;
+			go.layer = LayerMask.NameToLayer("HUD");
+			spriteImage = go.GetComponent<tk2dSprite>();
+			spriteImage.scale = GetDownloadableImageScale();
+			go.transform.localScale = Vector3.one;
+			go.transform.localPosition = offsetImage;
+		}
 		
 		// free resources
 		wwwConfirm.Dispose();
@@ -442,6 +447,11 @@ public class WindowConfirm : Window
 			// The sprite made from the texture owns its own collection object, so that object is
 			// destroyed too.
 			GameObject.Destroy(spriteImage.Collection.gameObject);
+		}
+		
+		if (textureImage != null) {
+			Texture2D.Destroy(textureImage);
+			textureImage = null;
 		}
 	}
 }
