@@ -513,7 +513,7 @@ public class WindowDailyLeagueFinishedContest : Window
         }
 
         // Unload(false) frees the bundles but keeps the instantiated runners; OnDestroy later
-        // unloads the same bundles again with true.
+        // frees the assets that are no longer used.
         foreach (string bundlePath in htWWWAssets.Keys)
         {
             WWW wwwAsset =(WWW) htWWWAssets[bundlePath];
@@ -579,8 +579,8 @@ public class WindowDailyLeagueFinishedContest : Window
 
 
     /// <summary>
-    /// Unloads every cached bundle together with the objects loaded from it before the base
-    /// cleanup.
+    /// Unloads every cached bundle that is still loaded together with the objects loaded from it;
+    /// the base cleanup then frees the assets no longer used.
     /// </summary>
     public override void OnDestroy()
     {
@@ -589,7 +589,10 @@ public class WindowDailyLeagueFinishedContest : Window
         {
             WWW wwwAsset = (WWW)htWWWAssets[bundlePath];
 
-            wwwAsset.assetBundle.Unload(true);
+            if (wwwAsset.assetBundle != null)
+            {
+                wwwAsset.assetBundle.Unload(true);
+            }
             wwwAsset.Dispose();
         }
         if (wwwAssets != null)
