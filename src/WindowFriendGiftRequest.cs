@@ -406,6 +406,17 @@ public class WindowFriendGiftRequest : Window
 					int timeVal 			= SWHelper.SafeIntCast(scriptData["tRem"]);
 					
 					SWDebug.Log("remTime:"+timeVal);
+					// Stored timers of all friends are rebased to now before the update time is reset.
+					long diffSinceLastFriendListQuery = TimeDifferenceBetweenLastGameFriendsListUpdateAndGameStart();
+					if (SWUserData.shared.listGameFriends != null) {
+						foreach (Hashtable ht in SWUserData.shared.listGameFriends) {
+							foreach (string key in new string[] {"timeGiftGiftBox", "timeAskForHearts"}) {
+								if (ht.ContainsKey(key)) {
+									ht[key] = SWHelper.SafeLongCast(ht[key]) - diffSinceLastFriendListQuery;
+								}
+							}
+						}
+					}
 					foreach (string userId in gameFriends) {
 						Hashtable gameFriendData 		= SWUserData.shared.GetGameFriendData(userId);
 						if(gameFriendData.ContainsKey(timeId)) { 
