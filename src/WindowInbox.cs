@@ -353,9 +353,10 @@ public class WindowInbox : Window
 
                     htTemporaryResponse = ht; // save temporarily giftbox and askhearts anwsers to be send
 
-                    // On error the controls stay hidden and listAllClaimable keeps its rows,
-                    // because the list is not rebuilt until a later reload.
+                    // On error listAllClaimable keeps its rows, so the controls are shown again
+                    // for them.
                     if (!windowManager.HandleErrorWindow(ht)) {
+                            UpdateClaimableCounter();
                             return; // has returned error
                     }
 
