@@ -144,13 +144,14 @@ public class WindowLogin : Window
 
 			responseAsJson = GameSparksController.DictionaryToHashtable(obj);
 			
-			// On error the window stays locked; only the Facebook path calls Unlock.
+			// On error the window is unlocked so the input can be corrected and sent again.
 			if (responseAsJson.Contains("error"))
 			{				
 				Hashtable error = (Hashtable)responseAsJson["error"];
 				// A null DETAILS falls through to the generic error window; any other detail than
 				// UNRECOGNISED is only logged.
 				string detail = (string)error["DETAILS"];
+				Unlock();
 				
 				if (detail != null)
 				{			
@@ -207,6 +208,7 @@ public class WindowLogin : Window
 				// The registration error is keyed by USERNAME rather than DETAILS, so a TAKEN name
 				// gets its own alert.
 				string detail = (string)error["USERNAME"];
+				Unlock();
 				
 				if (detail != null)
 				{			
