@@ -235,6 +235,12 @@ public class WindowMissions : Window
 		
 		yield return www;
 
+		if (!string.IsNullOrEmpty(www.error)) {
+			www.Dispose();
+			www = null;
+			yield break;
+		}
+
 		// Only network downloads are written to the cache; reloading from the cache path is not
 		// stored again.
 		if (!isCached) {
