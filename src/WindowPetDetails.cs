@@ -317,8 +317,8 @@ public class WindowPetDetails : Window
 			goTutFinger.SetActive(false);
 		}
 						
-		// Input stays locked until the backend callback calls Unlock; in the offline branch
-		// nothing here unlocks.
+		// Input stays locked until the backend callback calls Unlock; the offline branch
+		// unlocks directly.
 		Lock();
 		
 		bool isRunningPet = SWVStoreData.shared.IsPetGrounded(shortCode);
@@ -336,6 +336,7 @@ public class WindowPetDetails : Window
 			}
 			
 			SWGM.shared.RaiseEvent_UpdatePetViews();
+			Unlock();
 		}
 	}
 	
@@ -343,6 +344,11 @@ public class WindowPetDetails : Window
 		
 		// Stops any bundle load for the previous pet before its model and clones are destroyed.
 		StopAllCoroutines();
+		
+		if(assetBundle != null){
+			assetBundle.Unload(true);
+		    assetBundle = null;
+		}
 		
 		if( www != null && www.isDone == false ){
 			www.Dispose();
