@@ -295,6 +295,9 @@ public class WindowReward : Window
 			                                                delegate (System.Collections.Generic.IDictionary<string, object> response) {
 				if (response.ContainsKey("url")) {
 						StartCoroutine(LoadImage (SWHelper.SafeStringCast(response["url"]), false));
+				} else {
+					textDescription.gameObject.SetActive (true);
+					ShowReward();
 				}
 			});
 		}
@@ -314,9 +317,11 @@ public class WindowReward : Window
 		// the placeholder's local units.
 		var upVec = SWHelper.GetWorldScale (goImagePlaceholder);
 
-		GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite> (wwwReward.texture, 
+		Texture2D texReward = wwwReward.texture;
+
+		GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite> (texReward, 
 		    tk2dSpriteCollectionSize.Explicit(10.0f, 640.0f), 
-			new Rect(0.0f, 0.0f, wwwReward.texture.width, wwwReward.texture.height), new Vector2(0.5f, 0.5f)); 
+			new Rect(0.0f, 0.0f, texReward.width, texReward.height), new Vector2(0.5f, 0.5f)); 
 
 		go.transform.parent = goImagePlaceholder.transform;
 		go.layer = LayerMask.NameToLayer ("HUD");
@@ -325,7 +330,7 @@ public class WindowReward : Window
 
 		spriteImage = go.GetComponent<tk2dSprite> ();
 		// Textures wider than 368 pixels are drawn at half size.
-		if (wwwReward.texture.width > 368.0f) {
+		if (texReward.width > 368.0f) {
 			spriteImage.scale = new Vector3(0.5f, 0.5f, 1.0f);
 		}
 
