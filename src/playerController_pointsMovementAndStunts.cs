@@ -724,7 +724,7 @@ public partial class playerController
 				RaycastHit hit;
 				// The raycast distance is scaled for the giant form, and the ground mask limits
 				// the hit.
-				if(Physics.Raycast(transform.position, Vector3.down*2*transform.localScale.y, out hit, groundLayerMask))
+				if(Physics.Raycast(transform.position, Vector3.down*2*transform.localScale.y, out hit, Mathf.Infinity, groundLayerMask))
 				{
 					if(hit.distance < 1*transform.localScale.y)
 					{
@@ -793,7 +793,7 @@ public partial class playerController
 					{
 						RaycastHit hit;
 						
-						if(Physics.Raycast(transform.position, Vector3.down*2, out hit, groundLayerMask))
+						if(Physics.Raycast(transform.position, Vector3.down*2, out hit, Mathf.Infinity, groundLayerMask))
 						{
 							if(hit.distance < 1)
 							{	
