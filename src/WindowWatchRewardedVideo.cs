@@ -37,6 +37,9 @@ public class WindowWatchRewardedVideo : Window
         
         if(htRewardedVideo != null)
         {
+            isOutOfVideos = false;
+            currentReward.gameObject.SetActive(true);
+            nextReward.transform.parent.gameObject.SetActive(true);
             textDescReward.text = SWHelper.GetLocalizedString("Watch this show and earn:");
             textNextReward.text = SWHelper.GetLocalizedString("The next show will earn you:");
 
