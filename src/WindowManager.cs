@@ -1112,6 +1112,8 @@ public partial class WindowManager : MonoBehaviour {
 						string result = (string) error["authentication"];
 						if (result.Equals("NOTAUTHORIZED")){
 							ShowAlertWindow(AlertWindowType.notAuthorized);
+						}else{
+							ShowAlertWindow(AlertWindowType.undefinedError,sender,retryMethod,methodParameter);
 						}
 					}else if (error.Contains("currentUser")){
 						string result = (string) error["currentUser"];
