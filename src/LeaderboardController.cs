@@ -250,7 +250,7 @@ public class LeaderboardController : MonoBehaviour
             listProfilesWithPic = new ArrayList();
         }
         // Social entries use the keys userId and userName, where sample entries use id and name.
-        foreach (Hashtable item in SWUserData.shared.listSocialLeaderboard) {
+        foreach (Hashtable item in SWUserData.shared.listSocialLeaderboard ?? new ArrayList()) {
             if (dataEngagementHearts != null && dataEngagementHearts.ContainsKey("indexPos")
                 && SWHelper.SafeIntCast(dataEngagementHearts["indexPos"]) == indexPos) {
                 if (goEngagementHearts != null) {
