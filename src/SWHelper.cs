@@ -71,7 +71,7 @@ public class SWHelper
 	}
 
 	//INIT
-	public static void InitButtonWithData(tk2dUIItem button, Hashtable htButton) {
+	public static tk2dUIItem InitButtonWithData(tk2dUIItem button, Hashtable htButton) {
 		if (htButton.ContainsKey("position"))
 		{
 			Vector3 buttonPos = button.transform.localPosition;
@@ -145,7 +145,7 @@ public class SWHelper
 		
 		if (htButton.ContainsKey("color"))
 		{
-			Window.SetButtonType(button, SafeStringCast(htButton["color"]));
+			button = Window.SetButtonType(button, SafeStringCast(htButton["color"]));
 		}
 		
 		if (htButton.ContainsKey("locked"))
@@ -178,6 +178,7 @@ public class SWHelper
 		{
 			button.name = SWHelper.SafeStringCast(htButton["id"]);
 		}
+		return button;
 	}
 
 	public static void AdjustHorizontalTextSize(tk2dTextMesh text, float maxWidth, bool recursive=false, bool allAxis=false)

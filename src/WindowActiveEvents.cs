@@ -422,7 +422,7 @@ public class WindowActiveEvents : Window
                 newButton.transform.parent = baseEventButton.transform.parent;
                 newButton.transform.localScale = Vector3.one;
 
-                SWHelper.InitButtonWithData(newButton, htButton);
+                newButton = SWHelper.InitButtonWithData(newButton, htButton);
 
                 if (htButton.ContainsKey("callback"))
                 {

@@ -423,14 +423,14 @@ public class WindowConfirm : Window
 	public override void SetButtonConfirmData(Hashtable data)
 	{
 		if (buttonConfirm != null) {
-			InitButton(data, buttonConfirm, this);
+			buttonConfirm = InitButton(data, buttonConfirm, this);
 		}
 	}
 	
 	public override void SetButtonCancelData(Hashtable data)
 	{
 		if (buttonCancel != null) {
-			InitButton(data, buttonCancel, this);
+			buttonCancel = InitButton(data, buttonCancel, this);
 		}
 	}
 

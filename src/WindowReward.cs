@@ -439,7 +439,7 @@ public class WindowReward : Window
 
 	public override void SetButtonConfirmType (string type)
 	{
-		SetButtonType (buttonConfirm, type);
+		buttonConfirm = SetButtonType (buttonConfirm, type);
 	}
 	
 	public override void SetButtonCancelType (string type)
