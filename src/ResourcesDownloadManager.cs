@@ -385,6 +385,10 @@ public class ResourcesDownloadManager : MonoBehaviour {
 			Debug.LogError("StoreImageInCache: wwwDownload == null for shortCode:"+shortCode);
 			return;
 		}
+		// A failed download is not cached, so a later open asks for the image again.
+		if(!string.IsNullOrEmpty(wwwDownload.error)) {
+			return;
+		}
 		
 		string savePath = cachePath + "/" + shortCode + ".tex";
 		FileStream cache = new FileStream(savePath, FileMode.Create);
