@@ -199,7 +199,8 @@ public class SmartButton : MonoBehaviour {
 		
 		// Explicit(10, 640) sets the pixel to unit mapping for the new sprite; the pivot is the
 		// texture centre.
-		GameObject go = tk2dSprite.CreateFromTexture<tk2dSprite>(www.texture,tk2dSpriteCollectionSize.Explicit(10f,640f), new Rect(0f,0f,www.texture.width,www.texture.height), new Vector2(0.5f,0.5f));
+		Texture2D tex = www.texture;
+		GameObject go = tk2dSprite.CreateFromTexture<tk2dSprite>(tex,tk2dSpriteCollectionSize.Explicit(10f,640f), new Rect(0f,0f,tex.width,tex.height), new Vector2(0.5f,0.5f));
 		go.transform.parent = goImagePlaceholder.transform;
 		go.layer = LayerMask.NameToLayer("HUD");
 		go.transform.localScale = Vector3.one;

@@ -656,7 +656,8 @@ public class Window : MonoBehaviour {
 			
 				// Builds a runtime sprite collection from the texture with its pivot at the
 				// centre, for example (128,64) for a 256x128 texture.
-				GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(www.texture, tk2dSpriteCollectionSize.Explicit(10,640), new Rect(0,0,www.texture.width, www.texture.height), new Vector2(www.texture.width*.5f, www.texture.height*.5f));
+				Texture2D tex = www.texture;
+				GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(tex, tk2dSpriteCollectionSize.Explicit(10,640), new Rect(0,0,tex.width, tex.height), new Vector2(tex.width*.5f, tex.height*.5f));
 				go.transform.parent = ContentParent;
 				go.transform.localScale = Vector3.one;
 			
@@ -1543,7 +1544,8 @@ public class Window : MonoBehaviour {
 					ResourcesDownloadManager.StoreImageInCache(wwwProfile, key);
 				}
 				
-				GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(wwwProfile.texture, tk2dSpriteCollectionSize.Explicit(10,640), new Rect(0,0,wwwProfile.texture.width, wwwProfile.texture.height), new Vector2(wwwProfile.texture.width*.5f, wwwProfile.texture.height*.5f));
+				Texture2D tex = wwwProfile.texture;
+				GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(tex, tk2dSpriteCollectionSize.Explicit(10,640), new Rect(0,0,tex.width, tex.height), new Vector2(tex.width*.5f, tex.height*.5f));
 				
 				tk2dSprite defaultPortrait = null;
 				

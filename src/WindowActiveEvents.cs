@@ -256,10 +256,11 @@ public class WindowActiveEvents : Window
 
                 // The sprite is built with its pivot at the texture centre, e.g. a 400x200 texture
                 // gets an anchor at (200, 100).
-                GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(wwwEvents.texture,
+                Texture2D tex = wwwEvents.texture;
+                GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(tex,
                     tk2dSpriteCollectionSize.Explicit(10f, 640f),
-                    new Rect(0f, 0f, wwwEvents.texture.width, wwwEvents.texture.height),
-                    new Vector2(wwwEvents.texture.width * 0.5f, wwwEvents.texture.height * 0.5f));
+                    new Rect(0f, 0f, tex.width, tex.height),
+                    new Vector2(tex.width * 0.5f, tex.height * 0.5f));
                 go.transform.parent = goSprite.transform;
                 go.transform.localScale = Vector3.one;
 

@@ -247,7 +247,8 @@ public class WindowMissions : Window
 			ResourcesDownloadManager.StoreImageInCache(www, scEventPreviewImage);
 		}
 		
-		GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite> (www.texture, tk2dSpriteCollectionSize.Explicit (10.0f, 640.0f), new Rect (0.0f, 0.0f, (float)www.texture.width, (float)www.texture.height), new Vector2 (www.texture.width * 0.5f, www.texture.height * 0.5f));
+		Texture2D tex = www.texture;
+		GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite> (tex, tk2dSpriteCollectionSize.Explicit (10.0f, 640.0f), new Rect (0.0f, 0.0f, (float)tex.width, (float)tex.height), new Vector2 (tex.width * 0.5f, tex.height * 0.5f));
 		go.transform.parent = this.C3_defaultImage.transform.parent;
 		go.layer = LayerMask.NameToLayer ("HUD");
 		this.C3_downloadableImage = go.GetComponent<tk2dSprite> ();
