@@ -956,13 +956,32 @@ public class SWGM
 	}
 
 	/// <summary>
-	/// Compares the two version strings as text, not part by part. Returns true when clientVersion
-	/// sorts equal to or after compareVersion. It also returns true when compareVersion is null,
-	/// because any non-null string sorts after null.
+	/// Compares the two version strings part by part, as numbers where both parts are numeric and
+	/// as text otherwise. Returns true when clientVersion is equal to or newer than compareVersion.
+	/// It also returns true when compareVersion is null, because any non-null string sorts after null.
 	/// </summary>
 	public bool isClientVersionUpToDate(string compareVersion)
 	{
 		int diff = string.Compare(clientVersion, compareVersion);
+		if (clientVersion != null && compareVersion != null)
+		{
+			string[] clientParts = clientVersion.Split('.');
+			string[] compareParts = compareVersion.Split('.');
+			diff = 0;
+			for (int i = 0; diff == 0 && i < Math.Max(clientParts.Length, compareParts.Length); i++)
+			{
+				string clientPart = i < clientParts.Length ? clientParts[i] : "0";
+				string comparePart = i < compareParts.Length ? compareParts[i] : "0";
+				int clientNumber, compareNumber;
+				if (int.TryParse(clientPart, out clientNumber) && int.TryParse(comparePart, out compareNumber))
+				{
+					diff = clientNumber.CompareTo(compareNumber);
+				} else
+				{
+					diff = string.Compare(clientPart, comparePart);
+				}
+			}
+		}
 
 		if (diff < 0)
 		{
