@@ -153,7 +153,7 @@ public class CoinController : MonoBehaviour
 	private void OnTriggerEnter(Collider colider)
 	{
 		// Either the player's own collider or the dedicated coin collider can collect.
-		if(isActive && (colider == ((Component)pc).GetComponent<Collider>() || colider == pc.coinCollider))
+		if(isActive && (colider == pc.GetComponent<Collider>() || colider == pc.coinCollider))
 		{
 			if(!pc.isDizzy) {
 				

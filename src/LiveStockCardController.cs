@@ -50,7 +50,7 @@ public class LiveStockCardController : MonoBehaviour
 	
 	public void SetPriceButton(System.Collections.Hashtable htItem)
 	{		
-		((Component)buttonPurchase).gameObject.SetActive (true);
+		buttonPurchase.gameObject.SetActive (true);
 		int market1Cost = SWHelper.SafeIntCast (htItem ["currency1Cost"]);
 		int market2Cost = SWHelper.SafeIntCast (htItem ["currency2Cost"]);
 
@@ -89,7 +89,7 @@ public class LiveStockCardController : MonoBehaviour
 		// level 4 reads "l5".
 		if ( level < 20) 
 		{
-			((Component)buttonLevelUp).gameObject.SetActive(true);
+			buttonLevelUp.gameObject.SetActive(true);
 			string lKey = "l" + (level+1);
 			Hashtable htData =(Hashtable)levelUpData[lKey];
 			int cost = SWHelper.SafeIntCast(htData["cost"]);
@@ -112,14 +112,14 @@ public class LiveStockCardController : MonoBehaviour
 		} 
 		else 
 		{
-			((Component)buttonLevelUp).gameObject.SetActive(false);		
+			buttonLevelUp.gameObject.SetActive(false);		
 		}
 
 	}
 	
 	public void SetSelectButton(string shortCode)
 	{
-		((Component)buttonToggleSelect).gameObject.SetActive (true);
+		buttonToggleSelect.gameObject.SetActive (true);
 		textButtonToggleSelect.text = SWHelper.GetLocalizedString ("Select");
 		
 		if ((shortCode.StartsWith ("CHAR")) && (shortCode.Equals (SWUserData.shared.GetCurrentCharacterShortCode ()))
@@ -137,11 +137,11 @@ public class LiveStockCardController : MonoBehaviour
 		if(((type == CardType.Character) && (SWUserData.shared.GetVirtualItemCountForItemsStartingWith("CHAR") < 2))
 		   || (shortCode.Equals (SWUserData.shared.GetCurrentCharacterShortCode ())))
 		{
-			((Component)buttonToggleSelect.uiItem).GetComponent<Collider>().enabled = false;
+			buttonToggleSelect.uiItem.GetComponent<Collider>().enabled = false;
 		}
 		else
 		{
-			((Component)buttonToggleSelect.uiItem).GetComponent<Collider>().enabled = true;
+			buttonToggleSelect.uiItem.GetComponent<Collider>().enabled = true;
 		}
 	}
 	
@@ -154,7 +154,7 @@ public class LiveStockCardController : MonoBehaviour
 		    && (!shortCode.Equals(SWUserData.shared.GetCurrentCharacterShortCode()))) 
 		{
 			textButtonToggleRelay.text = SWHelper.GetLocalizedString ("Relay");
-			((Component)buttonToggleRelay).gameObject.SetActive (true);
+			buttonToggleRelay.gameObject.SetActive (true);
 			
 			if ((relayShortCode != null) && (relayShortCode.Equals (shortCode))) 
 			{
@@ -167,7 +167,7 @@ public class LiveStockCardController : MonoBehaviour
 		}
 		else
 		{
-			((Component)buttonToggleRelay).gameObject.SetActive (false);
+			buttonToggleRelay.gameObject.SetActive (false);
 		}
 	}
 	
@@ -180,11 +180,11 @@ public class LiveStockCardController : MonoBehaviour
 		//activate / deavtivate elements
 		if (bHaveChar) 
 		{
-			((Component)buttonToggleSelect).gameObject.SetActive (true);
-			((Component)textLevel).gameObject.SetActive (true);
+			buttonToggleSelect.gameObject.SetActive (true);
+			textLevel.gameObject.SetActive (true);
 			
 			SetRelayButton ();
-			((Component)buttonPurchase).gameObject.SetActive (false);
+			buttonPurchase.gameObject.SetActive (false);
 			int level = type == CardType.Character ? SWUserData.shared.GetCharacterLevel (shortCode) : SWUserData.shared.GetMountLevel (shortCode);
 			
 			SetLevel (level);
@@ -202,10 +202,10 @@ public class LiveStockCardController : MonoBehaviour
 		{
 			portraitString += "0";
 
-			((Component)buttonToggleSelect).gameObject.SetActive (false);
-			((Component)textLevel).gameObject.SetActive (false);
-			((Component)buttonLevelUp).gameObject.SetActive (false);
-			((Component)buttonToggleRelay).gameObject.SetActive (false);
+			buttonToggleSelect.gameObject.SetActive (false);
+			textLevel.gameObject.SetActive (false);
+			buttonLevelUp.gameObject.SetActive (false);
+			buttonToggleRelay.gameObject.SetActive (false);
 			
 			SetPriceButton (htItemData);
 		}
