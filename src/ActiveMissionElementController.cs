@@ -412,7 +412,7 @@ public class ActiveMissionElementController : MonoBehaviour {
         //pet specific
         else if (missionType.Equals("playOnePet"))
         {
-            Hashtable htData = (Hashtable)SWVStoreData.shared.GetPetData(SWHelper.SafeStringCast(mission["pet"]));
+            Hashtable htData = SWVStoreData.shared.GetPetData(SWHelper.SafeStringCast(mission["pet"]));
             string name = SWHelper.GetLocalizedString(SWHelper.SafeStringCast(htData["name"]));
 
             Hashtable htPlaceholders = new Hashtable();
@@ -421,9 +421,9 @@ public class ActiveMissionElementController : MonoBehaviour {
         }
         else if (missionType.Equals("playTwoPet"))
         {
-            Hashtable htData = (Hashtable)SWVStoreData.shared.GetPetData(SWHelper.SafeStringCast(mission["pet1"]));
+            Hashtable htData = SWVStoreData.shared.GetPetData(SWHelper.SafeStringCast(mission["pet1"]));
             string name1 = SWHelper.GetLocalizedString(SWHelper.SafeStringCast(htData["name"]));
-            htData = (Hashtable)SWVStoreData.shared.GetPetData(SWHelper.SafeStringCast(mission["pet2"]));
+            htData = SWVStoreData.shared.GetPetData(SWHelper.SafeStringCast(mission["pet2"]));
             string name2 = SWHelper.GetLocalizedString(SWHelper.SafeStringCast(htData["name"]));
             Hashtable htPlaceholders = new Hashtable();
             htPlaceholders.Add("#pet1#", name1);

@@ -104,7 +104,7 @@ public class ButtonSummonController : MonoBehaviour
                             // Account details are reloaded after the event, so the currencies
                             // shown match the server before the summon window opens.
                             new AccountDetailsRequest().Send((AccountDetailsResponse gsResponse) => {
-                                Hashtable details = GameSparksController.DictionaryToHashtable((IDictionary<string, object>)gsResponse.JSONData);
+                                Hashtable details = GameSparksController.DictionaryToHashtable(gsResponse.JSONData);
                                 gsc.HandleCommonResponse(details);
                                 if (details.Contains("error"))
                                 {

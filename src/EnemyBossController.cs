@@ -292,7 +292,7 @@ public class EnemyBossController : MonoBehaviour {
 
         pc.flyingModeController.FadeBackgroundColorIn(new Color(0.5f, 0.1f, 0.1f), chargeDuration);
 
-        PlaySoundResult soundResult = (PlaySoundResult)MasterAudio.PlaySound("loopBeam", 1.0f, 0.25f);
+        PlaySoundResult soundResult = MasterAudio.PlaySound("loopBeam", 1.0f, 0.25f);
         Go.to(soundResult.ActingVariation.GetComponent<AudioSource>(), chargeDuration, new GoTweenConfig().floatProp("pitch", 1.0f));
 
         // Once the charge ends, the shoot animation starts; the collider turns on only after the

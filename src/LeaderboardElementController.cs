@@ -48,7 +48,7 @@ public class LeaderboardElementController : MonoBehaviour
 
 		WindowManager wm = WindowManager.current;
 
-		WindowFriendDetails wfd = (WindowFriendDetails)wm.CreateFriendDetailsWindow();
+		WindowFriendDetails wfd = wm.CreateFriendDetailsWindow();
 		wfd.InitWithUserData(htFriendData, false);
 		wm.InsertWindowAsChild(wfd,WindowPosition.UseWindowLocalPosition);
 	}
