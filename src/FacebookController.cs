@@ -674,16 +674,14 @@ public class FacebookController : MonoBehaviour
         {
             picturelink = string.Empty;
         }
-        string _link = link;
-        string _picturelink = picturelink;
 
 		FB.Feed (
 			string.Empty, 
-			_link,
+			link,
 			linkname,
 			string.Empty, 
 			linkdescription, 
-			_picturelink, 
+			picturelink, 
 			string.Empty, 
 			string.Empty, 
 			string.Empty, 

@@ -371,11 +371,9 @@ public class FlyingCrownController : MonoBehaviour {
 		// an infinite duration.
 		float duration = dist / finalSpeed;
 		
-		float _var = point.y;
-		
 		GoTweenConfig varConfig = new GoTweenConfig();
 		varConfig.setEaseType(GoEaseType.Linear);
-		varConfig.floatProp("varYPos", _var, false);
+		varConfig.floatProp("varYPos", point.y, false);
 		varConfig.onComplete(delegate(AbstractGoTween tween) {
 			isBypassingGap = false;
 		});

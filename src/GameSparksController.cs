@@ -425,15 +425,14 @@ public class GameSparksController : MonoBehaviour
 
 	public void SendAsyncEventRequest( string eventKey, Hashtable data, Action<IDictionary<string, object>> callback, bool durable = false )
 	{
-		Hashtable h1 = new Hashtable ();
-		h1.Add ("@class", ".LogEventRequest");
-		h1.Add ("eventKey", eventKey);
-		Hashtable h2 = h1;
+		Hashtable request = new Hashtable ();
+		request.Add ("@class", ".LogEventRequest");
+		request.Add ("eventKey", eventKey);
 		if( data != null )
 		{
-			SWHelper.MergeHashtables (h2, data);
+			SWHelper.MergeHashtables (request, data);
 		}
-		new CustomRequest(HashtableToDictionary(h2))
+		new CustomRequest(HashtableToDictionary(request))
 			.SetDurable(durable)
 				.Send((res) => {
 			callback( res.JSONData );
@@ -442,16 +441,15 @@ public class GameSparksController : MonoBehaviour
 	
 	public void SendAsyncEventRequest( string eventKey, IDictionary<string, object> data, Action<IDictionary<string, object>> callback, bool durable = false )
 	{
-		Hashtable h1 = DictionaryToHashtable (data);
-		Hashtable h2_ = new Hashtable ();
-		h2_.Add ("@class", ".LogEventRequest");
-		h2_.Add ("eventKey", eventKey);
-		Hashtable h2 = h2_;
+		Hashtable dataTable = DictionaryToHashtable (data);
+		Hashtable request = new Hashtable ();
+		request.Add ("@class", ".LogEventRequest");
+		request.Add ("eventKey", eventKey);
 		if( data != null )
 		{
-			SWHelper.MergeHashtables (h2, h1);
+			SWHelper.MergeHashtables (request, dataTable);
 		}
-		new CustomRequest(HashtableToDictionary(h2))
+		new CustomRequest(HashtableToDictionary(request))
 			.SetDurable(durable)
 				.Send((res) => {
 			callback( res.JSONData );
