@@ -85,14 +85,14 @@ public class ButtonSummonController : MonoBehaviour
             ArrayList boughtItems = (ArrayList)ht["boughtItems"];
             if (boughtItems != null)
             {
-                string constant;
+                string boughtShortCode;
                 foreach (Hashtable boughtItem in boughtItems)
                 {
-                    constant = (string)boughtItem["shortCode"];
-                    if (constant != null)
+                    boughtShortCode = (string)boughtItem["shortCode"];
+                    if (boughtShortCode != null)
                     {
                         Hashtable data = new Hashtable();
-                        data.Add("EVT_SUMMONPET", (constant.Equals(SWGM.constants.scTokenSummonPremium) ? 1 : 0));
+                        data.Add("EVT_SUMMONPET", (boughtShortCode.Equals(SWGM.constants.scTokenSummonPremium) ? 1 : 0));
                         gsc.SendAsyncEventRequest("EVT_SUMMONPET", data, delegate(System.Collections.Generic.IDictionary<string, object> res2)
                         {
                             Hashtable logEvent = GameSparksController.DictionaryToHashtable(res2);

@@ -60,7 +60,7 @@ public class DailyLeagueFinishedController : MonoBehaviour {
 			contests.Sort(new RemainingTimeCompare());
 
 			Vector3 lastPosition = baseElement.transform.localPosition;
-			float startY = 0.0f;
+			float rowHeight = 0.0f;
 			float addSizeFactor = 1.1f;
 			float totalYElementSize = 0.0f;
 
@@ -81,18 +81,18 @@ public class DailyLeagueFinishedController : MonoBehaviour {
 				elementController.textTitle.text = formattedColor + SWHelper.GetLocalizedString("titleDailyLeageRun" + difficulty);
 				// Row height is measured once from the first clone and padded by 10 percent, then
 				// used for every row.
-				if(startY == 0.0f) {
+				if(rowHeight == 0.0f) {
 					Bounds bounds = elementController.background.GetComponent<Renderer>().bounds;
 					Vector3 size = bounds.size;
-					startY = size.y * addSizeFactor;
+					rowHeight = size.y * addSizeFactor;
 				}
-				totalYElementSize += startY;
+				totalYElementSize += rowHeight;
 
-				lastPosition += new Vector3(0, -startY, 0);
+				lastPosition += new Vector3(0, -rowHeight, 0);
 			}
 			// Scroll length is the summed row heights less one row, shifted by the template's y
 			// and a fixed margin.
-			scrollableArea.ContentLength = (totalYElementSize - baseElement.transform.localPosition.y)-startY - 5.35f;
+			scrollableArea.ContentLength = (totalYElementSize - baseElement.transform.localPosition.y)-rowHeight - 5.35f;
 		}
 		baseElement.gameObject.SetActive(false);
 		contentInitialized = true;

@@ -180,7 +180,7 @@ public class FlyingModeController : MonoBehaviour {
 	{
 		// The current colour is captured before the tween so snapBack can return to it after the
 		// first tween ends, taking half the time.
-		Color tgtColor = spriteBackground.color;
+		Color originalColor = spriteBackground.color;
 		
 		Go.to(spriteBackground, duration, new GoTweenConfig()
 				.colorProp("color", targetColor, false)
@@ -191,7 +191,7 @@ public class FlyingModeController : MonoBehaviour {
 		{
 			Go.to(spriteBackground, duration * 0.5f, new GoTweenConfig()
 				.setDelay(duration)
-				.colorProp("color", tgtColor, false)
+				.colorProp("color", originalColor, false)
 				.setEaseType(GoEaseType.Linear)
 				);
 		}
