@@ -323,9 +323,9 @@ public class LevelGenerator : MonoBehaviour
     private Hashtable GetNextRandomPattern()
     {
         // Index into htPatterns by the difficulty key, not by the array index.
-        int itemIndex = (int)sortedPatternList[ this.curArrayIndex ];
+        int difficultyKey = (int)sortedPatternList[ this.curArrayIndex ];
 
-        ArrayList items = (ArrayList)this.htPatterns[ itemIndex ];
+        ArrayList items = (ArrayList)this.htPatterns[ difficultyKey ];
 
         // Filtering needs the data of the previous pattern. It drops candidates that the last
         // pattern excludes ("xcfp") and patterns still under an iteration block. On the very first
@@ -349,10 +349,10 @@ public class LevelGenerator : MonoBehaviour
         // If the filters removed every candidate, pick from the unfiltered stage list instead. The
         // iteration-block counters are not advanced on this path.
         if ( items.Count == 0 ) {
-            Debug.LogError( "There's no pattern left! ( " + this.lastAddedPattern + " excluded all patterns for P" + itemIndex + " )" );
+            Debug.LogError( "There's no pattern left! ( " + this.lastAddedPattern + " excluded all patterns for P" + difficultyKey + " )" );
             // add random P1 pattern
-            ArrayList _itemsx = (ArrayList)this.htPatterns[ itemIndex ];
-            return (Hashtable)_itemsx[ UnityEngine.Random.Range( 0, _itemsx.Count ) ];
+            ArrayList stagePatterns = (ArrayList)this.htPatterns[ difficultyKey ];
+            return (Hashtable)stagePatterns[ UnityEngine.Random.Range( 0, stagePatterns.Count ) ];
         }
 
         int rdm = UnityEngine.Random.Range(0, items.Count);
@@ -928,20 +928,20 @@ public class LevelGenerator : MonoBehaviour
                 Hashtable htPData = (Hashtable)ht[key];
                 
                 if ( htPData.ContainsKey( "xcfp" ) ) {
-                    ArrayList temp1 = (ArrayList)htPData[ "xcfp" ];
-                    ArrayList newList1 = new ArrayList();
-                    foreach ( object pat in temp1 ) {
+                    ArrayList excludedIds = (ArrayList)htPData[ "xcfp" ];
+                    ArrayList excludedNames = new ArrayList();
+                    foreach ( object pat in excludedIds ) {
                         string keyName = SWHelper.SafeStringCast( pat );
                         if ( htKeyNames.ContainsKey( keyName ) ) {
-                            newList1.Add( htKeyNames[ keyName ] );
+                            excludedNames.Add( htKeyNames[ keyName ] );
                         }
                         else if ( htKeyNames.ContainsKey( pat ) ) {
-                            newList1.Add( htKeyNames[ pat ] );
+                            excludedNames.Add( htKeyNames[ pat ] );
                         } else {
                             Debug.Log( "Doesn't contain key:" + pat );
                         }
                     }
-                    htPData[ "xcfp" ] = newList1;
+                    htPData[ "xcfp" ] = excludedNames;
                 }
                 
 
