@@ -137,11 +137,11 @@ public class LeaderboardController : MonoBehaviour
                         randomFriendElement.textName.text = SWHelper.SafeStringCast(randomFriendProposal["name"]);
                     }
                     if (randomFriendProposal.ContainsKey("picture")) {
-                        Hashtable data2 = (Hashtable)randomFriendProposal["picture"];
-                        if (data2 != null && data2.ContainsKey("data")) {
-                            Hashtable data3 = (Hashtable)data2["data"];
-                            if (data3.ContainsKey("url")) {
-                                randomFriendElement.linkProfile = SWHelper.SafeStringCast(data3["url"]);
+                        Hashtable picture = (Hashtable)randomFriendProposal["picture"];
+                        if (picture != null && picture.ContainsKey("data")) {
+                            Hashtable pictureData = (Hashtable)picture["data"];
+                            if (pictureData.ContainsKey("url")) {
+                                randomFriendElement.linkProfile = SWHelper.SafeStringCast(pictureData["url"]);
                             }
                         }
                     } else if (data.ContainsKey("profilePic")) {
@@ -275,11 +275,11 @@ public class LeaderboardController : MonoBehaviour
                     randomFriendElement.textName.text = SWHelper.SafeStringCast(randomFriendProposal["name"]);
                 }
                 if (randomFriendProposal.ContainsKey("picture")) {
-                    Hashtable data2 = (Hashtable)randomFriendProposal["picture"];
-                    if (data2 != null && data2.ContainsKey("data")) {
-                        Hashtable data3 = (Hashtable)data2["data"];
-                        if (data3.ContainsKey("url")) {
-                            randomFriendElement.linkProfile = SWHelper.SafeStringCast(data3["url"]);
+                    Hashtable picture = (Hashtable)randomFriendProposal["picture"];
+                    if (picture != null && picture.ContainsKey("data")) {
+                        Hashtable pictureData = (Hashtable)picture["data"];
+                        if (pictureData.ContainsKey("url")) {
+                            randomFriendElement.linkProfile = SWHelper.SafeStringCast(pictureData["url"]);
                         }
                     }
                 } else if (randomFriendProposal.ContainsKey("profilePic")) {
