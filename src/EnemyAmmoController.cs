@@ -139,12 +139,12 @@ public class EnemyAmmoController : MonoBehaviour
 	
 	public static EnemyAmmoController CreateEnemyAmmoController() 
 	{
-		EnemyAmmoController newEnemy = null;
+		EnemyAmmoController ammo = null;
 		// CHECK OBJECT POOL
 		Transform sElement = PoolManager.Pools["Misc"].Spawn(PoolManager.Pools["Misc"].prefabs["EnemyAmmo"]);
-		newEnemy = sElement.GetComponent<EnemyAmmoController>();
+		ammo = sElement.GetComponent<EnemyAmmoController>();
 
-		return newEnemy;
+		return ammo;
 	}
 	
 	public void RemoveSelf(bool removeFromBossAmmoList = true)

@@ -474,13 +474,13 @@ public class EnemyBossController : MonoBehaviour {
         float distance = transform.position.y > newPosition.y ? transform.position.y - newPosition.y : newPosition.y - transform.position.y;
         // The tween duration is distance over speed, giving a steady average speed. For example, 6
         // units at speed 2 takes 3 s. A speed of 0 makes the duration infinite.
-        distance /= speed;
+        float duration = distance / speed;
 
         isMovingUp = !isMovingUp;
 
         // The tween reschedules itself forever and is stopped only by killing the tweens on
         // transform.
-        tweenerMove = Go.to(transform, distance, new GoTweenConfig().vector3Prop("position", newPosition).setEaseType(GoEaseType.SineInOut).onComplete(a =>
+        tweenerMove = Go.to(transform, duration, new GoTweenConfig().vector3Prop("position", newPosition).setEaseType(GoEaseType.SineInOut).onComplete(a =>
         {
             MoveUpAndDown();
         }));

@@ -172,7 +172,7 @@ public class GameSceneController : MonoBehaviour {
     /// <summary>
     /// Turns the bridge flag off again after the given number of seconds, ending the bridge window.
     /// </summary>
-    IEnumerator ActivateSateyBridgesTimer(float duration) {
+    IEnumerator ActivateSafetyBridgesTimer(float duration) {
         yield return new WaitForSeconds(duration);
         safetyBridgesAreOn = false;
     }
