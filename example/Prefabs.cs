@@ -84,8 +84,7 @@ namespace Example
 			StandIn.RegisterPrefab("Prefabs/Interface/PopUpMapCinema", () => MapPopUp<PopUpMapCinema>("buttonWatch", "ButtonWatchPressed"));
 			// The buttons that a window (and a tutorial step's window) adds from data.
 			foreach (string name in new[] {"ButtonTextLarge", "ButtonTextMedium", "ButtonTextSmall", "ButtonRun", "ButtonFacebookLogin"}) {
-				string n = name;
-				StandIn.RegisterPrefab("Prefabs/Misc/" + n, () => Parts.Button(new GameObject(n), null, null).gameObject);
+				StandIn.RegisterPrefab("Prefabs/Misc/" + name, () => Parts.Button(new GameObject(name), null, null).gameObject);
 			}
 			StandIn.RegisterPrefab("Prefabs/Pets/Misc/PetShadow", () => One<tk2dSprite>("PetShadow"));
 			StandIn.RegisterPrefab(MasterAudioWrapperPath, () => One<MasterAudioWrapper>("MasterAudioWrapper"));
@@ -107,20 +106,16 @@ namespace Example
 			}
 			StandIn.RegisterPrefab("MapAsset", MapAsset);
 			foreach (string name in Characters) {
-				string n = name;
-				StandIn.RegisterPrefab(n, () => Model(One<SkeletonAnimation>(n).GetComponent<SkeletonAnimation>(), n));
+				StandIn.RegisterPrefab(name, () => Model(One<SkeletonAnimation>(name).GetComponent<SkeletonAnimation>(), name));
 			}
 			foreach (string name in Mounts) {
-				string n = name;
-				StandIn.RegisterPrefab(n, () => Mount(n));
+				StandIn.RegisterPrefab(name, () => Mount(name));
 			}
 			foreach (string name in FlyingPets) {
-				string n = name;
-				StandIn.RegisterPrefab(n, () => Pet(n, PetType.FlyingPet));
+				StandIn.RegisterPrefab(name, () => Pet(name, PetType.FlyingPet));
 			}
 			foreach (string name in RunningPets) {
-				string n = name;
-				StandIn.RegisterPrefab(n, () => Pet(n, PetType.RunningPet));
+				StandIn.RegisterPrefab(name, () => Pet(name, PetType.RunningPet));
 			}
 		}
 

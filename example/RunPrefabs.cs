@@ -58,12 +58,10 @@ namespace Example
 			// The pets' dash effect, loaded when a pet joins the run.
 			StandIn.RegisterPrefab("Prefabs/Effects/DashEffect", () => new GameObject("DashEffect"));
 			foreach (string name in Patterns) {
-				string n = name;
-				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/" + n, () => Pattern(n));
+				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "/" + name, () => Pattern(name));
 			}
 			foreach (string name in FlyPatterns) {
-				string n = name;
-				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "_Fly/" + n, () => Pattern(n));
+				StandIn.RegisterPrefab("Prefabs/Levels/" + Level + "_Fly/" + name, () => Pattern(name));
 			}
 			StandIn.RegisterPrefab("Prefabs/Levels/" + Tutorial + "/Tutorial_Jump",
 				() => TutorialPattern("Tutorial_Jump", Window("tut_jump", "Tutorial:Jump", WindowActionType.CharacterJump)));
@@ -79,19 +77,16 @@ namespace Example
 				return go;
 			});
 			foreach ((string name, Type[] components) in Misc) {
-				string n = name;
-				Type[] types = components;
-				StandIn.RegisterPrefab(PoolPath("Misc", n), () => {
-					GameObject go = new GameObject(n);
-					foreach (Type t in types) {
+				StandIn.RegisterPrefab(PoolPath("Misc", name), () => {
+					GameObject go = new GameObject(name);
+					foreach (Type t in components) {
 						go.AddComponent(t);
 					}
 					return go;
 				});
 			}
 			foreach (string name in Particles) {
-				string n = name;
-				StandIn.RegisterPrefab(PoolPath("Particles", n), () => Prefabs.One<ParticleSystem>(n));
+				StandIn.RegisterPrefab(PoolPath("Particles", name), () => Prefabs.One<ParticleSystem>(name));
 			}
 			StandIn.RegisterPrefab(PoolPath("Enemies", Enemy), Garlic);
 		}
