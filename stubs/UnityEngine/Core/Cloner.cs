@@ -11,7 +11,7 @@ namespace UnityEngine
 	internal static class Cloner
 	{
 		const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		static readonly Dictionary<Type, FieldInfo[]> copyFields = new Dictionary<Type, FieldInfo[]>();
+		static readonly Dictionary<Type, FieldInfo[]> copiedFields = new Dictionary<Type, FieldInfo[]>();
 
 		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
 		{
@@ -67,21 +67,21 @@ namespace UnityEngine
 		}
 
 		// Every field below the engine's own base classes, plus Behaviour's enabled.
-		static FieldInfo[] CopyFields(Type type)
+		static FieldInfo[] CopiedFields(Type type)
 		{
-			if (copyFields.TryGetValue(type, out FieldInfo[] fields)) return fields;
+			if (copiedFields.TryGetValue(type, out FieldInfo[] fields)) return fields;
 			var list = new List<FieldInfo>();
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 				list.AddRange(t.GetFields(InstanceFields).Where(f => !typeof(Delegate).IsAssignableFrom(f.FieldType)));
 			if (typeof(Behaviour).IsAssignableFrom(type)) list.Add(typeof(Behaviour).GetField("isEnabled", InstanceFields));
 			fields = list.ToArray();
-			copyFields[type] = fields;
+			copiedFields[type] = fields;
 			return fields;
 		}
 
 		static void CopyFields(object source, object target, Dictionary<Object, Object> map)
 		{
-			foreach (FieldInfo f in CopyFields(source.GetType()))
+			foreach (FieldInfo f in CopiedFields(source.GetType()))
 				f.SetValue(target, CopyValue(f.GetValue(source), map, 0));
 		}
 
