@@ -139,7 +139,7 @@ public class StartUpTests : GameTest
 		WindowAlert alert = Assert.IsType<WindowAlert>(ExampleHost.TopWindow);
 		Assert.Equal("Update Client", alert.textHeadline.text);
 		Assert.Equal("the client needs to be updated", alert.textDescription.text);
-		Assert.Equal("StartUpScene", Application.loadedLevelName);
+		Assert.Equal(Scenes.StartUpScene, Application.loadedLevelName);
 		Assert.Equal(0, Sent("AccountDetailsRequest"));
 	}
 }

@@ -96,7 +96,7 @@ public class TutorialTests : GameTest
 
 		ExampleHost.Tap("ButtonStartNormalGame");
 		Assert.True(StandIn.RunUntil(() => RunScenes.GameSceneFsm != null && RunScenes.GameSceneFsm.ActiveStateName == RunScenes.Running, 30f));
-		Assert.Equal("Level_01", SWGM.shared.lg.currentLevel);
+		Assert.Equal(RunPrefabs.Level, SWGM.shared.lg.currentLevel);
 		Assert.False(SWGM.shared.lg.isTutorial);
 	}
 
