@@ -125,6 +125,70 @@ public class StartUpTests : GameTest
 	}
 
 	[Fact]
+	public void AnExpiredAuthenticationShowsTheErrorWindowWhoseButtonRetriesTheAccountDetails()
+	{
+		// An authentication error other than NOTAUTHORIZED gets the undefined-error alert, not the login window.
+		string folder = AnswersWith("AccountDetailsRequest.json",
+			"{\"@class\":\".AccountDetailsResponse\",\"error\":{\"authentication\":\"EXPIRED\"}}");
+		StartGame();
+
+		Assert.False(ExampleHost.RunUntilStartView(60f));
+
+		WindowConfirm alert = Assert.IsType<WindowConfirm>(ExampleHost.TopWindow);
+		Assert.Equal("Sorry!", alert.textHeadline.text);
+		Assert.Equal(1, Sent("AccountDetailsRequest"));
+
+		// The server answers again; the window's button asks for the account again and the start goes on.
+		File.Copy(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"), Path.Combine(folder, "AccountDetailsRequest.json"), true);
+		ExampleHost.Tap("ButtonConfirmPressed");
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+		Assert.Equal(2, Sent("AccountDetailsRequest"));
+	}
+
+	// The friends board's answer without scriptData: a player with no social board (NOTSOCIAL, no
+	// fake board either) and a board with rows but no extras. The start goes on to the start view.
+	[Theory]
+	[InlineData("{\"@class\":\".LeaderboardDataResponse\",\"error\":{\"currentUser\":\"NOTSOCIAL\"}}")]
+	[InlineData("{\"@class\":\".LeaderboardDataResponse\",\"leaderboardShortCode\":\"SLB_WEEKLY\",\"data\":[{\"userId\":\"u-1001\",\"userName\":\"Vlad\",\"score\":12040,\"rank\":1}]}")]
+	public void AFriendsBoardAnswerWithoutScriptDataStillReachesTheStartView(string board)
+	{
+		AnswersWith("LeaderboardDataRequest.json", board);
+		StartGame();
+
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+		Assert.Null(ExampleHost.TopWindow);
+	}
+
+	[Fact]
+	public void AFinishedFriendsBoardWithoutScriptDataStillShowsLastWeeksResults()
+	{
+		// Last week's board (SLB_LASTWEEK) answers its rows with no scriptData (no fake board, no reward).
+		string account = File.ReadAllText(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"));
+		string folder = AnswersWith("AccountDetailsRequest.json", account.Replace("\"scriptData\":{", "\"scriptData\":{\"finishedSLB\":\"SLB_LASTWEEK\","));
+		File.WriteAllText(Path.Combine(folder, "LeaderboardDataRequest.SLB_LASTWEEK.json"),
+			"{\"@class\":\".LeaderboardDataResponse\",\"leaderboardShortCode\":\"SLB_LASTWEEK\",\"data\":[{\"userId\":\"u-1001\",\"userName\":\"Vlad\",\"score\":9100,\"rank\":1}]}");
+		StartGame();
+
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+
+		WindowSocialResults results = Assert.IsType<WindowSocialResults>(ExampleHost.TopWindow);
+		Assert.Equal(new[] {"Vlad"}, results.GetComponentsInChildren<LeaderboardElementController>().Select(e => e.textName.text).ToArray());
+	}
+
+	[Fact]
+	public void AMissingPreviewBundleStillReachesTheStartView()
+	{
+		// The server's asset list (EVT_CHECKVERSIONS' abUpdate) has no previewPets: that bundle is
+		// never downloaded, and the start scene loads the others and shows the start view.
+		string versions = File.ReadAllText(Path.Combine(defaultAnswers, "EVT_CHECKVERSIONS.json"));
+		Assert.Contains("\"previewPets\":\"previewPets\",", versions);
+		AnswersWith("EVT_CHECKVERSIONS.json", versions.Replace("\"previewPets\":\"previewPets\",", ""));
+		StartGame();
+
+		Assert.True(ExampleHost.RunUntilStartView(60f), ExampleHost.Screen());
+	}
+
+	[Fact]
 	public void OlderClientThanTheServersShowsTheUpdateClientWindow()
 	{
 		// The client is 1.3.5 (SWGM.clientVersion); the server asks for 1.4.0.
