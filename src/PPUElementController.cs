@@ -33,20 +33,19 @@ public class PPUElementController : MonoBehaviour
 		this.storeController = ppusc;
 		this.virtualItemShortCode = shortCode;
 		this.htData = data;
-		string text = (string)this.htData["icon"];
+		string iconName = (string)this.htData["icon"];
 		// An icon missing from the sprite collection marks the entry disabled: a tinted
 		// placeholder and no input.
-		if (this.spriteIcon.Collection.GetSpriteIdByName(text, -1) >= 0)
+		if (this.spriteIcon.Collection.GetSpriteIdByName(iconName, -1) >= 0)
 		{
-			this.spriteIcon.SetSprite(text);
+			this.spriteIcon.SetSprite(iconName);
 		}
 		else
 		{
 			this.spriteIcon.SetSprite("Gacha");
 			this.spriteIcon.color = new Color(1f, 0f, 0f, 0.5f);
 			this._disabled = true;
-			tk2dUIItem component = base.GetComponent<tk2dUIItem>();
-			component.enabled = false;
+			base.GetComponent<tk2dUIItem>().enabled = false;
 		}
 		int virtualItemCount = SWUserData.shared.GetVirtualItemCount(shortCode);
 		// The relay power-up cannot be selected while no relay character is set.
@@ -75,17 +74,17 @@ public class PPUElementController : MonoBehaviour
 		}
 		this.textName.text = SWHelper.GetLocalizedString(SWHelper.SafeStringCast(data["name"]));
 		this.textDesc.text = SWHelper.GetLocalizedString(SWHelper.SafeStringCast(data["desc"]));
-		int num = SWHelper.SafeIntCast(data["currency1Cost"]);
+		int coinCost = SWHelper.SafeIntCast(data["currency1Cost"]);
 		// Items with a coin cost are shown in coins; otherwise the skull cost is shown.
-		if (num > 0)
+		if (coinCost > 0)
 		{
-			this.textCost.text = string.Empty + num;
+			this.textCost.text = string.Empty + coinCost;
 			this.spriteCurrency.SetSprite("Gold");
 		}
 		else
 		{
-			int num2 = SWHelper.SafeIntCast(data["currency2Cost"]);
-			this.textCost.text = string.Empty + num2;
+			int skullCost = SWHelper.SafeIntCast(data["currency2Cost"]);
+			this.textCost.text = string.Empty + skullCost;
 			this.spriteCurrency.SetSprite("KristallSchaedel");
 		}
 	}
@@ -123,45 +122,45 @@ public class PPUElementController : MonoBehaviour
 		}
 		if (affectsCurrency)
 		{
-			long num = SWHelper.SafeLongCast(SWVStoreData.shared.GetPPUData(this.shortCode)["currency1Cost"]);
-			long num2 = SWHelper.SafeLongCast(SWVStoreData.shared.GetPPUData(this.shortCode)["currency2Cost"]);
-			int num3 = 0;
+			long coinCost = SWHelper.SafeLongCast(SWVStoreData.shared.GetPPUData(this.shortCode)["currency1Cost"]);
+			long skullCost = SWHelper.SafeLongCast(SWVStoreData.shared.GetPPUData(this.shortCode)["currency2Cost"]);
+			int goldChange = 0;
 			// The larger of the two costs decides the currency; a tie, including both zero, counts
 			// as skulls.
-			if (num > num2)
+			if (coinCost > skullCost)
 			{
 				if (!activate)
 				{
-					SWUserData.shared.Coins = SWUserData.shared.Coins + num;
-					this.storeController.currentPPUCostCurrency1 -= num;
+					SWUserData.shared.Coins = SWUserData.shared.Coins + coinCost;
+					this.storeController.currentPPUCostCurrency1 -= coinCost;
 					// Positive for a refund and negative for a purchase, so the gold change
 					// animates in the right direction.
-					num3 = (int)num;
+					goldChange = (int)coinCost;
 				}
 				else
 				{
-					SWUserData.shared.Coins = SWUserData.shared.Coins - num;
-					this.storeController.currentPPUCostCurrency1 += num;
-					num3 = (int)(-num);
+					SWUserData.shared.Coins = SWUserData.shared.Coins - coinCost;
+					this.storeController.currentPPUCostCurrency1 += coinCost;
+					goldChange = (int)(-coinCost);
 				}
 			}
 			else if (!activate)
 			{
-				SWUserData.shared.Skulls += num2;
-				this.storeController.currentPPUCostCurrency2 -= num2;
+				SWUserData.shared.Skulls += skullCost;
+				this.storeController.currentPPUCostCurrency2 -= skullCost;
 			}
 			else
 			{
-				SWUserData.shared.Skulls -= num2;
-				this.storeController.currentPPUCostCurrency2 += num2;
+				SWUserData.shared.Skulls -= skullCost;
+				this.storeController.currentPPUCostCurrency2 += skullCost;
 			}
 			// Only coin changes are animated on the top HUD; skull changes just raise the currency
 			// update event.
-			if (num3 != 0)
+			if (goldChange != 0)
 			{
 				if (SWGM.shared.ssc != null)
 				{
-					SWGM.shared.ssc.TopHud_AnimateGoldChange(num3);
+					SWGM.shared.ssc.TopHud_AnimateGoldChange(goldChange);
 				}
 				else
 				{
