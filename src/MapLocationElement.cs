@@ -66,7 +66,7 @@ public class MapLocationElement : MonoBehaviour
 		this.textTitle.text = text;
 		// World width of the label: twice the text's half-width, times the object's world scale,
 		// plus 3 units of padding. Text 10 units wide at scale 1 gives 13.
-		float num = this.textTitle.GetEstimatedMeshBoundsForString(text).extents.x * 2f * SWHelper.GetWorldScale(base.gameObject).x + 3f;
+		float labelWidth = this.textTitle.GetEstimatedMeshBoundsForString(text).extents.x * 2f * SWHelper.GetWorldScale(base.gameObject).x + 3f;
 		if (isProgressView)
 		{
 			this.textTitle.transform.localPosition = new Vector3(0f, this.textTitle.transform.localPosition.y, this.textTitle.transform.localPosition.z);
@@ -77,11 +77,11 @@ public class MapLocationElement : MonoBehaviour
 		}
 		// The same width is applied to the background, the collider and the info icon, so all
 		// three stay in step with the text.
-		this.slicedBackground.dimensions = new Vector2(num * this.ppu, this.slicedBackground.dimensions.y);
+		this.slicedBackground.dimensions = new Vector2(labelWidth * this.ppu, this.slicedBackground.dimensions.y);
 		BoxCollider boxCollider = (BoxCollider)base.GetComponent<Collider>();
-		boxCollider.size = new Vector3(num, boxCollider.size.y, boxCollider.size.z);
+		boxCollider.size = new Vector3(labelWidth, boxCollider.size.y, boxCollider.size.z);
 		// Places the info icon 1 unit inside the right edge of the label.
-		this.goInfo.transform.localPosition = new Vector3(num * 0.5f - 1f, this.goInfo.transform.localPosition.y, this.goInfo.transform.localPosition.z);
+		this.goInfo.transform.localPosition = new Vector3(labelWidth * 0.5f - 1f, this.goInfo.transform.localPosition.y, this.goInfo.transform.localPosition.z);
 		base.gameObject.SetActive(isVisible);
 		// Each call starts another looping tween on the info icon without killing the earlier
 		// ones.
@@ -148,10 +148,10 @@ public class MapLocationElement : MonoBehaviour
 
 	public void SetFireworksPosition(Hashtable htPosition, float yOffset)
 	{
-		float num = SWHelper.SafeFloatCast(htPosition["x"]);
+		float x = SWHelper.SafeFloatCast(htPosition["x"]);
 		float y = SWHelper.SafeFloatCast(htPosition["y"]);
 		// The z of -1 keeps the firework in front of the map.
-		this._fireworksPosition = new Vector3?(new Vector3(num, y + yOffset, -1f));
+		this._fireworksPosition = new Vector3(x, y + yOffset, -1f);
 	}
 
 	public bool ShowFirework()
@@ -172,12 +172,12 @@ public class MapLocationElement : MonoBehaviour
 	public void OnActionProcessed(Hashtable htRetval)
 	{
 		this.ShowClaimButton(false);
-		Hashtable hashtable = (Hashtable)htRetval["scriptData"];
+		Hashtable scriptData = (Hashtable)htRetval["scriptData"];
 		// The claim timer only restarts when the reply carries a remaining claim time.
-		if (hashtable != null && hashtable.ContainsKey("tRemClaim"))
+		if (scriptData != null && scriptData.ContainsKey("tRemClaim"))
 		{
 			this.ShowTimer(true);
-			this.SetTimer(SWHelper.SafeIntCast(hashtable["tRemClaim"]));
+			this.SetTimer(SWHelper.SafeIntCast(scriptData["tRemClaim"]));
 		}
 	}
 
@@ -185,11 +185,11 @@ public class MapLocationElement : MonoBehaviour
 	{
 		// Actions of type openRewardedVideoWindow or openShop open their own window and return;
 		// any other action opens the location pop-up.
-		Hashtable hashtable = (Hashtable)this.htLocationData["action"];
-		if (hashtable != null && hashtable.ContainsKey("type"))
+		Hashtable action = (Hashtable)this.htLocationData["action"];
+		if (action != null && action.ContainsKey("type"))
 		{
-			string text = SWHelper.SafeStringCast(hashtable["type"]);
-			if (text.Equals("openRewardedVideoWindow"))
+			string actionType = SWHelper.SafeStringCast(action["type"]);
+			if (actionType.Equals("openRewardedVideoWindow"))
 			{
 				PopUpMapCinema popUpMapCinema = PopUp.CreateMapCinemaPopUp();
 				popUpMapCinema.transform.parent = this.mapController.goHUD.transform;
@@ -197,7 +197,7 @@ public class MapLocationElement : MonoBehaviour
 				popUpMapCinema.Init();
 				return;
 			}
-			if (text.Equals("openShop"))
+			if (actionType.Equals("openShop"))
 			{
 				WindowManager current = WindowManager.current;
 				WindowShop windowShop = current.CreateShopWindow();
