@@ -570,7 +570,7 @@ public class WindowShop : WindowPurchase {
 				WindowConfirm window = windowManager.CreateConfirmWindow();
 				// #type# and #type2# are glyph characters used in the localized text. currency2 is
 				// named when its cost is above zero, otherwise currency1.
-				window.SetContentRaw(SWHelper.GetLocalizedString("Shop"), SWHelper.GetLocalizedPlaceholderExchangedString("want to buy #val##type# for #val2##type2#?", new Hashtable(){{"#val#",""+SWHelper.SafeIntCast(cont.htData["amount"])},{"#type#",curTab == 2? "½":"¼"},{"#val2#", ""+ (currency2Cost>0? SWHelper.SafeIntCast(cont.htData["currency2Cost"]) : SWHelper.SafeIntCast(cont.htData["currency1Cost"]) ) },{"#type2#",currency2Cost>0? "¾":"½"}}));
+				window.SetContentRaw(SWHelper.GetLocalizedString("Shop"), SWHelper.GetLocalizedPlaceholderExchangedString("want to buy #val##type# for #val2##type2#?", new Hashtable(){{"#val#",""+SWHelper.SafeIntCast(cont.htData["amount"])},{"#type#",curTab == 2? SWGM.constants.charGold:SWGM.constants.charHearts},{"#val2#", ""+ (currency2Cost>0? SWHelper.SafeIntCast(cont.htData["currency2Cost"]) : SWHelper.SafeIntCast(cont.htData["currency1Cost"]) ) },{"#type2#",currency2Cost>0? SWGM.constants.charSkulls:SWGM.constants.charGold}}));
 				window.SetButtonNames("Buy");
 				// The entry data is passed to the confirm callback, and the purchase only runs
 				// when the player confirms.
