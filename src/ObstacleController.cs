@@ -109,10 +109,9 @@ public class ObstacleController : MonoBehaviour
 	private void AddGameObjectToChildrenList(GameObject go)
 	{
 		this.listChildren.Add(go);
-		foreach (object obj in go.transform)
+		foreach (Transform child in go.transform)
 		{
-			Transform transform = (Transform)obj;
-			this.AddGameObjectToChildrenList(transform.gameObject);
+			this.AddGameObjectToChildrenList(child.gameObject);
 		}
 	}
 
