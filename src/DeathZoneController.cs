@@ -13,7 +13,7 @@ public class DeathZoneController : MonoBehaviour {
 		if(colider != SWGM.shared.pc.GetComponent<Collider>() || SWGM.shared.pc.effectDurationDash > 0 ) return;
 		
 		if(SWGM.shared.pc.isDead){
-			SWGM.shared.pc.StopAllHotweens();
+			SWGM.shared.pc.StopTransformTweens();
 		}
 		else{
 			SWGM.shared.pc.DeathByFalling();

@@ -676,7 +676,7 @@ public partial class playerController : MonoBehaviour{
 	}
 	#endregion
 	
-	public void StopAllHotweens()
+	public void StopTransformTweens()
 	{
 		Go.killAllTweensWithTarget(transform);
 	}
