@@ -1066,7 +1066,7 @@ public class MapController : MonoBehaviour
 		SWGM.shared.SetTemporaryValue("mapProgressData", string.Empty); // occupy space to keep the logic intact. 
 		
 		foreach (MapPlayerElement mpe in listMapPlayerElements)
-			((MonoBehaviour)mpe).gameObject.SetActive(true);
+			mpe.gameObject.SetActive(true);
 		
 		TutorialManager.HandleTutorial("mapAfterProgress");
 	}

@@ -760,7 +760,7 @@ public class StartSceneController : MonoBehaviour {
   	[Obsolete("Obso since gamesparks V5")]
   	private IEnumerator RequestVirtualItemsList () {
 		Hashtable ret = null;
-		SWDebug.Log("ret:\n"+ ((object)ret).ToString());
+		SWDebug.Log("ret:\n"+ ret.ToString());
 		if(!windowManager.HandleErrorWindow(ret, gameObject, "GameSparks_getVirtualItemsList")) {
 			SWDebug.Log("Error!");
 		}else {
