@@ -186,13 +186,13 @@ public partial class WindowManager : MonoBehaviour {
 			}
 		}else if (gameAction == GameAction.openLevelUpOverview){
 			WindowManager wm = WindowManager.current;
-			WindowLevelUpOverview live = wm.CreateLevelUpOverviewWindow();
-			live.Init();
+			WindowLevelUpOverview levelUpOverview = wm.CreateLevelUpOverviewWindow();
+			levelUpOverview.Init();
 			if (data != null){
 				string windowOrder = SWHelper.SafeStringCast(data["windowOrder"]);
-				wm.InsertWindow(live,windowOrder);
+				wm.InsertWindow(levelUpOverview,windowOrder);
 			}else{
-				wm.InsertWindowOnTopOfAllOthers(live);
+				wm.InsertWindowOnTopOfAllOthers(levelUpOverview);
 			}
 		}else if (gameAction == GameAction.openPetsWindow){
 			WindowManager wm = WindowManager.current;
@@ -330,7 +330,7 @@ public partial class WindowManager : MonoBehaviour {
 					Hashtable gameSparksData = (Hashtable)data["data"];
 					if (gameSparksData != null){
 						Hashtable dicData = new Hashtable();
-						dicData["data"] = (object)gameSparksData;
+						dicData["data"] = gameSparksData;
 						requestDataCopy = dicData;
 					}
 					
@@ -367,7 +367,7 @@ public partial class WindowManager : MonoBehaviour {
 					Hashtable gameSparksData2 =  (Hashtable)data["data"];
 					if (gameSparksData2 != null){
 						Hashtable dicData = new Hashtable();
-						dicData["data"] = (object)gameSparksData2;
+						dicData["data"] = gameSparksData2;
 						gameSparksData = dicData;
 					}
 
@@ -406,7 +406,7 @@ public partial class WindowManager : MonoBehaviour {
 				// practice.
 				if (gameSparksData2 != null){
 					Hashtable dicData = new Hashtable();
-					dicData["data"] = (object)gameSparksData2;
+					dicData["data"] = gameSparksData2;
 					gameSparksData = dicData;
 				}
 				
