@@ -973,10 +973,10 @@ public class SWHelper
 
 	public static bool HasInternetConnection(float timeout = 5) {
 		float startTimestamp = Time.realtimeSinceStartup;
-		Ping pongFloyd = new Ping("8.8.8.8");
+		Ping ping = new Ping("8.8.8.8");
 		// This loop busy-waits on the calling thread until the ping finishes or the timeout
 		// passes, so the frame is blocked for up to the timeout, 5 seconds by default.
-		while (!pongFloyd.isDone) {
+		while (!ping.isDone) {
 			if (Time.realtimeSinceStartup > startTimestamp + timeout) {
                 SWDebug.Log("GameSparks by the way is available:" + GS.Available);
                 SWDebug.Log("... no connection! "+(Time.realtimeSinceStartup - startTimestamp));
