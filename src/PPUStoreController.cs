@@ -176,7 +176,7 @@ public class PPUStoreController : MonoBehaviour {
 				
 				foreach(string shortCode in arrayPPUs)
 				{
-					Hashtable htPPUData = (Hashtable)SWVStoreData.shared.GetPPUData(shortCode);
+					Hashtable htPPUData = SWVStoreData.shared.GetPPUData(shortCode);
 					
 					if(htPPUData != null)
 					{
@@ -223,7 +223,7 @@ public class PPUStoreController : MonoBehaviour {
 			
 			foreach(string shortCode in arrayPPUs)
 			{
-				Hashtable htBuffData = (Hashtable)SWVStoreData.shared.GetBuffData(shortCode);
+				Hashtable htBuffData = SWVStoreData.shared.GetBuffData(shortCode);
 				
 				if(htBuffData != null)
 				{

@@ -1115,7 +1115,7 @@ public class SWVStoreData
 	/// </summary>
 	public int GetCharacterAdvantageScore(string shortCode)
 	{
-		Hashtable lData = (Hashtable)GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("score") ? SWHelper.SafeIntCast(lAdvantage["score"]) : 0 ;
@@ -1123,7 +1123,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageCoins(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("coins") ? SWHelper.SafeIntCast(lAdvantage["coins"]) : 0 ;
@@ -1131,7 +1131,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageMagnet(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("magnet") ? SWHelper.SafeFloatCast(lAdvantage["magnet"]) : 0f ;
@@ -1139,7 +1139,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageSpeedburst(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("burst") ? SWHelper.SafeFloatCast(lAdvantage["burst"]) : 0f ;
@@ -1147,7 +1147,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageBridge(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bridge") ? SWHelper.SafeFloatCast(lAdvantage["bridge"]) : 0f ;
@@ -1155,7 +1155,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageGiant(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("giant") ? SWHelper.SafeFloatCast(lAdvantage["giant"]) : 0f ;
@@ -1163,7 +1163,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageBabyMulti(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		// Characters and mounts default the baby multiplier to 0f. Pets default it to 1f.
@@ -1172,21 +1172,21 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageCrownPoints(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("crownPoints") ? SWHelper.SafeIntCast(lAdvantage["crownPoints"]) : 0 ;
 	}
 	
 	public float GetCharacterAdvantageStartDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("sDash") ? SWHelper.SafeFloatCast(lAdvantage["sDash"]) : 0f ;
 	}		
 	public float GetCharacterAdvantageFinalDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDash") ? SWHelper.SafeFloatCast(lAdvantage["fDash"]) : 0f ;
@@ -1194,7 +1194,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageFinalDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["fDashBonus"]) : 0f ;
@@ -1202,35 +1202,35 @@ public class SWVStoreData
 		
 	public float GetCharacterAdvantageStartDashPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["sDashPointMulti"]) : 0f ;
 	}
 	public float GetCharacterAdvantageStartDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["sDashBonus"]) : 0f ;
 	}
 	public float GetCharacterAdvantageEnemyPointsMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["enemyPointMulti"]) : 0f ;
 	}
 	public float GetCharacterAdvantageFlyLevelPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["flyLevelPointMulti"]) : 0f ;
 	}
 	public int GetCharacterAdvantageFlyLevelLength(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelLength") ? SWHelper.SafeIntCast(lAdvantage["flyLevelLength"]) : 0 ;
@@ -1238,7 +1238,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageTripleJump(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		// Presence alone counts. The stored value is not checked.
@@ -1247,7 +1247,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageGlide(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("glide") ? true : false ;
@@ -1255,7 +1255,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageShield(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("shield") ? true : false ;
@@ -1263,7 +1263,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageRessurection(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("ressurection") ? true : false ;
@@ -1271,7 +1271,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemyGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyGarlianPointBonus"]) : 0 ;
@@ -1279,7 +1279,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemyBigGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyBigGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyBigGarlianPointBonus"]) : 0 ;
@@ -1287,7 +1287,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemyCloudPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyCloudPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyCloudPointBonus"]) : 0 ;
@@ -1295,7 +1295,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemySpikePointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySpikePointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySpikePointBonus"]) : 0 ;
@@ -1303,7 +1303,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemySkunkPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySkunkPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySkunkPointBonus"]) : 0 ;
@@ -1314,7 +1314,7 @@ public class SWVStoreData
 	/// </summary>
 	public string GetCharacterAdvantageDescription(string shortCode, bool isRelative = false, bool doubleCR = false)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		return GetAdvantageDescription(lData, isRelative, doubleCR);
 	}
 	// 
@@ -1337,7 +1337,7 @@ public class SWVStoreData
 	/// </summary>
 	public int GetMountAdvantageScore(string shortCode)
 	{
-		Hashtable lData = (Hashtable)GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("score") ? SWHelper.SafeIntCast(lAdvantage["score"]) : 0 ;
@@ -1345,7 +1345,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageCoins(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("coins") ? SWHelper.SafeIntCast(lAdvantage["coins"]) : 0 ;
@@ -1353,7 +1353,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageMagnet(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("magnet") ? SWHelper.SafeFloatCast(lAdvantage["magnet"]) : 0f ;
@@ -1361,7 +1361,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageSpeedburst(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("burst") ? SWHelper.SafeFloatCast(lAdvantage["burst"]) : 0f ;
@@ -1369,7 +1369,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageBridge(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bridge") ? SWHelper.SafeFloatCast(lAdvantage["bridge"]) : 0f ;
@@ -1377,7 +1377,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageGiant(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("giant") ? SWHelper.SafeFloatCast(lAdvantage["giant"]) : 0f ;
@@ -1385,7 +1385,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageBabyMulti(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("baby") ? SWHelper.SafeFloatCast(lAdvantage["baby"]) : 0f ;
@@ -1393,21 +1393,21 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageCrownPoints(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("crownPoints") ? SWHelper.SafeIntCast(lAdvantage["crownPoints"]) : 0 ;
 	}
 	
 	public float GetMountAdvantageStartDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("sDash") ? SWHelper.SafeFloatCast(lAdvantage["sDash"]) : 0f ;
 	}		
 	public float GetMountAdvantageFinalDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDash") ? SWHelper.SafeFloatCast(lAdvantage["fDash"]) : 0f ;
@@ -1415,7 +1415,7 @@ public class SWVStoreData
 	
 		public float GetMountAdvantageFinalDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["fDashBonus"]) : 0f ;
@@ -1423,35 +1423,35 @@ public class SWVStoreData
 		
 	public float GetMountAdvantageStartDashPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["sDashPointMulti"]) : 0f ;
 	}
 	public float GetMountAdvantageStartDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["sDashBonus"]) : 0f ;
 	}
 	public float GetMountAdvantageEnemyPointsMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["enemyPointMulti"]) : 0f ;
 	}
 	public float GetMountAdvantageFlyLevelPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["flyLevelPointMulti"]) : 0f ;
 	}
 	public int GetMountAdvantageFlyLevelLength(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelLength") ? SWHelper.SafeIntCast(lAdvantage["flyLevelLength"]) : 0 ;
@@ -1459,7 +1459,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageTripleJump(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("tripleJump") ? true : false ;
@@ -1467,7 +1467,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageGlide(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("glide") ? true : false ;
@@ -1475,7 +1475,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageRessurection(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("ressurection") ? true : false ;
@@ -1483,7 +1483,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageShield(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("shield") ? true : false ;
@@ -1491,7 +1491,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageWorldDistancBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("worldDistanceBonus") ? SWHelper.SafeIntCast(lAdvantage["worldDistanceBonus"]) : 0 ;
@@ -1499,7 +1499,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemyGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyGarlianPointBonus"]) : 0 ;
@@ -1507,7 +1507,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemyBigGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyBigGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyBigGarlianPointBonus"]) : 0 ;
@@ -1515,7 +1515,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemyCloudPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyCloudPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyCloudPointBonus"]) : 0 ;
@@ -1523,7 +1523,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemySpikePointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySpikePointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySpikePointBonus"]) : 0 ;
@@ -1531,7 +1531,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemySkunkPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySkunkPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySkunkPointBonus"]) : 0 ;
@@ -1539,7 +1539,7 @@ public class SWVStoreData
 	
 	public string GetMountAdvantageDescription(string shortCode, bool isRelative = false, bool doubleCR = false)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		return GetAdvantageDescription(lData, isRelative, doubleCR);
 	}	
 	//
@@ -1587,7 +1587,7 @@ public class SWVStoreData
 	/// </summary>
 	public string GetPetAdvantageDescription(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		return GetAdvantageDescription(lData);
 	}
 	
@@ -1599,7 +1599,7 @@ public class SWVStoreData
 	/// </summary>
 	public bool IsPetGrounded(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		int lVal = SWHelper.SafeIntCast(lData["grounded"]);
 		return lVal > 0 ? true : false;
 	
@@ -1610,7 +1610,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageScore(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("score") ? SWHelper.SafeIntCast(lAdvantage["score"]) : 0 ;
@@ -1618,42 +1618,42 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageCoins(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("coins") ? SWHelper.SafeIntCast(lAdvantage["coins"]) : 0 ;
 	}
 	
 	public float GetPetAdvantageMagnet(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("magnet") ? SWHelper.SafeFloatCast(lAdvantage["magnet"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageSpeedburst(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("burst") ? SWHelper.SafeFloatCast(lAdvantage["burst"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageBridge(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bridge") ? SWHelper.SafeFloatCast(lAdvantage["bridge"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageGiant(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("giant") ? SWHelper.SafeFloatCast(lAdvantage["giant"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageCrownChance(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bchance") ? SWHelper.SafeFloatCast(lAdvantage["bchance"]) : 0f ;
 	}
@@ -1661,7 +1661,7 @@ public class SWVStoreData
 	public float GetPetAdvantageBabyMulti(string shortCode)
 	{
 		SWDebug.Log("Code:" + shortCode);
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		// Pets default to 1f, so a pet without "baby" leaves a multiplied value unchanged rather
 		// than zeroing it.
@@ -1670,14 +1670,14 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageFlyLevelLength(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelLength") ? SWHelper.SafeIntCast(lAdvantage["flyLevelLength"]) : 0 ;
 	}
 	
 	public float GetPetAdvantageFinalDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDash") ? SWHelper.SafeFloatCast(lAdvantage["fDash"]) : 0f ;
@@ -1685,7 +1685,7 @@ public class SWVStoreData
 	
 	public float GetPetAdvantageFinalDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["fDashBonus"]) : 0f ;
@@ -1693,7 +1693,7 @@ public class SWVStoreData
 	
 	public float GetPetAdvantageStartDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDash") ? SWHelper.SafeFloatCast(lAdvantage["sDash"]) : 0f ;
@@ -1701,7 +1701,7 @@ public class SWVStoreData
 	
 	public float GetPetAdvantageStartDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["sDashBonus"]) : 0f ;
@@ -1709,7 +1709,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemyGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyGarlianPointBonus"]) : 0 ;
@@ -1717,7 +1717,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemyBigGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyBigGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyBigGarlianPointBonus"]) : 0 ;
@@ -1725,7 +1725,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemyCloudPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyCloudPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyCloudPointBonus"]) : 0 ;
@@ -1733,7 +1733,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemySpikePointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySpikePointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySpikePointBonus"]) : 0 ;
@@ -1741,7 +1741,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemySkunkPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySkunkPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySkunkPointBonus"]) : 0 ;
