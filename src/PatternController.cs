@@ -390,7 +390,7 @@ public class PatternController : MonoBehaviour {
 		// the count below zero and pay again, since the test is <= 0. The summed group value is
 		// rounded to an int before the bonus lookup.
 		if(count <= 0){
-			int bonusCoins = SWGM.shared.GetCoinBonusForCoinGroupValue((int)Mathf.RoundToInt(SWHelper.SafeFloatCast(htCoinGroupValue[cc.coinGroup])));
+			int bonusCoins = SWGM.shared.GetCoinBonusForCoinGroupValue(Mathf.RoundToInt(SWHelper.SafeFloatCast(htCoinGroupValue[cc.coinGroup])));
 			SWGM.shared.pc.AddBonus(bonusCoins );
 		}
 

@@ -30,7 +30,7 @@ public class PatternLayerController : MonoBehaviour {
 
 
 	void Awake(){
-		lg = (LevelGenerator)GameObject.Find ("LevelGenerator").GetComponent<LevelGenerator>();
+		lg = GameObject.Find ("LevelGenerator").GetComponent<LevelGenerator>();
 		pc = FindObjectOfType(typeof(playerController)) as playerController;
 		// This is read once, before any run changes the speed, and kept so the player speed can be
 		// restored later.
@@ -43,7 +43,7 @@ public class PatternLayerController : MonoBehaviour {
 
 
 		//parallax
-		backgroundParallaxController = transform.GetComponentInChildren<ParallaxController>() as ParallaxController;
+		backgroundParallaxController = transform.GetComponentInChildren<ParallaxController>();
 		backgroundParallaxController.xSmoothOffset = xBackgroundSmoothOffset;
 		backgroundParallaxController.BackgroundRatio = BackgroundRatio;
 	}

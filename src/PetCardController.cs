@@ -57,7 +57,7 @@ public class PetCardController : MonoBehaviour
 	void ButtonOpenPetDetailsCallback()
 	{
 		WindowManager wm = WindowManager.current;
-		WindowPetDetails wpd = (WindowPetDetails)wm.CreatePetsDetailsWindow();
+		WindowPetDetails wpd = wm.CreatePetsDetailsWindow();
 		wpd.Init(shortCode, false);
 		wm.InsertWindowAsChild(wpd,WindowPosition.UseWindowLocalPosition);
 	}

@@ -293,7 +293,7 @@ public class PetFusionViewController : MonoBehaviour
 	
 	private void ButtonPetTouched(tk2dUIItem uitem)
 	{
-		PetPatternController ppc = uitem.gameObject.GetComponent<PetPatternController>() as PetPatternController;
+		PetPatternController ppc = uitem.gameObject.GetComponent<PetPatternController>();
 		if( ppc != null )
 		{
 			windowFusion.SetSelectedPet(ppc);

@@ -119,7 +119,7 @@ public class PetPatternViewController : MonoBehaviour
 	
 	private void ButtonPetTouched(tk2dUIItem uitem)
 	{
-		PetPatternController ppc = uitem.gameObject.GetComponent<PetPatternController>() as PetPatternController;
+		PetPatternController ppc = uitem.gameObject.GetComponent<PetPatternController>();
 		
 		if( ppc != null )
 		{
@@ -316,7 +316,7 @@ public class PetPatternViewController : MonoBehaviour
 				spriteSelectionFlyingPet.gameObject.transform.localPosition = new Vector3( ppc.transform.localPosition.x, ppc.transform.localPosition.y, spriteSelectionFlyingPet.gameObject.transform.localPosition.z );
 			}
 		
-			tk2dSprite background = ppc.GOBackground.GetComponent<tk2dSprite>() as tk2dSprite;
+			tk2dSprite background = ppc.GOBackground.GetComponent<tk2dSprite>();
 			if(background != null)
 			{
 				background.SetSprite( SWGM.shared.GetPetFrameName(rarity, isHighlighted) );

@@ -78,7 +78,7 @@ public class PopUp : MonoBehaviour
 	public static PopUpMapLocation CreateMapLocationPopUp()
 	{
 		GameObject go = Instantiate(Resources.Load("Prefabs/Interface/PopUpMapLocation")) as GameObject;
-		PopUpMapLocation popUp = go.GetComponent<PopUpMapLocation>() as PopUpMapLocation;
+		PopUpMapLocation popUp = go.GetComponent<PopUpMapLocation>();
 		currentActivePopUp = popUp;
 		return popUp;
 	}
@@ -86,7 +86,7 @@ public class PopUp : MonoBehaviour
 	public static PopUpMapCinema CreateMapCinemaPopUp()
 	{
 		GameObject go = Instantiate(Resources.Load("Prefabs/Interface/PopUpMapCinema")) as GameObject;
-		PopUpMapCinema popUp = go.GetComponent<PopUpMapCinema>() as PopUpMapCinema;
+		PopUpMapCinema popUp = go.GetComponent<PopUpMapCinema>();
 		currentActivePopUp = popUp;
 		return popUp;
 	}

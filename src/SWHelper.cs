@@ -943,7 +943,7 @@ public class SWHelper
 		string spriteBaseName = (string)charData["prvname"];
 		// The preview suffix is level/5 capped at 3. Example: level 12 gives suffix 2, and level
 		// 20 or higher gives 3.
-		spriteBaseName += Mathf.Min((int)3, Mathf.FloorToInt(level/5));
+		spriteBaseName += Mathf.Min(3, Mathf.FloorToInt(level/5));
 
 		return spriteBaseName;
 	}
@@ -955,7 +955,7 @@ public class SWHelper
 
 		Hashtable mountData = SWVStoreData.shared.GetMountData(shortcode);
 		string spriteBaseName = (string)mountData["prvname"];
-		spriteBaseName += Mathf.Min((int)3, Mathf.FloorToInt(level/5));
+		spriteBaseName += Mathf.Min(3, Mathf.FloorToInt(level/5));
 		
 		return spriteBaseName;
 	}
@@ -1069,7 +1069,7 @@ public class SWHelper
 				for (int i = 0; i < 8; ++i)
 				{
 					Vector3	thisExtent = localBounds.center + Vector3.Scale(localBounds.extents, boxExtents[i]);
-					Vector3	thisExtentInChildSpace = (Vector3)(childToParent.MultiplyPoint(thisExtent));
+					Vector3	thisExtentInChildSpace = childToParent.MultiplyPoint(thisExtent);
 					minMax[0] = Vector3.Min(minMax[0], thisExtentInChildSpace);
 					minMax[1] = Vector3.Max(minMax[1], thisExtentInChildSpace);
 				}

@@ -15,7 +15,7 @@ public class SWTimerManager : MonoBehaviour
 				if (_instance == null)
 				{
 					GameObject go = new GameObject("SWTimerManager");
-					_instance = go.AddComponent<SWTimerManager>() as SWTimerManager;
+					_instance = go.AddComponent<SWTimerManager>();
 				}
 			}
 			return _instance;

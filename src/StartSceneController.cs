@@ -575,7 +575,7 @@ public class StartSceneController : MonoBehaviour {
 		SWDebug.Log("Device Auth!");		
 		new DeviceAuthenticationRequest().Send((AuthenticationResponse obj) => {
 		
-			Hashtable hashtable = GameSparksController.DictionaryToHashtable(obj.JSONData as IDictionary<string, object>);
+			Hashtable hashtable = GameSparksController.DictionaryToHashtable(obj.JSONData);
 			// HandleErrorWindow returns false when it showed an error. Its retry target re-runs
 			// device authentication.
 			if(!windowManager.HandleErrorWindow(hashtable, gameObject, "GameSparks_DeviceAuth")) {
@@ -674,7 +674,7 @@ public class StartSceneController : MonoBehaviour {
 	
 	private void GameSparks_getUserAccountDetails(){
 		new GameSparks.Api.Requests.AccountDetailsRequest().Send((AccountDetailsResponse obj) => {
-			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData as IDictionary<string, object>);
+			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData);
 			gsc.HandleCommonResponse(ret);
 			
 			// A NOTAUTHORIZED authentication error is routed to the FSM instead of an error
@@ -737,7 +737,7 @@ public class StartSceneController : MonoBehaviour {
 	private void GameSparks_getVirtualItemsList() {
 		
 		new ListVirtualGoodsRequest().Send((ListVirtualGoodsResponse obj) => {
-			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData as IDictionary<string, object>);
+			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData);
 			gsc.HandleCommonResponse(ret);
 			SWDebug.Log("ret:\n"+ SWMiniJsonExtensions.toJson(ret));
 			if(!windowManager.HandleErrorWindow(ret, gameObject, "GameSparks_getVirtualItemsList")) {
@@ -1076,7 +1076,7 @@ public class StartSceneController : MonoBehaviour {
 		
 		new ListGameFriendsRequest().Send((ListGameFriendsResponse obj) => {
 			gsc.StopTimer();
-			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData as IDictionary<string, object>);
+			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData);
 			gsc.HandleCommonResponse(ret);
 			// A failed friends request still advances the FSM with an empty friend list, so
 			// loading continues without friends.
@@ -1481,7 +1481,7 @@ public class StartSceneController : MonoBehaviour {
 		
 		new ListGameFriendsRequest().Send((ListGameFriendsResponse obj) => {
 			gsc.StopTimer();
-			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData as IDictionary<string, object>);
+			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData);
 			gsc.HandleCommonResponse(ret);
 			SWGM.shared.timeLastGameFriendsListUpdate = Time.realtimeSinceStartup;
 			
@@ -2073,7 +2073,7 @@ public class StartSceneController : MonoBehaviour {
 		
 		new GameSparks.Api.Requests.AccountDetailsRequest().Send((AccountDetailsResponse obj) => {
 			gsc.StopTimer();
-			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData as IDictionary<string, object>);
+			Hashtable ret = GameSparksController.DictionaryToHashtable(obj.JSONData);
 			gsc.HandleCommonResponse(ret);
 			
 			// This assumes an error always holds a table. A NOTAUTHORIZED result goes to the FSM,

@@ -292,7 +292,7 @@ public class WindowFuse : WindowPurchase
 			// 16 pets and 8 per page it gives 2, and the check below steps back to page 1 so an
 			// exact multiple does not land on an empty last page. With 17 pets it gives 2, and
 			// page 2 holds the single extra card.
-			this.curSideIndex = (int)Mathf.FloorToInt((float)(this.htContent.Count / this.maxItemsCount));
+			this.curSideIndex = Mathf.FloorToInt((float)(this.htContent.Count / this.maxItemsCount));
 			if(this.htContent.Count % this.maxItemsCount == 0 && this.curSideIndex > 0)
 			{
 				this.curSideIndex--;

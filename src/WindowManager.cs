@@ -250,7 +250,7 @@ public partial class WindowManager : MonoBehaviour {
 		if (SWGM.shared.gameScene == GameScene.StartScene){
 			this.transform.position = new Vector3(0f,0f,400f);
 		}else if (SWGM.shared.gameScene == GameScene.MainScene){
-			tk2dCamera cam = (tk2dCamera)GameObject.Find("guiCameraGS").GetComponent<tk2dCamera>();
+			tk2dCamera cam = GameObject.Find("guiCameraGS").GetComponent<tk2dCamera>();
 			this.transform.position = new Vector3(cam.transform.position.x, cam.transform.position.y,100);
 		}else{
 			//no window manager on other scenes
@@ -1275,9 +1275,9 @@ public partial class WindowManager : MonoBehaviour {
 			}else if (messageType.Equals("bigConfirm") || messageType.Equals("confirm") || messageType.Equals("reviewPrompt")){
 				WindowConfirm win = null;
 				if (messageType.Equals("bigConfirm")){
-					win = CreateConfirmWindowBig() as WindowConfirm;
+					win = CreateConfirmWindowBig();
 				}else{
-					win = CreateConfirmWindow() as WindowConfirm;
+					win = CreateConfirmWindow();
 				}
 				win.SetContentRaw(GetLocalizedPlaceholderExchangedString(title, htPlaceholder), 
 				                  GetLocalizedPlaceholderExchangedString(description, htPlaceholder));

@@ -426,7 +426,7 @@ public partial class WindowManager : MonoBehaviour {
 				// server reply.
 				SWUserData.shared.AddTutorialFinishedId(tutId);
 			}else if (gameAction == GameAction.lockWindowRewardWhileAnimation){
-				WindowReward rewardWindow = (WindowReward)GameObject.FindObjectOfType<WindowReward>();
+				WindowReward rewardWindow = GameObject.FindObjectOfType<WindowReward>();
 				if (rewardWindow != null){
 					rewardWindow.LockWindowTillChestAnimationIsFinished();
 				}

@@ -101,7 +101,7 @@ public class WindowMissions : Window
 			// With no events the card's collider is disabled so tapping the card opens nothing;
 			// the description widens to fill the space the hidden button leaves.
 			this.C3_defaultImage.transform.parent.GetComponent<Collider>().enabled = false;
-			((tk2dUIItem)C3_button1).gameObject.SetActive(false);
+			C3_button1.gameObject.SetActive(false);
 			this.C3_textDescription.wordWrapWidth = 208;
 			this.C3_textDescription.text = SWHelper.GetLocalizedString("no events active");
 			this.C3_goCounter.gameObject.SetActive(false);
