@@ -115,6 +115,19 @@ public class RunTests : GameTest
 		Assert.True(StandIn.RunUntil(() => UnityEngine.Object.FindObjectOfType<WindowResults>() == null, 5f), ExampleHost.Screen());
 	}
 
+	// A death animation whose bundle is not on the device is skipped: the results window still shows.
+	[Fact]
+	public void ADeathAnimationWhoseBundleIsMissingStillEndsInTheResults()
+	{
+		string calc = File.ReadAllText(Path.Combine(defaultAnswers, "EVT_CALCSCORE.json"));
+		Assert.Contains("\"death\":[]", calc);
+		AnswersWith("EVT_CALCSCORE.json", calc.Replace("\"death\":[]",
+			"\"death\":[{\"assetBundle\":\"deathAnimations\",\"skeletonName\":\"skeletonBackground\",\"assetName\":\"bg\"}]"));
+
+		StartAtTheStartView();
+		RunToResults();
+	}
+
 	[Fact]
 	public void RestartWithNoHeartsLeftShowsTheHeartsAlertAndStaysOnTheResults()
 	{

@@ -135,6 +135,70 @@ public class WindowsTests : GameTest
 		Assert.Equal(12750, SWUserData.shared.Coins);
 	}
 
+	// The map's cinema: once a video has played to its end and closed, the watch button asks for
+	// the next one.
+	[Fact]
+	public void AfterAWatchedVideoTheMapCinemasWatchButtonAsksForTheNext()
+	{
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonOpenMissionOverviewWindow");
+		StandIn.Run(1f);
+		ExampleHost.Tap("ButtonCallback_OpenMap");
+		StandIn.Run(2f);
+		ExampleHost.Tap("OnButtonInfoPressed", 3);
+		StandIn.Run(1f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopUpMapCinema>());
+
+		ExampleHost.Tap("ButtonWatchPressed");
+		StandIn.Run(2f);
+		Assert.Equal(1, Sent("\"eventKey\":\"EVT_RVCOMPLETED\""));
+
+		// A second tap asks for the next video.
+		ExampleHost.Tap("ButtonWatchPressed");
+		StandIn.Run(2f);
+		Assert.Equal(2, Sent("\"eventKey\":\"EVT_GETRVCINEMA\""));
+	}
+
+	// A server message with an image whose download fails: the window still shows its text and
+	// Ok, and the failed image is not cached.
+	[Fact]
+	public void AMessageWhoseImageFailsToDownloadShowsItsOkAndCachesNoImage()
+	{
+		string answers = AnswersWith("EVT_CHECKSPECIAL.json", "{\"@class\":\".LogEventResponse\",\"scriptData\":{\"swMessages\":[{\"messageType\":\"confirm\","
+			+ "\"title\":\"News\",\"description\":\"A new mount!\",\"data\":{\"scImage\":\"IMG_NEWS\"}}]}}");
+		File.WriteAllText(Path.Combine(answers, "GetDownloadableRequest.IMG_NEWS.json"),
+			"{\"@class\":\".GetDownloadableResponse\",\"url\":\"http://example.com/news.png\"}");
+
+		StartAtTheStartView();
+		StandIn.Run(2f);
+
+		WindowConfirm news = Assert.IsType<WindowConfirm>(ExampleHost.TopWindow);
+		Assert.Equal("A new mount!", news.textDescription.text);
+		Assert.True(news.buttonConfirm.gameObject.activeInHierarchy);
+		Assert.Equal(1, Sent("IMG_NEWS"));
+		Assert.Null(ResourcesDownloadManager.GetCachePath("IMG_NEWS"));
+	}
+
+	// A mount on sale for both currencies shows the skull price, the one its purchase charges.
+	[Fact]
+	public void AMountPricedInBothCurrenciesShowsItsSkullPrice()
+	{
+		// The wolf, which the player has not bought yet, costs 6,000 gold or 80 skulls.
+		string goods = File.ReadAllText(Path.Combine(defaultAnswers, "ListVirtualGoodsRequest.json"));
+		string account = File.ReadAllText(Path.Combine(defaultAnswers, "AccountDetailsRequest.json"));
+		Assert.Contains("\"currency2Cost\":80", goods);
+		Assert.Contains(",\"MOUNT02\":{\"level\":1}", account);
+		string answers = AnswersWith("ListVirtualGoodsRequest.json", goods.Replace("\"currency2Cost\":80", "\"currency1Cost\":6000,\"currency2Cost\":80"));
+		File.WriteAllText(Path.Combine(answers, "AccountDetailsRequest.json"), account.Replace(",\"MOUNT02\":{\"level\":1}", "").Replace("\"MOUNT02\":1,", ""));
+
+		StartAtTheStartView();
+		ExampleHost.Tap("ButtonOpenMountsWindow");
+		StandIn.Run(1f);
+
+		LiveStockCardController wolf = UnityEngine.Object.FindObjectsOfType<LiveStockCardController>().Single(c => c.shortCode == "MOUNT02");
+		Assert.Equal("80 " + SWGM.constants.charSkulls, wolf.textButtonPurchase.text);
+	}
+
 	[Fact]
 	public void ANameTypedInTheOptionsIsSentAndShown()
 	{
