@@ -88,19 +88,19 @@ public class EnemyPlaceholder : MonoBehaviour {
 		// exactly at the placeholder.
 		Vector3 localPos = new Vector3(transform.localPosition.x, transform.localPosition.y, -0.3f) - GetEnemyOffset(epType);
 
-		Transform enemyPrefab = null;
+		Transform enemyTransform = null;
 		// Reuses the enemy already linked to this placeholder rather than spawning a second one.
 		if (enemyController == null) {
 			// A type with no prefab name gives a null key here, which the pool lookup cannot
 			// resolve.
-			enemyPrefab = PoolManager.Pools["Enemies"].Spawn(PoolManager.Pools["Enemies"].prefabs[name]);
+			enemyTransform = PoolManager.Pools["Enemies"].Spawn(PoolManager.Pools["Enemies"].prefabs[name]);
 		} else {
-			enemyPrefab = enemyController.transform;
-			enemyPrefab.gameObject.SetActive(true);
+			enemyTransform = enemyController.transform;
+			enemyTransform.gameObject.SetActive(true);
 		}
 
-		GameObject newEnemy = enemyPrefab.gameObject;
-		enemyPrefab.parent = transform.parent;
+		GameObject newEnemy = enemyTransform.gameObject;
+		enemyTransform.parent = transform.parent;
 		newEnemy.transform.localPosition = localPos;
 		// The pooled enemy's settings are overwritten on every exchange, so nothing from its
 		// previous life remains.
