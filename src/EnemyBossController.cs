@@ -122,10 +122,9 @@ public class EnemyBossController : MonoBehaviour {
         if (enemyData.ContainsKey("hitpoints"))
         {
             hitpoints = SWHelper.SafeFloatCast(enemyData["hitpoints"]);
-            // curHitpoints is only reset when the data holds "hitpoints". Otherwise it keeps its
-            // last value, which is 0 before the first Init.
-            curHitpoints = hitpoints;
         }
+        // curHitpoints is reset to the maximum on every Init.
+        curHitpoints = hitpoints;
 
         if (enemyData.ContainsKey("points"))
         {
@@ -293,7 +292,7 @@ public class EnemyBossController : MonoBehaviour {
 
         pc.flyingModeController.FadeBackgroundColorIn(new Color(0.5f, 0.1f, 0.1f), chargeDuration);
 
-        PlaySoundResult soundResult = (PlaySoundResult)MasterAudio.PlaySound("loopBeam", 1.0f, 0.25f);
+        PlaySoundResult soundResult = MasterAudio.PlaySound("loopBeam", 1.0f, 0.25f);
         Go.to(soundResult.ActingVariation.GetComponent<AudioSource>(), chargeDuration, new GoTweenConfig().floatProp("pitch", 1.0f));
 
         // Once the charge ends, the shoot animation starts; the collider turns on only after the
@@ -475,13 +474,13 @@ public class EnemyBossController : MonoBehaviour {
         float distance = transform.position.y > newPosition.y ? transform.position.y - newPosition.y : newPosition.y - transform.position.y;
         // The tween duration is distance over speed, giving a steady average speed. For example, 6
         // units at speed 2 takes 3 s. A speed of 0 makes the duration infinite.
-        distance /= speed;
+        float duration = distance / speed;
 
         isMovingUp = !isMovingUp;
 
         // The tween reschedules itself forever and is stopped only by killing the tweens on
         // transform.
-        tweenerMove = Go.to(transform, distance, new GoTweenConfig().vector3Prop("position", newPosition).setEaseType(GoEaseType.SineInOut).onComplete(a =>
+        tweenerMove = Go.to(transform, duration, new GoTweenConfig().vector3Prop("position", newPosition).setEaseType(GoEaseType.SineInOut).onComplete(a =>
         {
             MoveUpAndDown();
         }));

@@ -137,11 +137,11 @@ public class LeaderboardController : MonoBehaviour
                         randomFriendElement.textName.text = SWHelper.SafeStringCast(randomFriendProposal["name"]);
                     }
                     if (randomFriendProposal.ContainsKey("picture")) {
-                        Hashtable data2 = (Hashtable)randomFriendProposal["picture"];
-                        if (data2 != null && data2.ContainsKey("data")) {
-                            Hashtable data3 = (Hashtable)data2["data"];
-                            if (data3.ContainsKey("url")) {
-                                randomFriendElement.linkProfile = SWHelper.SafeStringCast(data3["url"]);
+                        Hashtable picture = (Hashtable)randomFriendProposal["picture"];
+                        if (picture != null && picture.ContainsKey("data")) {
+                            Hashtable pictureData = (Hashtable)picture["data"];
+                            if (pictureData.ContainsKey("url")) {
+                                randomFriendElement.linkProfile = SWHelper.SafeStringCast(pictureData["url"]);
                             }
                         }
                     } else if (data.ContainsKey("profilePic")) {
@@ -250,7 +250,7 @@ public class LeaderboardController : MonoBehaviour
             listProfilesWithPic = new ArrayList();
         }
         // Social entries use the keys userId and userName, where sample entries use id and name.
-        foreach (Hashtable item in SWUserData.shared.listSocialLeaderboard) {
+        foreach (Hashtable item in SWUserData.shared.listSocialLeaderboard ?? new ArrayList()) {
             if (dataEngagementHearts != null && dataEngagementHearts.ContainsKey("indexPos")
                 && SWHelper.SafeIntCast(dataEngagementHearts["indexPos"]) == indexPos) {
                 if (goEngagementHearts != null) {
@@ -275,11 +275,11 @@ public class LeaderboardController : MonoBehaviour
                     randomFriendElement.textName.text = SWHelper.SafeStringCast(randomFriendProposal["name"]);
                 }
                 if (randomFriendProposal.ContainsKey("picture")) {
-                    Hashtable data2 = (Hashtable)randomFriendProposal["picture"];
-                    if (data2 != null && data2.ContainsKey("data")) {
-                        Hashtable data3 = (Hashtable)data2["data"];
-                        if (data3.ContainsKey("url")) {
-                            randomFriendElement.linkProfile = SWHelper.SafeStringCast(data3["url"]);
+                    Hashtable picture = (Hashtable)randomFriendProposal["picture"];
+                    if (picture != null && picture.ContainsKey("data")) {
+                        Hashtable pictureData = (Hashtable)picture["data"];
+                        if (pictureData.ContainsKey("url")) {
+                            randomFriendElement.linkProfile = SWHelper.SafeStringCast(pictureData["url"]);
                         }
                     }
                 } else if (randomFriendProposal.ContainsKey("profilePic")) {
@@ -407,6 +407,12 @@ public class LeaderboardController : MonoBehaviour
     /// </summary>
     void ClearContent()
     {
+        StopAllCoroutines();
+        if (www != null) {
+            www.Dispose();
+            www = null;
+        }
+
         LeaderboardElementController[] list =
             transform.GetComponentsInChildren<LeaderboardElementController>();
 

@@ -71,7 +71,7 @@ public class SWHelper
 	}
 
 	//INIT
-	public static void InitButtonWithData(tk2dUIItem button, Hashtable htButton) {
+	public static tk2dUIItem InitButtonWithData(tk2dUIItem button, Hashtable htButton) {
 		if (htButton.ContainsKey("position"))
 		{
 			Vector3 buttonPos = button.transform.localPosition;
@@ -118,7 +118,7 @@ public class SWHelper
 			// AdjustHorizontalTextSize resets x to the y value.
 			tk2dTextMesh buttonTextMesh = button.GetComponentInChildren<tk2dTextMesh>();
 
-			if (htButton.ContainsKey("textScale"))
+			if (buttonTextMesh != null && htButton.ContainsKey("textScale"))
 			{
 				float textScaleX = buttonTextMesh.scale.x;
 				float textScaleY = buttonTextMesh.scale.y;
@@ -145,7 +145,7 @@ public class SWHelper
 		
 		if (htButton.ContainsKey("color"))
 		{
-			Window.SetButtonType(button, SafeStringCast(htButton["color"]));
+			button = Window.SetButtonType(button, SafeStringCast(htButton["color"]));
 		}
 		
 		if (htButton.ContainsKey("locked"))
@@ -178,6 +178,7 @@ public class SWHelper
 		{
 			button.name = SWHelper.SafeStringCast(htButton["id"]);
 		}
+		return button;
 	}
 
 	public static void AdjustHorizontalTextSize(tk2dTextMesh text, float maxWidth, bool recursive=false, bool allAxis=false)
@@ -201,14 +202,15 @@ public class SWHelper
 				// In recursive mode every text mesh under this object, shadow copies included,
 				// gets the scale measured on this one text, so they stay the same size.
 				tk2dTextMesh[] textMeshes = text.gameObject.GetComponentsInChildren<tk2dTextMesh>();
+				Vector3 baseScale = text.scale;
 				foreach(tk2dTextMesh textMesh in textMeshes)
 				{
 					// The new x scale is the overflow ratio times the y scale. Example: text 5
 					// units wide, maxWidth 4, y scale 1 gives x scale 0.8. With allAxis the y
 					// scale shrinks by the same ratio, and z is left as it was.
 					textMesh.scale = allAxis ?
-						new Vector3(maxWidth / boundsTitle.size.x * text.scale.y, maxWidth / boundsTitle.size.x * text.scale.y, text.scale.z) :
-						new Vector3(maxWidth / boundsTitle.size.x * text.scale.y, text.scale.y, text.scale.z);
+						new Vector3(maxWidth / boundsTitle.size.x * baseScale.y, maxWidth / boundsTitle.size.x * baseScale.y, baseScale.z) :
+						new Vector3(maxWidth / boundsTitle.size.x * baseScale.y, baseScale.y, baseScale.z);
 				}
 			} else {
 				text.scale = allAxis ?
@@ -224,7 +226,7 @@ public class SWHelper
 		Bounds boundsTitle = text.GetEstimatedMeshBoundsForString(text.text);
 		// The shrink loop lowers x and y together in steps of 0.01, remeasuring after each step,
 		// and stops at a scale of 0.06 even if the text is still too tall.
-		while ( boundsTitle.size.y > 1.1f)
+		while ( boundsTitle.size.y > maxHeight)
 		{
 			float newScale = text.scale.x;
 			newScale -= 0.01f;
@@ -941,7 +943,7 @@ public class SWHelper
 		string spriteBaseName = (string)charData["prvname"];
 		// The preview suffix is level/5 capped at 3. Example: level 12 gives suffix 2, and level
 		// 20 or higher gives 3.
-		spriteBaseName += Mathf.Min((int)3, Mathf.FloorToInt(level/5));
+		spriteBaseName += Mathf.Min(3, Mathf.FloorToInt(level/5));
 
 		return spriteBaseName;
 	}
@@ -953,7 +955,7 @@ public class SWHelper
 
 		Hashtable mountData = SWVStoreData.shared.GetMountData(shortcode);
 		string spriteBaseName = (string)mountData["prvname"];
-		spriteBaseName += Mathf.Min((int)3, Mathf.FloorToInt(level/5));
+		spriteBaseName += Mathf.Min(3, Mathf.FloorToInt(level/5));
 		
 		return spriteBaseName;
 	}
@@ -971,10 +973,10 @@ public class SWHelper
 
 	public static bool HasInternetConnection(float timeout = 5) {
 		float startTimestamp = Time.realtimeSinceStartup;
-		Ping pongFloyd = new Ping("8.8.8.8");
+		Ping ping = new Ping("8.8.8.8");
 		// This loop busy-waits on the calling thread until the ping finishes or the timeout
 		// passes, so the frame is blocked for up to the timeout, 5 seconds by default.
-		while (!pongFloyd.isDone) {
+		while (!ping.isDone) {
 			if (Time.realtimeSinceStartup > startTimestamp + timeout) {
                 SWDebug.Log("GameSparks by the way is available:" + GS.Available);
                 SWDebug.Log("... no connection! "+(Time.realtimeSinceStartup - startTimestamp));
@@ -1067,7 +1069,7 @@ public class SWHelper
 				for (int i = 0; i < 8; ++i)
 				{
 					Vector3	thisExtent = localBounds.center + Vector3.Scale(localBounds.extents, boxExtents[i]);
-					Vector3	thisExtentInChildSpace = (Vector3)(childToParent.MultiplyPoint(thisExtent));
+					Vector3	thisExtentInChildSpace = childToParent.MultiplyPoint(thisExtent);
 					minMax[0] = Vector3.Min(minMax[0], thisExtentInChildSpace);
 					minMax[1] = Vector3.Max(minMax[1], thisExtentInChildSpace);
 				}

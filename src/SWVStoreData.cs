@@ -447,8 +447,8 @@ public class SWVStoreData
 	/// <summary>
 	/// Merges per-item extras (advantages, rarity and so on) into the tables from SetVStoreData.
 	/// Keys starting with "@" are skipped. Items unknown to the store are added as-is. Afterwards
-	/// every table is pruned to the keys present in this data, so an item must appear in both
-	/// sources to survive.
+	/// every table whose section is present is pruned to that section's keys, so an item must
+	/// appear in both sources to survive.
 	/// </summary>
 	public void SetVStoreAdditionalData(Hashtable htAdditionalData)
 	{
@@ -558,9 +558,8 @@ public class SWVStoreData
 		ArrayList lSetMountDataKeys = new ArrayList(lHtMountsData.Keys);
 		foreach(string lKey in lSetMountDataKeys)
 		{
-			// This reads lMountData even when the "mounts" section was absent, so all four
-			// sections are needed for the pruning step.
-			if(!lMountData.Contains(lKey))
+			// A section that was absent leaves its table unpruned.
+			if(lMountData != null && !lMountData.Contains(lKey))
 			{
 				lHtMountsData.Remove(lKey);
 			}
@@ -570,7 +569,7 @@ public class SWVStoreData
 		ArrayList lSetCharacterDataKeys = new ArrayList(lHtCharacterData.Keys);
 		foreach(string lKey in lSetCharacterDataKeys)
 		{
-			if(!lCharData.Contains(lKey))
+			if(lCharData != null && !lCharData.Contains(lKey))
 			{
 				lHtCharacterData.Remove(lKey);
 			}
@@ -582,7 +581,7 @@ public class SWVStoreData
 		ArrayList lSetBuffDataKeys = new ArrayList(lHtBuffData.Keys);
 		foreach(string lKey in lSetBuffDataKeys)
 		{
-			if(!lBuffData.Contains(lKey))
+			if(lBuffData != null && !lBuffData.Contains(lKey))
 			{
 				lHtBuffData.Remove(lKey);
 			}
@@ -1116,7 +1115,7 @@ public class SWVStoreData
 	/// </summary>
 	public int GetCharacterAdvantageScore(string shortCode)
 	{
-		Hashtable lData = (Hashtable)GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("score") ? SWHelper.SafeIntCast(lAdvantage["score"]) : 0 ;
@@ -1124,7 +1123,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageCoins(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("coins") ? SWHelper.SafeIntCast(lAdvantage["coins"]) : 0 ;
@@ -1132,7 +1131,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageMagnet(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("magnet") ? SWHelper.SafeFloatCast(lAdvantage["magnet"]) : 0f ;
@@ -1140,7 +1139,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageSpeedburst(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("burst") ? SWHelper.SafeFloatCast(lAdvantage["burst"]) : 0f ;
@@ -1148,7 +1147,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageBridge(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bridge") ? SWHelper.SafeFloatCast(lAdvantage["bridge"]) : 0f ;
@@ -1156,7 +1155,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageGiant(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("giant") ? SWHelper.SafeFloatCast(lAdvantage["giant"]) : 0f ;
@@ -1164,7 +1163,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageBabyMulti(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		// Characters and mounts default the baby multiplier to 0f. Pets default it to 1f.
@@ -1173,21 +1172,21 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageCrownPoints(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("crownPoints") ? SWHelper.SafeIntCast(lAdvantage["crownPoints"]) : 0 ;
 	}
 	
 	public float GetCharacterAdvantageStartDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("sDash") ? SWHelper.SafeFloatCast(lAdvantage["sDash"]) : 0f ;
 	}		
 	public float GetCharacterAdvantageFinalDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDash") ? SWHelper.SafeFloatCast(lAdvantage["fDash"]) : 0f ;
@@ -1195,7 +1194,7 @@ public class SWVStoreData
 	
 	public float GetCharacterAdvantageFinalDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["fDashBonus"]) : 0f ;
@@ -1203,35 +1202,35 @@ public class SWVStoreData
 		
 	public float GetCharacterAdvantageStartDashPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["sDashPointMulti"]) : 0f ;
 	}
 	public float GetCharacterAdvantageStartDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["sDashBonus"]) : 0f ;
 	}
 	public float GetCharacterAdvantageEnemyPointsMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["enemyPointMulti"]) : 0f ;
 	}
 	public float GetCharacterAdvantageFlyLevelPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["flyLevelPointMulti"]) : 0f ;
 	}
 	public int GetCharacterAdvantageFlyLevelLength(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelLength") ? SWHelper.SafeIntCast(lAdvantage["flyLevelLength"]) : 0 ;
@@ -1239,7 +1238,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageTripleJump(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		// Presence alone counts. The stored value is not checked.
@@ -1248,7 +1247,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageGlide(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("glide") ? true : false ;
@@ -1256,7 +1255,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageShield(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("shield") ? true : false ;
@@ -1264,7 +1263,7 @@ public class SWVStoreData
 	
 	public bool GetCharacterAdvantageRessurection(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("ressurection") ? true : false ;
@@ -1272,7 +1271,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemyGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyGarlianPointBonus"]) : 0 ;
@@ -1280,7 +1279,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemyBigGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyBigGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyBigGarlianPointBonus"]) : 0 ;
@@ -1288,7 +1287,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemyCloudPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyCloudPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyCloudPointBonus"]) : 0 ;
@@ -1296,7 +1295,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemySpikePointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySpikePointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySpikePointBonus"]) : 0 ;
@@ -1304,7 +1303,7 @@ public class SWVStoreData
 	
 	public int GetCharacterAdvantageEnemySkunkPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySkunkPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySkunkPointBonus"]) : 0 ;
@@ -1315,7 +1314,7 @@ public class SWVStoreData
 	/// </summary>
 	public string GetCharacterAdvantageDescription(string shortCode, bool isRelative = false, bool doubleCR = false)
 	{
-		Hashtable lData = (Hashtable) GetCharacterData(shortCode);
+		Hashtable lData = GetCharacterData(shortCode);
 		return GetAdvantageDescription(lData, isRelative, doubleCR);
 	}
 	// 
@@ -1338,7 +1337,7 @@ public class SWVStoreData
 	/// </summary>
 	public int GetMountAdvantageScore(string shortCode)
 	{
-		Hashtable lData = (Hashtable)GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("score") ? SWHelper.SafeIntCast(lAdvantage["score"]) : 0 ;
@@ -1346,7 +1345,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageCoins(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("coins") ? SWHelper.SafeIntCast(lAdvantage["coins"]) : 0 ;
@@ -1354,7 +1353,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageMagnet(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("magnet") ? SWHelper.SafeFloatCast(lAdvantage["magnet"]) : 0f ;
@@ -1362,7 +1361,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageSpeedburst(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("burst") ? SWHelper.SafeFloatCast(lAdvantage["burst"]) : 0f ;
@@ -1370,7 +1369,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageBridge(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bridge") ? SWHelper.SafeFloatCast(lAdvantage["bridge"]) : 0f ;
@@ -1378,7 +1377,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageGiant(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("giant") ? SWHelper.SafeFloatCast(lAdvantage["giant"]) : 0f ;
@@ -1386,7 +1385,7 @@ public class SWVStoreData
 	
 	public float GetMountAdvantageBabyMulti(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("baby") ? SWHelper.SafeFloatCast(lAdvantage["baby"]) : 0f ;
@@ -1394,21 +1393,21 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageCrownPoints(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("crownPoints") ? SWHelper.SafeIntCast(lAdvantage["crownPoints"]) : 0 ;
 	}
 	
 	public float GetMountAdvantageStartDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("sDash") ? SWHelper.SafeFloatCast(lAdvantage["sDash"]) : 0f ;
 	}		
 	public float GetMountAdvantageFinalDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDash") ? SWHelper.SafeFloatCast(lAdvantage["fDash"]) : 0f ;
@@ -1416,7 +1415,7 @@ public class SWVStoreData
 	
 		public float GetMountAdvantageFinalDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["fDashBonus"]) : 0f ;
@@ -1424,35 +1423,35 @@ public class SWVStoreData
 		
 	public float GetMountAdvantageStartDashPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["sDashPointMulti"]) : 0f ;
 	}
 	public float GetMountAdvantageStartDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["sDashBonus"]) : 0f ;
 	}
 	public float GetMountAdvantageEnemyPointsMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["enemyPointMulti"]) : 0f ;
 	}
 	public float GetMountAdvantageFlyLevelPointMultiplier(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelPointMulti") ? SWHelper.SafeFloatCast(lAdvantage["flyLevelPointMulti"]) : 0f ;
 	}
 	public int GetMountAdvantageFlyLevelLength(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelLength") ? SWHelper.SafeIntCast(lAdvantage["flyLevelLength"]) : 0 ;
@@ -1460,7 +1459,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageTripleJump(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("tripleJump") ? true : false ;
@@ -1468,7 +1467,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageGlide(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("glide") ? true : false ;
@@ -1476,7 +1475,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageRessurection(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("ressurection") ? true : false ;
@@ -1484,7 +1483,7 @@ public class SWVStoreData
 	
 	public bool GetMountAdvantageShield(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("shield") ? true : false ;
@@ -1492,7 +1491,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageWorldDistancBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("worldDistanceBonus") ? SWHelper.SafeIntCast(lAdvantage["worldDistanceBonus"]) : 0 ;
@@ -1500,7 +1499,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemyGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyGarlianPointBonus"]) : 0 ;
@@ -1508,7 +1507,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemyBigGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyBigGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyBigGarlianPointBonus"]) : 0 ;
@@ -1516,7 +1515,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemyCloudPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyCloudPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyCloudPointBonus"]) : 0 ;
@@ -1524,7 +1523,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemySpikePointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySpikePointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySpikePointBonus"]) : 0 ;
@@ -1532,7 +1531,7 @@ public class SWVStoreData
 	
 	public int GetMountAdvantageEnemySkunkPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySkunkPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySkunkPointBonus"]) : 0 ;
@@ -1540,7 +1539,7 @@ public class SWVStoreData
 	
 	public string GetMountAdvantageDescription(string shortCode, bool isRelative = false, bool doubleCR = false)
 	{
-		Hashtable lData = (Hashtable) GetMountData(shortCode);
+		Hashtable lData = GetMountData(shortCode);
 		return GetAdvantageDescription(lData, isRelative, doubleCR);
 	}	
 	//
@@ -1588,7 +1587,7 @@ public class SWVStoreData
 	/// </summary>
 	public string GetPetAdvantageDescription(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		return GetAdvantageDescription(lData);
 	}
 	
@@ -1600,7 +1599,7 @@ public class SWVStoreData
 	/// </summary>
 	public bool IsPetGrounded(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		int lVal = SWHelper.SafeIntCast(lData["grounded"]);
 		return lVal > 0 ? true : false;
 	
@@ -1611,7 +1610,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageScore(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("score") ? SWHelper.SafeIntCast(lAdvantage["score"]) : 0 ;
@@ -1619,42 +1618,42 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageCoins(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("coins") ? SWHelper.SafeIntCast(lAdvantage["coins"]) : 0 ;
 	}
 	
 	public float GetPetAdvantageMagnet(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("magnet") ? SWHelper.SafeFloatCast(lAdvantage["magnet"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageSpeedburst(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("burst") ? SWHelper.SafeFloatCast(lAdvantage["burst"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageBridge(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bridge") ? SWHelper.SafeFloatCast(lAdvantage["bridge"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageGiant(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("giant") ? SWHelper.SafeFloatCast(lAdvantage["giant"]) : 0f ;
 	}
 	
 	public float GetPetAdvantageCrownChance(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.Contains("bchance") ? SWHelper.SafeFloatCast(lAdvantage["bchance"]) : 0f ;
 	}
@@ -1662,7 +1661,7 @@ public class SWVStoreData
 	public float GetPetAdvantageBabyMulti(string shortCode)
 	{
 		SWDebug.Log("Code:" + shortCode);
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		// Pets default to 1f, so a pet without "baby" leaves a multiplied value unchanged rather
 		// than zeroing it.
@@ -1671,14 +1670,14 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageFlyLevelLength(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("flyLevelLength") ? SWHelper.SafeIntCast(lAdvantage["flyLevelLength"]) : 0 ;
 	}
 	
 	public float GetPetAdvantageFinalDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDash") ? SWHelper.SafeFloatCast(lAdvantage["fDash"]) : 0f ;
@@ -1686,7 +1685,7 @@ public class SWVStoreData
 	
 	public float GetPetAdvantageFinalDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("fDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["fDashBonus"]) : 0f ;
@@ -1694,7 +1693,7 @@ public class SWVStoreData
 	
 	public float GetPetAdvantageStartDash(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDash") ? SWHelper.SafeFloatCast(lAdvantage["sDash"]) : 0f ;
@@ -1702,7 +1701,7 @@ public class SWVStoreData
 	
 	public float GetPetAdvantageStartDashBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("sDashBonus") ? SWHelper.SafeFloatCast(lAdvantage["sDashBonus"]) : 0f ;
@@ -1710,7 +1709,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemyGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyGarlianPointBonus"]) : 0 ;
@@ -1718,7 +1717,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemyBigGarlianPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyBigGarlianPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyBigGarlianPointBonus"]) : 0 ;
@@ -1726,7 +1725,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemyCloudPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemyCloudPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemyCloudPointBonus"]) : 0 ;
@@ -1734,7 +1733,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemySpikePointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySpikePointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySpikePointBonus"]) : 0 ;
@@ -1742,7 +1741,7 @@ public class SWVStoreData
 	
 	public int GetPetAdvantageEnemySkunkPointBonus(string shortCode)
 	{
-		Hashtable lData = (Hashtable) GetPetData(shortCode);
+		Hashtable lData = GetPetData(shortCode);
 		
 		Hashtable lAdvantage = (Hashtable) lData["advantages"];
 		return lAdvantage.ContainsKey("enemySkunkPointBonus") ? SWHelper.SafeIntCast(lAdvantage["enemySkunkPointBonus"]) : 0 ;

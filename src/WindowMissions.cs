@@ -101,7 +101,7 @@ public class WindowMissions : Window
 			// With no events the card's collider is disabled so tapping the card opens nothing;
 			// the description widens to fill the space the hidden button leaves.
 			this.C3_defaultImage.transform.parent.GetComponent<Collider>().enabled = false;
-			((tk2dUIItem)C3_button1).gameObject.SetActive(false);
+			C3_button1.gameObject.SetActive(false);
 			this.C3_textDescription.wordWrapWidth = 208;
 			this.C3_textDescription.text = SWHelper.GetLocalizedString("no events active");
 			this.C3_goCounter.gameObject.SetActive(false);
@@ -235,13 +235,20 @@ public class WindowMissions : Window
 		
 		yield return www;
 
+		if (!string.IsNullOrEmpty(www.error)) {
+			www.Dispose();
+			www = null;
+			yield break;
+		}
+
 		// Only network downloads are written to the cache; reloading from the cache path is not
 		// stored again.
 		if (!isCached) {
 			ResourcesDownloadManager.StoreImageInCache(www, scEventPreviewImage);
 		}
 		
-		GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite> (www.texture, tk2dSpriteCollectionSize.Explicit (10.0f, 640.0f), new Rect (0.0f, 0.0f, (float)www.texture.width, (float)www.texture.height), new Vector2 (www.texture.width * 0.5f, www.texture.height * 0.5f));
+		Texture2D tex = www.texture;
+		GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite> (tex, tk2dSpriteCollectionSize.Explicit (10.0f, 640.0f), new Rect (0.0f, 0.0f, (float)tex.width, (float)tex.height), new Vector2 (tex.width * 0.5f, tex.height * 0.5f));
 		go.transform.parent = this.C3_defaultImage.transform.parent;
 		go.layer = LayerMask.NameToLayer ("HUD");
 		this.C3_downloadableImage = go.GetComponent<tk2dSprite> ();
