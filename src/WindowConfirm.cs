@@ -355,13 +355,14 @@ public class WindowConfirm : Window
 		// wait for download to complete
 		yield return wwwConfirm;
 		
-		// A failed download is neither cached nor shown, but the content and buttons still are.
-		if (string.IsNullOrEmpty(wwwConfirm.error)) {
-			// write to cache
-			if (!isCached) {
-				ResourcesDownloadManager.StoreImageInCache(wwwConfirm, scImage);
-			}
+		// write to cache
+		if (!isCached) {
+			ResourcesDownloadManager.StoreImageInCache(wwwConfirm, scImage);
+		}
 		
+		// A failed download is not shown (and StoreImageInCache skips it), but the content and
+		// buttons still are.
+		if (string.IsNullOrEmpty(wwwConfirm.error)) {
 			// Pivot at the texture's centre, so offsetImage places the image's centre.
 			textureImage = wwwConfirm.texture;
 			GameObject go = tk2dBaseSprite.CreateFromTexture<tk2dSprite>(textureImage,
