@@ -240,7 +240,7 @@ public class GameSparksController : MonoBehaviour
 			{
 				//Google or playphone with google play services
 				if ( SWProjectSettings.androidVersion == AndroidVersion.GooglePlay || 
-					(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay)) 
+					(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay))
 				{
 					if (GCM.IsRegisteredOnServer () == false && GCM.IsRegistered () == true) 
 					{
@@ -273,7 +273,8 @@ public class GameSparksController : MonoBehaviour
 	private IEnumerator delayedPushRegistrationRequest() {
 		yield return new WaitForSeconds(5);
 		
-		if (SWProjectSettings.androidVersion == AndroidVersion.GooglePlay) {
+		if (SWProjectSettings.androidVersion == AndroidVersion.GooglePlay ||
+			(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay)) {
 			//Register on GCM
 			GCM.Register (SWTracking.GCM_SENDER_ID);
 		} else if (SWProjectSettings.androidVersion == AndroidVersion.Amazon) {
@@ -404,7 +405,8 @@ public class GameSparksController : MonoBehaviour
 			IDictionary<string, object> d = response.JSONData;
 			if ( d.ContainsKey("error") == false )
 			{
-				if ( SWProjectSettings.androidVersion == AndroidVersion.GooglePlay ) 
+				if ( SWProjectSettings.androidVersion == AndroidVersion.GooglePlay ||
+					(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay))
 				{ 
 					GCM.SetRegisteredOnServer( true );
 				}

@@ -33,12 +33,21 @@ public class ServiceTests : GameTest
 	}
 
 	// Five seconds after connecting, the game registers the device with GCM; GCM answers with a
-	// registration id, which the game sends to the server and keeps on its good answer.
-	[Fact]
-	public void TheDeviceRegistersForPushAndTheServerGetsTheRegistrationId()
+	// registration id, which the game sends to the server and keeps on its good answer. A
+	// Playphone build on the Google Play store registers with GCM as well.
+	[Theory]
+	[InlineData(AndroidVersion.GooglePlay)]
+	[InlineData(AndroidVersion.Playphone)]
+	public void TheDeviceRegistersForPushAndTheServerGetsTheRegistrationId(AndroidVersion androidVersion)
 	{
-		StartAtTheStartView();
-		Assert.True(StandIn.RunUntil(() => SWGM.shared.pushToken != null, 10f), "no push token kept");
+		StartGame();
+		SWProjectSettings.androidVersion = androidVersion;
+		try {
+			Assert.True(ExampleHost.RunUntilStartView(120f), ExampleHost.Screen());
+			Assert.True(StandIn.RunUntil(() => SWGM.shared.pushToken != null, 10f), "no push token kept");
+		} finally {
+			SWProjectSettings.androidVersion = AndroidVersion.GooglePlay;
+		}
 		string request = Assert.Single(GSStandIn.SentRequests, r => r.Contains("PushRegistrationRequest"));
 		Assert.Contains("\"deviceOS\":\"ANDROID\"", request);
 		Assert.Contains("\"pushId\":\"" + SWGM.shared.pushToken + "\"", request);
