@@ -433,6 +433,8 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     public void SetTutorialView(Hashtable htData)
     {
+        // A previous step's delayed hide would hide this one.
+        StopAllCoroutines();
         goContent.SetActive(true);
 
         if (htData.ContainsKey("window"))
@@ -797,14 +799,13 @@ public class TutorialManager : MonoBehaviour
     {
         if (htPointerCallback != null)
         {
-            // The delay is taken from the callback even when the sender does not match. Only a
-            // matching press hides the content or schedules the hide.
-            _actionProcessingDelay = GetActionDelay(htPointerCallback);
-
+            // Only a matching press takes the callback's delay, hides the content or schedules
+            // the hide.
             string idSender = SWHelper.SafeStringCast(htPointerCallback["sender"]);
 
             if (idSender != null && idSender.Equals(buttonId))
             {
+                _actionProcessingDelay = GetActionDelay(htPointerCallback);
                 if (_actionProcessingDelay == 0)
                     goContent.SetActive(false);
 
@@ -819,12 +820,11 @@ public class TutorialManager : MonoBehaviour
 
         if (htAlternativePointerCallback != null)
         {
-            _actionProcessingDelay = GetActionDelay(htAlternativePointerCallback);
-
             string idSender = SWHelper.SafeStringCast(htAlternativePointerCallback["sender"]);
 
             if (idSender != null && idSender.Equals(buttonId))
             {
+                _actionProcessingDelay = GetActionDelay(htAlternativePointerCallback);
                 if (_actionProcessingDelay == 0)
                     goContent.SetActive(false);
 
@@ -903,6 +903,9 @@ public class TutorialManager : MonoBehaviour
     void HandleCallback(Hashtable htCallback)
     {
         StopTimer();
+        // Kept before the action runs, since an action may show the next step.
+        string finishedStepId = currentStepId;
+        currentStepId = null;
 
         if (htCallback.ContainsKey("setTutorialStep"))
         {
@@ -923,10 +926,9 @@ public class TutorialManager : MonoBehaviour
                     htData);
         }
         
-        if(currentStepId != null)
+        if(finishedStepId != null)
         {
-            SWTracking.trackEvent("TutorialManager:FinishedTutorialId:" + currentStepId);
-            currentStepId = null;
+            SWTracking.trackEvent("TutorialManager:FinishedTutorialId:" + finishedStepId);
         }
     }
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Example;
 using GameSparks.Core;
@@ -22,13 +23,13 @@ public class TutorialTests : GameTest
 			"pointer":{"attachedPosition":"StartButton","callback":{"sender":"StartScene:StartGame","setTutorialStep":"3"}}}}
 		""";
 
-	void StartWithTutorial(string progress)
+	void StartWithTutorial(string progress, string steps = Steps)
 	{
 		AnswersWith("EVT_GETINTERFACE.json", """
 			{"@class":".LogEventResponse","scriptData":{
 				"interfaceData":{"dailyLeagueLeaderboards":[{"shortCode":"LB_WORLD","title":"World","entryCount":50,"social":false}]},
 				"tutorialData":{"data":STEPS,"progress":PROGRESS}}}
-			""".Replace("STEPS", Steps).Replace("PROGRESS", progress));
+			""".Replace("STEPS", steps).Replace("PROGRESS", progress));
 		StartAtTheStartView();
 	}
 
@@ -51,6 +52,47 @@ public class TutorialTests : GameTest
 		ExampleHost.Tap("ButtonStartNormalGame");
 		Assert.False(TutorialManager.isVisible);
 		Assert.DoesNotContain("Now tap RUN", ExampleHost.Screen());
+	}
+
+	// Steps whose actions wait a second: READY's delayed hide leaves RUN's step, which READY
+	// shows at once, and another button leaves RUN's step shown.
+	[Fact]
+	public void StepsWithADelayedActionStayShownUntilTheirOwnButton()
+	{
+		StartWithTutorial("""{"tutorialStep":"1","finishedIds":[]}""",
+			Steps.Replace("\"setTutorialStep\":", "\"actionDelay\":1,\"setTutorialStep\":"));
+		ExampleHost.Tap("ButtonGoToStoreView");
+		StandIn.Run(2f);
+		Assert.Contains("Now tap RUN to start your first run.", ExampleHost.Screen());
+
+		ExampleHost.Tap("ButtonPressed_LevelUp");
+		StandIn.Run(2f);
+		Assert.True(TutorialManager.isVisible);
+	}
+
+	// READY's step, whose action shows the next step (followUp), is tracked as finished; RUN's
+	// step only when RUN is tapped.
+	[Fact]
+	public void AStepWhoseActionShowsTheNextIsTrackedAsFinished()
+	{
+		StartWithTutorial("""{"tutorialStep":"1","finishedIds":[]}""", Steps
+			.Replace("\"action\":\"finishTutorialId\",\"actionData\":{\"id\":\"tutReady\"}", "\"action\":\"processNextTutorialStep\"")
+			.Replace("goingToStoreView", "followUp"));
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try {
+			ExampleHost.Tap("ButtonGoToStoreView");
+			StandIn.Run(1f);
+			Assert.Contains("Now tap RUN to start your first run.", ExampleHost.Screen());
+			Assert.Contains("FinishedTutorialId:tutReady", log.ToString());
+			Assert.DoesNotContain("FinishedTutorialId:tutRun", log.ToString());
+
+			ExampleHost.Tap("ButtonStartNormalGame");
+			Assert.Contains("FinishedTutorialId:tutRun", log.ToString());
+		} finally {
+			Console.SetOut(console);
+		}
 	}
 
 	[Fact]
