@@ -69,6 +69,10 @@ public void UpdateTimerByManager (float deltaTime)
 			_timer = 0;
 			if (GOTimerDisplay != null)
 				GOTimerDisplay.SetActive(false);
+			// Removal is deferred by the manager, so unregistering here while it iterates is
+			// allowed. It comes before the callback, so a callback may start the timer again.
+			SWTimerManager.UnregisterTimer(this);
+			_registered = false;
 			// The receiver must have the method: RequireReceiver logs an error otherwise.
 			if (CBReceiverGameObject != null && CBReceiverMethodName != null)
 			{
@@ -77,10 +81,6 @@ public void UpdateTimerByManager (float deltaTime)
 				else
 					CBReceiverGameObject.SendMessage(CBReceiverMethodName, SendMessageOptions.RequireReceiver);
 			}
-			// Removal is deferred by the manager, so unregistering here while it iterates is
-			// allowed.
-			SWTimerManager.UnregisterTimer(this);
-			_registered = false;
 		}
 	}
 }

@@ -69,8 +69,9 @@ public class SWTimerManager : MonoBehaviour
 			// Ticks are 100 ns, so 1e-7 converts to seconds, e.g. 30,000,000 ticks give 3 s. Large
 			// gaps lose precision as float.
 			float deltaTime = (utcNow.Ticks - timeMovedInBackground) * 0.0000001f; // <- equals differenz in seconds
-			// Timers finishing here are queued for deletion and removed on the next Update.
-			foreach (SWTimer timer in registeredTimers)
+			// Timers finishing here are queued for deletion and removed on the next Update. A copy,
+			// as in Update.
+			foreach (SWTimer timer in registeredTimers.ToArray())
 				timer.UpdateTimerByManager(deltaTime);
 			isInBackground = false;
 		}
@@ -89,7 +90,10 @@ public class SWTimerManager : MonoBehaviour
 
 	public static void RegisterTimer(SWTimer timer)
 	{
-		if (instance.registeredTimers.Contains(timer))
+		// A timer started again before its queued removal is applied stays registered.
+		if (instance.toDeleteTimers.Contains(timer))
+			instance.toDeleteTimers.Remove(timer);
+		else if (instance.registeredTimers.Contains(timer))
 			Debug.LogWarning("RegisterTimer: Timer already registered.");
 		else
 			instance.registeredTimers.Add(timer);

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // The store view's power-up store: an extra (the magnet buff, 10 skulls) bought with skulls, and
-// its timer from the answer's active buffs.
+// its timer from the answer's active buffs, and a timer started again from its own end.
 public class PowerUpTests : GameTest
 {
 	// The store view's Extras tab, and its magnet buff row.
@@ -35,6 +35,32 @@ public class PowerUpTests : GameTest
 		Assert.True(buff.goCounter.activeSelf);
 		Assert.StartsWith("59:5", buff.textCounter.text);
 		Assert.False(buff.buttonPurchase.gameObject.activeSelf);
+	}
+
+	// A timer's receiver that starts it again when it first ends.
+	class Restarter : MonoBehaviour
+	{
+		public SWTimer timer = new SWTimer();
+		public int ends;
+
+		void Ended()
+		{
+			if (++ends == 1) {
+				timer.SetTimer(500);
+			}
+		}
+	}
+
+	// A timer started again from its own end counts down and ends again.
+	[Fact]
+	public void ATimerStartedAgainWhenItEndsEndsAgain()
+	{
+		StartGame();
+		Restarter restarter = new GameObject("restarter").AddComponent<Restarter>();
+		restarter.timer.SetCallbackReceiverTimerFinished(restarter.gameObject, "Ended");
+		restarter.timer.SetTimer(500);
+		StandIn.Run(2f);
+		Assert.Equal(2, restarter.ends);
 	}
 
 	[Fact]
