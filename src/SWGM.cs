@@ -183,12 +183,14 @@ public class SWGM
 	ArrayList _activeEvents = null;
 
 	/// <summary>
-	/// The list is stored even when it is null. Each event carrying an eventItem overwrites the
-	/// previous one, so only the last one in list order stays active.
+	/// The list is stored even when it is null, and the previous event item is cleared. Each event
+	/// carrying an eventItem overwrites the previous one, so only the last one in list order stays
+	/// active.
 	/// </summary>
 	public void SetActiveEvents(ArrayList activeEvents)
 	{
 		_activeEvents = activeEvents;
+		_eventItemData = null;
 
 		if (activeEvents != null)
 		{

@@ -93,6 +93,25 @@ public class WindowsTests : GameTest
 		Assert.Equal("Joined", join.GetComponentInChildren<tk2dTextMesh>().text);
 	}
 
+	// The Full Moon event brings an item to the runs; a join's answer with no events left ends it.
+	[Fact]
+	public void AnEventsItemEndsWhenAnAnswerHasNoEvents()
+	{
+		string gameData = File.ReadAllText(Path.Combine(defaultAnswers, "EVT_GETGAMEDATA.json"));
+		string answers = AnswersWith("EVT_GETGAMEDATA.json", gameData.Replace("\"img\":\"IMG_EVT_FULLMOON\",", "\"img\":\"IMG_EVT_FULLMOON\",\"eventItem\":{},"));
+		File.WriteAllText(Path.Combine(answers, "EVT_JOINEVENT.json"), """{"@class":".LogEventResponse","scriptData":{"activeEvents":[]}}""");
+		StartAtTheStartView();
+		Assert.NotNull(SWGM.shared.GetActiveEventItemData());
+
+		ExampleHost.Tap("ButtonOpenMissionOverviewWindow");
+		StandIn.Run(1f);
+		ExampleHost.Tap("ButtonCallback_OpenActiveEvents");
+		StandIn.Run(2f);
+		ExampleHost.Tap("ButtonEventPressed");
+		StandIn.Run(2f);
+		Assert.Null(SWGM.shared.GetActiveEventItemData());
+	}
+
 	[Fact]
 	public void ClaimingAMapLocationSendsTheClaimCreditsTheCoinsAndClosesThePopUp()
 	{
