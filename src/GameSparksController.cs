@@ -240,7 +240,7 @@ public class GameSparksController : MonoBehaviour
 			{
 				//Google or playphone with google play services
 				if ( SWProjectSettings.androidVersion == AndroidVersion.GooglePlay || 
-					(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay))
+					(SWProjectSettings.androidVersion == AndroidVersion.Playphone && SWProjectSettings.playphoneStore == PlayphoneStore.GooglePlay)) 
 				{
 					if (GCM.IsRegisteredOnServer () == false && GCM.IsRegistered () == true) 
 					{
